@@ -1,0 +1,27 @@
+using UnityEngine;
+using LanreTec;
+
+public class LevelUnloadState : AGameState
+{
+    public readonly AEvent OnFinished = new AEvent();
+    public LevelUnloadState() : base(EStateID.LevelUnload)
+    {
+        
+    }
+
+    protected override void HandleEnter(AState prevState)
+    {
+        GameManager gameMgr = AppManager.Instance.Game;
+        gameMgr.LevelMgr.HintSystem.ClearHintSystem(doTween: true);
+        gameMgr.LevelMgr.UnloadLevel(doTween: true, immediately:false);
+        gameMgr.UIMgr.UnloadTutorialPanels();
+
+        OnFinished.Invoke();
+    }
+
+    protected override void HandleLeave(AState nextState)
+    {
+        
+    }
+    
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[DisallowMultipleComponent]
+public class SteamManager : MonoBehaviour
+{
+    public static bool Initialized
+    {
+        get { return false; }
+    }
+}
