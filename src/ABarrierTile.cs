@@ -12,6 +12,7 @@ public abstract class ABarrierTile : ARailTile
     private Transform m_BarrierModel;
     [SerializeField]
     private Transform m_VerticalPartParent;
+    public Transform VerticalPartParent { get { return m_VerticalPartParent; } }
     [SerializeField]
     private Transform m_StraightBarrierParent;
     [SerializeField]

@@ -2,6 +2,7 @@
  * Each frame, moves the animated pivot to a world point supplied by the subclass plus an offset
  * that swings between two set offsets, converted into the game UI canvas's coordinates.
  */
+using LanreTec;
 using UnityEngine;
 
 

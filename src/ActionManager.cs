@@ -562,7 +562,7 @@ public class ActionManager : AModule
                     allStationsClear = false;
                     if (station.StationCanvas != null)
                     {
-                        station.StationCanvas.UpdateCanvasStatus(stop:false);
+                        station.StationCanvas.UpdateCanvasStatus(status: false);
                     }
                 }
             }

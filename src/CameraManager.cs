@@ -129,7 +129,7 @@ public class CameraManager : AModule
     private InputManager m_InputMgr;
     protected override void HandleInitialization()
     {
-        m_CloudAnimation.Initialize(isCloudInEdge: true);
+        m_CloudAnimation.Initialize(initializeVisible: true);
 
         m_IntroVCamera.Follow = m_IntroPivotLeft;
 

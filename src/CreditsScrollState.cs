@@ -52,22 +52,22 @@ public class CreditsScrollState : AGameState
     {
         base.HandleUpdate();
 
-        if (m_CreditsPanel.BonusVisible && m_InputMgr.Player.GetButtonDown(EInput.UI_Submit))
+        if (m_CreditsPanel.BonusVisible && m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.CREDITS_ENTER_BONUS))
         {
             m_UIMgr.CreditsPanel.Marker.Click();
         }
 
-        if (m_CreditsPanel.BonusVisible && m_InputMgr.Player.GetButtonDown(EInput.UI_MoveRight))
+        if (m_CreditsPanel.BonusVisible && m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.CREDITS_CHANGE_SELECTION_RIGHT))
         {
             m_UIMgr.CreditsPanel.Marker.ChangeSelection(1);
         }
 
-        if (m_CreditsPanel.BonusVisible && m_InputMgr.Player.GetButtonDown(EInput.UI_MoveLeft))
+        if (m_CreditsPanel.BonusVisible && m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.CREDITS_CHANGE_SELECTION_LEFT))
         {
             m_UIMgr.CreditsPanel.Marker.ChangeSelection(-1);
         }
 
-        if (m_InputMgr.Player.GetButtonDown(EInput.UI_Cancel))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.CREDITS_EXIT_TO_MENU))
         {
             HandleExitRequested();
         }

@@ -62,7 +62,7 @@ public class GameCursor : CachedMonoBehaviour
             m_RectTransform = GetComponent<RectTransform>();
         }
 
-        if (ASISingleton<AppManager>.Instance.Input.CurrentDevice == EInputDevice.MouseAndKeyboard)
+        if (ASISingleton<AppManager>.Instance.Input.CurrentDevice == EInputDevice.Mouse)
         {
             m_IsVisible = true;
             m_IsGamepadCursorVisible = false;
@@ -95,7 +95,7 @@ public class GameCursor : CachedMonoBehaviour
         if (LastDevice != ASISingleton<AppManager>.Instance.Input.CurrentDevice)
         {
             // It swapped, has to adapt the visuals
-            if (ASISingleton<AppManager>.Instance.Input.CurrentDevice == EInputDevice.MouseAndKeyboard)
+            if (ASISingleton<AppManager>.Instance.Input.CurrentDevice == EInputDevice.Mouse)
             {
                 m_IsVisible = true;
                 m_IsGamepadCursorVisible = false;
@@ -107,7 +107,7 @@ public class GameCursor : CachedMonoBehaviour
 
                 // Move it to the mouse position
                 Vector2 cursorAnchoredPosition;
-                if (LastDevice == EInputDevice.MouseAndKeyboard)
+                if (LastDevice == EInputDevice.Mouse)
                 {
                     cursorAnchoredPosition = m_RectTransform.anchoredPosition;
                 }

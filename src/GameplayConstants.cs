@@ -3,6 +3,19 @@ using UnityEngine;
 
 public enum ETileType
 {
+    Default,
+    Empty,
+    Rail,
+    Semaphore,
+    SemaphoreGizmo,
+    SwitchRail,
+    Tunnel,
+    Locomotive,
+    Barrier,
+    PressurePlateRail,
+    CarSwap,
+    Station,
+    Obstacle,
     ONE_SPLIT_CHANGE_EVEN,
     ONE_SPLIT_CHANGE_ODD,
     TWO_SPLIT_CHANGE_TWO_EVENS,

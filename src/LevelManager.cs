@@ -402,7 +402,7 @@ public class LevelManager : AModule
 
     public void SaveLevelSolution()
     {
-
+        CurrentLevel.Data.LevelSolution = CurrentLevel.SaveUserInput();
     }
     
     public bool CanPlaceTile(ETileType from, ETileType to)

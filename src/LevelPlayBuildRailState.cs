@@ -135,13 +135,13 @@ public class LevelPlayBuildRailState : AGameState
 
         bool inputConsumed = false;
 
-        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.System_Pause))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_MENU))
         {
             OnMenuRequested.Invoke();
             inputConsumed = true;
         }
 
-        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.Build_Semaphore))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_SEMAPHORE))
         {
             if (m_LevelMgr.CurrentLevel.SemaphoreCount > 0)
             {
@@ -150,7 +150,7 @@ public class LevelPlayBuildRailState : AGameState
             }
         }
 
-        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.Build_Clear))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_CLEAR))
         {
             if (m_LevelMgr.UndoMgr.CanClearLevel)
             {
@@ -159,7 +159,7 @@ public class LevelPlayBuildRailState : AGameState
             }
         }
 
-        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.Build_Undo))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_UNDO))
         {
             if (m_LevelMgr.UndoMgr.CanUndo)
             {
@@ -168,13 +168,13 @@ public class LevelPlayBuildRailState : AGameState
             }
         }
 
-        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.Build_Execute))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_EXECUTE))
         {
             OnExecuteRequested.Invoke();
             inputConsumed = true;
         }
 
-        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.Build_Hint))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_HINT))
             m_LevelMgr.CreateHint();
 
         if (inputConsumed)
@@ -190,8 +190,8 @@ public class LevelPlayBuildRailState : AGameState
     private void UpdateRailInput()
     {
         if (m_InteractBufferCheck)
-            m_InteractBufferCheck = m_InputMgr.Player.GetButton(RewiredConsts.Action.Build_Rail_SingleSelect) ||
-                                     m_InputMgr.Player.GetButton(RewiredConsts.Action.Build_Rail_DragSelect);
+            m_InteractBufferCheck = m_InputMgr.Player.GetButton(RewiredConsts.Action.GAME_B_INTERACT) ||
+                                     m_InputMgr.Player.GetButton(RewiredConsts.Action.GAME_B_REMOVE);
 
         if (m_InteractBufferCheck == false)
         {
@@ -285,7 +285,7 @@ public class LevelPlayBuildRailState : AGameState
             return;
 
         // Semaphore move check.
-        if (tilePath[0] as SemaphoreTile != null && m_InputMgr.CurrentMode == EInputMode.Placement)
+        if (tilePath[0] as SemaphoreTile != null && m_InputMgr.CurrentMode == EInputMode.Pointer)
         {
             if (tilePath.Count == 1 && m_PrevInteractHold == false)
                 m_WaitForSemaphoreDrag = true;
@@ -594,7 +594,7 @@ public class LevelPlayBuildRailState : AGameState
     {
         if (m_UI != null && m_UI.TouchRailCountMarker != null)
         {
-            bool show = m_InputMgr.CurrentMode == EInputMode.Placement && m_CurrTile != null;
+            bool show = m_InputMgr.CurrentMode == EInputMode.Pointer && m_CurrTile != null;
             m_UI.TouchRailCountMarker.SetVisibility(show, force);
         }
     }

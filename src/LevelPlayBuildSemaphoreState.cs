@@ -85,8 +85,8 @@ public class LevelPlayBuildSemaphoreState : AGameState
     private void UpdateInput()
     {
         // Ignore the input from the SEmaphore Build button 
-        if (m_InputMgr.Player.GetButtonUp(RewiredConsts.Action.Build_Semaphore) ||
-            !m_InputMgr.Player.GetButton(RewiredConsts.Action.Build_Semaphore))
+        if (m_InputMgr.Player.GetButtonUp(RewiredConsts.Action.GAME_B_SEMAPHORE) ||
+            !m_InputMgr.Player.GetButton(RewiredConsts.Action.GAME_B_SEMAPHORE))
         {
             if(!m_WasEnteringInputReleased)
             {
@@ -105,7 +105,7 @@ public class LevelPlayBuildSemaphoreState : AGameState
             EInputMode inputMode = m_InputMgr.CurrentMode;
             bool isHolding = m_InputMgr.IsSemaphoreInteractHeld();
             bool holdReleased = m_WasInteractHeld && !m_InputMgr.IsSemaphoreInteractHeld();
-            m_IsMoving = ((inputMode == EInputMode.Placement && holdReleased == false) || (inputMode == EInputMode.Selection && isHolding == false));
+            m_IsMoving = ((inputMode == EInputMode.Pointer && holdReleased == false) || (inputMode == EInputMode.Selection && isHolding == false));
 
             if (m_IsMoving)
             {

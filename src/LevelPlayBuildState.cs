@@ -137,7 +137,7 @@ public class LevelPlayBuildState : AGameState
     protected override void HandleFixedUpdate()
     {
         base.HandleFixedUpdate();
-        m_ActionManager.HandleFixedUpdate(isOutroStep: false, isForceCancelStep: true);
+        m_ActionManager.HandleFixedUpdate(finishAnimation: false, skipCarActions: true);
     }
 
     protected override void HandleLeave(AState nextState)
@@ -178,7 +178,7 @@ public class LevelPlayBuildState : AGameState
 
     private void UpdateSelectedTile(bool force, bool onEnter = false)
     {
-        if (m_InputMgr.CurrentMode == EInputMode.PointerAndKeyboard)
+        if (m_InputMgr.CurrentMode == EInputMode.Pointer)
         {
             if (!m_InputMgr.CameraLockActive && !onEnter)
             {
@@ -246,7 +246,7 @@ public class LevelPlayBuildState : AGameState
     {
         m_AudioMgr.PlayUISFX(EUISFX.RegularButton);
         AppManager.Instance.Vibrations.ButtonClickVibration();
-        m_AudioMgr.PlayTheme(ETheme.MainTheme);
+        m_AudioMgr.PlayTheme(0); // the main (menu) theme
         
         OnMenuRequested.Invoke();
     }

@@ -34,7 +34,7 @@ public class LevelPlayCompleteState : AGameState
         
         if (worldData && worldData.HasBonusLevels(levelData))
         {
-            LevelData bonusLvl = worldData.GetBonus(levelData);
+            LevelData bonusLvl = worldData.GetBonus(levelData, 0);
             AppManager.Instance.Game.UIMgr.ToastUnlockedBonus(bonusLvl, levelData);
         }
 

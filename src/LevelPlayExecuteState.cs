@@ -96,7 +96,7 @@ public class LevelPlayExecuteState : AGameState
         }
         
         base.HandleFixedUpdate();
-        m_ActionManager.HandleFixedUpdate(isOutroStep: false, isForceCancelStep: false);
+        m_ActionManager.HandleFixedUpdate(finishAnimation: false, skipCarActions: false);
     }
 
     private void UpdateInput()
@@ -107,9 +107,9 @@ public class LevelPlayExecuteState : AGameState
             return;
         }
             
-        if (m_InputMgr.Player.GetButtonDown(ERewiredInputAction.ExecuteCancel) ||
-            m_InputMgr.Player.GetButtonDown(ERewiredInputAction.ClearGrid) ||
-            m_InputMgr.Player.GetButtonDown(ERewiredInputAction.Back))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_EXECUTE) ||
+            m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_CLEAR) ||
+            m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_MENU))
             HandleCancelRequested();
     }
 

@@ -129,9 +129,9 @@ public class LevelPlayForceCancelState : AGameState
             return;
         }
         
-        if (m_InputMgr.Player.GetButtonDown(ERewiredInputAction.ExecuteCancel) ||
-            m_InputMgr.Player.GetButtonDown(ERewiredInputAction.ClearGrid) ||
-            m_InputMgr.Player.GetButtonDown(ERewiredInputAction.Back))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_EXECUTE) ||
+            m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_CLEAR) ||
+            m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_MENU))
             HandleCancelRequested();
     }
     

@@ -12,8 +12,8 @@ public class LevelUnloadState : AGameState
     protected override void HandleEnter(AState prevState)
     {
         GameManager gameMgr = AppManager.Instance.Game;
-        gameMgr.LevelMgr.HintSystem.ClearHintSystem(doTween: true);
-        gameMgr.LevelMgr.UnloadLevel(doTween: true, immediately:false);
+        gameMgr.LevelMgr.HintSystem.ClearHintSystem(force: false);
+        gameMgr.LevelMgr.UnloadLevel(isReloading: false, forceUnload: false);
         gameMgr.UIMgr.UnloadTutorialPanels();
 
         OnFinished.Invoke();

@@ -3,6 +3,7 @@
  * short way forward, then drives it off in a straight line. The other is a one-tick action that
  * fires the steam particles when it finishes.
  */
+using LanreTec;
 using UnityEngine;
 
 public class LocomotiveAnimationAction : AAction

@@ -112,7 +112,7 @@ public class MenuLevelSelectState : AGameState
 
     void CheckInputMode(EInputMode mode)
     {
-        if (mode == EInputMode.Cursor)
+        if (mode == EInputMode.Pointer)
         {
             if(m_Marker != null) m_Marker.ForceHide();
         }
@@ -163,7 +163,7 @@ public class MenuLevelSelectState : AGameState
             m_LevelSelectPanel.GoToNextWorld(-1);
         } 
 
-        if(m_InputMgr.CurrentMode == EInputMode.Cursor && m_InputMgr.CurrentDevice == EPlayerInputDevice.Keyboard)
+        if(m_InputMgr.CurrentMode == EInputMode.Pointer && m_InputMgr.CurrentDevice == EInputDevice.Mouse)
         {
             float axis = Mathf.Clamp(Input.mouseScrollDelta.y, -1, 1);
             if(axis != 0){

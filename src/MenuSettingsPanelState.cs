@@ -100,7 +100,7 @@ public class MenuSettingsPanelState : AGameState
             {
                 m_NavCtrl.HideMarker();
 
-                if (m_InputMgr.CurrentDevice == EInputDevice.MouseAndKeyboard)
+                if (m_InputMgr.CurrentDevice == EInputDevice.Mouse)
                 {
                     Cursor.lockState = CursorLockMode.None;
                 }

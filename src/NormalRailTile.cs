@@ -18,7 +18,7 @@ public class NormalRailTile : ARailTile, IButtonAttachable
     public void HandleToggle()
     {
         m_Base.SpawnRotateParticles();
-        SetTripleLeftTurn(!TripleLeftTurn);
+        SetTripleLeftTurn(!TripleLeftTurn, false);
 
         ASISingleton<AppManager>.Instance.Audio.PlayColoredRailDirChange();
     }

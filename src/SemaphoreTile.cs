@@ -74,7 +74,7 @@ public class SemaphoreTile : ABarrierTile {
         for (int i = 0; i < m_Connections.Count; i++) {
           if (m_Connections[i].CurrentCar 
             && m_Connections[i].CurrentCar.GetNextTile() == this) {
-            SemaphoreLamp.TurnLight(m_Connections[i].CurrentCar.Transform.position - Transform.position);
+            SemaphoreLamp.TurnLight(m_Connections[i].CurrentCar.Transform.position - Transform.position, false);
           }
         }
       }

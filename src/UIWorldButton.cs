@@ -62,7 +62,7 @@ public class UIWorldButton : AUIBehaviour
 
 		// Base-content worlds keep the image's own color; only other content types get the
 		// palette's modifier.
-		if (currWorld.ContentID != BaseContentType.Base)
+		if (currWorld.ContentID != EContentID.Base)
 			m_AdditionalBG.color = currWorld.WorldPalette.LevelSelect.DLCBackgroundModifier;
 
 		// Runs after the fields above are set, because it reads CurrWorld and m_NextWorld.

@@ -1,0 +1,9 @@
+public enum EFailCode
+{
+    Unknown,
+    NoSolution,
+    SizeInconsistency,
+    TileInconsistency,
+    TileCountError,
+    NormalFail
+}

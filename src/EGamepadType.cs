@@ -1,0 +1,10 @@
+/*
+ * Gamepad families a glyph map can serve, numbered from zero.
+ */
+public enum EGamepadType : int
+{
+	Xbox,
+	PlayStation,
+	Switch,
+	Generic
+}

@@ -1,0 +1,10 @@
+/*
+ * Level flow sounds AudioManager.PlayLevelFlowSFX plays, numbered from zero.
+ */
+public enum ELevelFlowSFX : int
+{
+	LevelEnter,
+	LevelExit,
+	LevelComplete,
+	LevelFail
+}

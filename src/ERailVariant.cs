@@ -1,0 +1,6 @@
+public enum ERailVariant
+{
+    Straight,
+    Corner,
+    Triple
+}

@@ -1,0 +1,6 @@
+public enum ETestStatus
+{
+    NotRan,
+    Success,
+    Failed
+}

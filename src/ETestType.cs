@@ -1,0 +1,5 @@
+public enum ETestType
+{
+    NoCrash,
+    Crash
+}

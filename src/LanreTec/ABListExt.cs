@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace LanreTec
+{
+	public static class ABListExt
+	{
+		// Fisher-Yates shuffle in place, drawing from Unity's Random.
+		public static void Shuffle<T>(this IList<T> list)
+		{
+			for (int i = list.Count - 1; i > 0; i--)
+			{
+				int j = Random.Range(0, i + 1);
+
+				T tmp = list[i];
+				list[i] = list[j];
+				list[j] = tmp;
+			}
+		}
+	}
+}

@@ -1,0 +1,385 @@
+// Stands in for Easy Save 3 (ES3, ES3File, ES3Settings): a typed key/value store kept as JSON files
+// (Newtonsoft) under Application.persistentDataPath. ES3.* reads and writes the file on disk;
+// an ES3File holds a copy in memory that Sync writes back. A file that is not a readable store
+// throws when opened, as Easy Save does.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+using UnityEngine;
+
+public class ES3Settings
+{
+    public const string DefaultPath = "SaveFile.es3";
+
+    public ES3.Location location = ES3.Location.File;
+    public ES3.Directory directory = ES3.Directory.PersistentDataPath;
+    public string path = DefaultPath;
+
+    public ES3Settings()
+    {
+    }
+
+    public ES3Settings(string path)
+    {
+        if (path != null)
+        {
+            this.path = path;
+        }
+    }
+
+    public ES3Settings(string path, ES3Settings settings)
+    {
+        if (settings != null)
+        {
+            location = settings.location;
+            directory = settings.directory;
+            this.path = settings.path;
+        }
+        if (path != null)
+        {
+            this.path = path;
+        }
+    }
+
+    /// <summary>The file on disk: path as given when absolute, else under persistentDataPath.</summary>
+    public string FullPath
+    {
+        get
+        {
+            if (Path.IsPathRooted(path))
+            {
+                return path;
+            }
+            return Path.Combine(Application.persistentDataPath, path);
+        }
+    }
+}
+
+public static class ES3
+{
+    public enum Location
+    {
+        File = 0,
+        PlayerPrefs = 1,
+        InternalMS = 2,
+        Resources = 3,
+        Cache = 4
+    }
+
+    public enum Directory
+    {
+        PersistentDataPath = 0,
+        DataPath = 1
+    }
+
+    // ------------------------------------------------------------------
+    // Save / Load
+
+    public static void Save<T>(string key, T value) { Save(key, value, new ES3Settings()); }
+    public static void Save<T>(string key, T value, string filePath) { Save(key, value, new ES3Settings(filePath)); }
+
+    public static void Save<T>(string key, T value, ES3Settings settings)
+    {
+        Dictionary<string, ES3Store.Entry> data = ES3Store.Read(settings);
+        data[key] = ES3Store.ToEntry(value);
+        ES3Store.Write(settings, data);
+    }
+
+    public static T Load<T>(string key) { return Load<T>(key, new ES3Settings()); }
+    public static T Load<T>(string key, string filePath) { return Load<T>(key, new ES3Settings(filePath)); }
+
+    public static T Load<T>(string key, ES3Settings settings)
+    {
+        return ES3Store.FromEntry<T>(ES3Store.Read(settings), key, settings);
+    }
+
+    public static T Load<T>(string key, T defaultValue, ES3Settings settings)
+    {
+        Dictionary<string, ES3Store.Entry> data = ES3Store.Read(settings);
+        return data.ContainsKey(key) ? ES3Store.FromEntry<T>(data, key, settings) : defaultValue;
+    }
+
+    // ------------------------------------------------------------------
+    // Exists / Delete / Keys / Copy
+
+    public static bool KeyExists(string key) { return KeyExists(key, new ES3Settings()); }
+    public static bool KeyExists(string key, string filePath) { return KeyExists(key, new ES3Settings(filePath)); }
+    public static bool KeyExists(string key, ES3Settings settings) { return ES3Store.Read(settings).ContainsKey(key); }
+
+    public static bool FileExists() { return FileExists(new ES3Settings()); }
+    public static bool FileExists(string filePath) { return FileExists(new ES3Settings(filePath)); }
+    public static bool FileExists(ES3Settings settings) { return File.Exists(settings.FullPath); }
+
+    public static void DeleteFile() { DeleteFile(new ES3Settings()); }
+    public static void DeleteFile(string filePath) { DeleteFile(new ES3Settings(filePath)); }
+
+    public static void DeleteFile(ES3Settings settings)
+    {
+        if (File.Exists(settings.FullPath))
+        {
+            File.Delete(settings.FullPath);
+        }
+    }
+
+    public static void DeleteKey(string key) { DeleteKey(key, new ES3Settings()); }
+    public static void DeleteKey(string key, string filePath) { DeleteKey(key, new ES3Settings(filePath)); }
+
+    public static void DeleteKey(string key, ES3Settings settings)
+    {
+        Dictionary<string, ES3Store.Entry> data = ES3Store.Read(settings);
+        if (data.Remove(key))
+        {
+            ES3Store.Write(settings, data);
+        }
+    }
+
+    public static string[] GetKeys() { return GetKeys(new ES3Settings()); }
+    public static string[] GetKeys(string filePath) { return GetKeys(new ES3Settings(filePath)); }
+    public static string[] GetKeys(ES3Settings settings) { return ES3Store.Read(settings).Keys.ToArray(); }
+
+    public static void CopyFile(string oldFilePath, string newFilePath)
+    {
+        CopyFile(new ES3Settings(oldFilePath), new ES3Settings(newFilePath));
+    }
+
+    public static void CopyFile(ES3Settings oldSettings, ES3Settings newSettings)
+    {
+        string target = newSettings.FullPath;
+        string dir = Path.GetDirectoryName(target);
+        if (!string.IsNullOrEmpty(dir))
+        {
+            System.IO.Directory.CreateDirectory(dir);
+        }
+        File.Copy(oldSettings.FullPath, target, true);
+    }
+}
+
+public class ES3File
+{
+    public ES3Settings settings;
+
+    private Dictionary<string, ES3Store.Entry> m_Cache;
+
+    public ES3File() : this(new ES3Settings(), true)
+    {
+    }
+
+    /// <summary>Opens the file, loading what it holds; throws if it is not a readable store.</summary>
+    public ES3File(string filePath) : this(new ES3Settings(filePath), true)
+    {
+    }
+
+    public ES3File(string filePath, ES3Settings settings) : this(new ES3Settings(filePath, settings), true)
+    {
+    }
+
+    public ES3File(ES3Settings settings) : this(settings, true)
+    {
+    }
+
+    public ES3File(ES3Settings settings, bool syncWithFile)
+    {
+        this.settings = settings ?? new ES3Settings();
+        m_Cache = syncWithFile ? ES3Store.Read(this.settings) : new Dictionary<string, ES3Store.Entry>();
+    }
+
+    public void Save<T>(string key, T value)
+    {
+        m_Cache[key] = ES3Store.ToEntry(value);
+    }
+
+    public T Load<T>(string key)
+    {
+        return ES3Store.FromEntry<T>(m_Cache, key, settings);
+    }
+
+    public T Load<T>(string key, T defaultValue)
+    {
+        return m_Cache.ContainsKey(key) ? ES3Store.FromEntry<T>(m_Cache, key, settings) : defaultValue;
+    }
+
+    public bool KeyExists(string key)
+    {
+        return m_Cache.ContainsKey(key);
+    }
+
+    public string[] GetKeys()
+    {
+        return m_Cache.Keys.ToArray();
+    }
+
+    public void DeleteKey(string key)
+    {
+        m_Cache.Remove(key);
+    }
+
+    public void Clear()
+    {
+        m_Cache.Clear();
+    }
+
+    /// <summary>Writes the in-memory copy to the file (an empty copy deletes the file).</summary>
+    public void Sync()
+    {
+        Sync(settings);
+    }
+
+    public void Sync(ES3Settings settings)
+    {
+        if (m_Cache.Count == 0)
+        {
+            ES3.DeleteFile(settings);
+            return;
+        }
+        ES3Store.Write(settings, m_Cache);
+    }
+
+    /// <summary>The store's bytes as they would be written to the file.</summary>
+    public byte[] LoadRawBytes()
+    {
+        return Encoding.UTF8.GetBytes(ES3Store.Serialize(m_Cache));
+    }
+
+    public string LoadRawString()
+    {
+        return ES3Store.Serialize(m_Cache);
+    }
+
+    /// <summary>Replaces the in-memory copy with the store held in bytes (Sync writes it).</summary>
+    public void SaveRaw(byte[] bytes, ES3Settings settings = null)
+    {
+        m_Cache = ES3Store.Parse(Encoding.UTF8.GetString(bytes), (settings ?? this.settings).path);
+    }
+
+    public void SaveRaw(string str, ES3Settings settings = null)
+    {
+        m_Cache = ES3Store.Parse(str, (settings ?? this.settings).path);
+    }
+}
+
+/// <summary>The file format: a JSON object of key -> { "__type": type name, "value": value }.</summary>
+internal static class ES3Store
+{
+    internal sealed class Entry
+    {
+        public string Type;
+        public JToken Value;
+    }
+
+    // Unity types are written as Unity serializes them: public fields, no computed properties.
+    private sealed class FieldsForUnityTypes : DefaultContractResolver
+    {
+        protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+        {
+            if (objectType.Namespace != null && objectType.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal))
+            {
+                return objectType.GetFields(BindingFlags.Public | BindingFlags.Instance).Cast<MemberInfo>().ToList();
+            }
+            return base.GetSerializableMembers(objectType);
+        }
+    }
+
+    private static readonly JsonSerializer s_Serializer = JsonSerializer.Create(new JsonSerializerSettings
+    {
+        ContractResolver = new FieldsForUnityTypes(),
+        ReferenceLoopHandling = ReferenceLoopHandling.Ignore
+    });
+
+    public static Entry ToEntry<T>(T value)
+    {
+        Entry entry = new Entry();
+        entry.Type = typeof(T).FullName;
+        entry.Value = value == null ? JValue.CreateNull() : JToken.FromObject(value, s_Serializer);
+        return entry;
+    }
+
+    public static T FromEntry<T>(Dictionary<string, Entry> data, string key, ES3Settings settings)
+    {
+        Entry entry;
+        if (!data.TryGetValue(key, out entry))
+        {
+            throw new KeyNotFoundException("Key \"" + key + "\" was not found in file \"" + settings.path + "\".");
+        }
+        return entry.Value.ToObject<T>(s_Serializer);
+    }
+
+    public static Dictionary<string, Entry> Read(ES3Settings settings)
+    {
+        string path = settings.FullPath;
+        if (!File.Exists(path))
+        {
+            return new Dictionary<string, Entry>();
+        }
+        return Parse(File.ReadAllText(path), settings.path);
+    }
+
+    public static Dictionary<string, Entry> Parse(string text, string name)
+    {
+        Dictionary<string, Entry> data = new Dictionary<string, Entry>();
+        if (string.IsNullOrWhiteSpace(text))
+        {
+            return data;
+        }
+        JObject root;
+        try
+        {
+            root = JObject.Parse(text);
+        }
+        catch (JsonException e)
+        {
+            throw new FormatException("Cannot load from file \"" + name + "\" because the data in the file is corrupt or not a valid save file.", e);
+        }
+        foreach (JProperty property in root.Properties())
+        {
+            JObject item = property.Value as JObject;
+            if (item == null || item["value"] == null)
+            {
+                throw new FormatException("Cannot load from file \"" + name + "\": key \"" + property.Name + "\" is not a saved value.");
+            }
+            Entry entry = new Entry();
+            entry.Type = (string)item["__type"];
+            entry.Value = item["value"];
+            data[property.Name] = entry;
+        }
+        return data;
+    }
+
+    public static string Serialize(Dictionary<string, Entry> data)
+    {
+        JObject root = new JObject();
+        foreach (KeyValuePair<string, Entry> pair in data)
+        {
+            JObject item = new JObject();
+            item["__type"] = pair.Value.Type;
+            item["value"] = pair.Value.Value;
+            root[pair.Key] = item;
+        }
+        StringBuilder sb = new StringBuilder();
+        using (StringWriter sw = new StringWriter(sb))
+        using (JsonTextWriter writer = new JsonTextWriter(sw))
+        {
+            // ASCII only: the cloud save joins and splits files as ASCII text.
+            writer.Formatting = Formatting.Indented;
+            writer.StringEscapeHandling = StringEscapeHandling.EscapeNonAscii;
+            root.WriteTo(writer);
+        }
+        return sb.ToString();
+    }
+
+    public static void Write(ES3Settings settings, Dictionary<string, Entry> data)
+    {
+        string path = settings.FullPath;
+        string dir = Path.GetDirectoryName(path);
+        if (!string.IsNullOrEmpty(dir))
+        {
+            System.IO.Directory.CreateDirectory(dir);
+        }
+        File.WriteAllText(path, Serialize(data));
+    }
+}

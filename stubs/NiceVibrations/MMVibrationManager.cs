@@ -1,0 +1,84 @@
+// Stands in for Nice Vibrations (MoreMountains.NiceVibrations): there is no device to buzz, so
+// each haptic is recorded and logged as "[haptic] <type>".
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MoreMountains.NiceVibrations
+{
+    public enum HapticTypes
+    {
+        Selection,
+        Success,
+        Warning,
+        Failure,
+        LightImpact,
+        MediumImpact,
+        HeavyImpact,
+        RigidImpact,
+        SoftImpact,
+        None
+    }
+
+    public static class MMVibrationManager
+    {
+        private static readonly List<string> s_Played = new List<string>();
+        private static bool s_HapticsActive = true;
+
+        /// <summary>Every haptic played, in order ("Success", "Continuous", "StopContinuous"...).</summary>
+        public static IReadOnlyList<string> Played => s_Played;
+
+        public static bool ContinuousActive { get; private set; }
+
+        public static void SetHapticsActive(bool status)
+        {
+            s_HapticsActive = status;
+        }
+
+        public static bool HapticsSupported()
+        {
+            return true;
+        }
+
+        public static void Haptic(HapticTypes type, bool defaultToRegularVibrate = false, bool alsoRumble = false, MonoBehaviour coroutineSupport = null, int controllerID = -1)
+        {
+            if (!s_HapticsActive || type == HapticTypes.None)
+            {
+                return;
+            }
+            Record(type.ToString());
+        }
+
+        public static void ContinuousHaptic(float intensity, float sharpness, float duration, HapticTypes fallbackOldiOS = HapticTypes.None, MonoBehaviour mono = null, bool alsoRumble = false, int controllerID = -1, bool threaded = false)
+        {
+            if (!s_HapticsActive)
+            {
+                return;
+            }
+            ContinuousActive = true;
+            Record("Continuous");
+        }
+
+        public static void StopContinuousHaptic(bool alsoRumble = false)
+        {
+            if (!ContinuousActive)
+            {
+                return;
+            }
+            ContinuousActive = false;
+            Record("StopContinuous");
+        }
+
+        internal static void Reset()
+        {
+            s_Played.Clear();
+            s_HapticsActive = true;
+            ContinuousActive = false;
+        }
+
+        private static void Record(string what)
+        {
+            s_Played.Add(what);
+            Debug.Log("[haptic] " + what);
+        }
+    }
+}

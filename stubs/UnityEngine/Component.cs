@@ -1,0 +1,128 @@
+// Stands in for UnityEngine.Component, Behaviour, MonoBehaviour and ScriptableObject.
+using System;
+using System.Collections;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject m_GameObject;
+
+        public GameObject gameObject => m_GameObject;
+
+        public Transform transform => m_GameObject?.m_Transform;
+
+        public string tag
+        {
+            get { return m_GameObject.tag; }
+            set { m_GameObject.tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return m_GameObject.CompareTag(tag);
+        }
+
+        internal override string GetName()
+        {
+            return m_GameObject != null ? m_GameObject.name : m_Name;
+        }
+
+        internal override void SetName(string value)
+        {
+            if (m_GameObject != null)
+            {
+                m_GameObject.name = value;
+            }
+            else
+            {
+                m_Name = value;
+            }
+        }
+
+        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
+        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
+        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
+        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>(false);
+        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set
+            {
+                if (m_Enabled == value)
+                {
+                    return;
+                }
+                m_Enabled = value;
+                if (this is MonoBehaviour mb)
+                {
+                    PlayerLoop.OnEnabledChanged(mb);
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool m_Awoken;
+        internal bool m_Started;
+        internal bool m_Registered;
+        internal readonly int m_Seq = PlayerLoop.NextSeq();
+
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            return PlayerLoop.StartCoroutine(this, routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            PlayerLoop.StopCoroutine(this, routine, null);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            PlayerLoop.StopCoroutine(this, null, routine);
+        }
+
+        public void StopAllCoroutines()
+        {
+            PlayerLoop.StopAllCoroutines(this);
+        }
+
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            PlayerLoop.SendAssetMessage(so, "Awake");
+            PlayerLoop.SendAssetMessage(so, "OnEnable");
+            return so;
+        }
+    }
+}

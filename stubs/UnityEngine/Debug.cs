@@ -1,0 +1,52 @@
+// Stands in for UnityEngine.Debug: log lines go to Host.Log (Console.Out by default).
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
+    }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild => Host.IsDebugBuild;
+
+        private static string Text(object message)
+        {
+            return message == null ? "Null" : message.ToString();
+        }
+
+        public static void Log(object message) => Host.Log(LogType.Log, Text(message));
+        public static void Log(object message, Object context) => Host.Log(LogType.Log, Text(message));
+        public static void LogWarning(object message) => Host.Log(LogType.Warning, Text(message));
+        public static void LogWarning(object message, Object context) => Host.Log(LogType.Warning, Text(message));
+        public static void LogError(object message) => Host.Log(LogType.Error, Text(message));
+        public static void LogError(object message, Object context) => Host.Log(LogType.Error, Text(message));
+        public static void LogFormat(string format, params object[] args) => Host.Log(LogType.Log, string.Format(format, args));
+        public static void LogWarningFormat(string format, params object[] args) => Host.Log(LogType.Warning, string.Format(format, args));
+        public static void LogErrorFormat(string format, params object[] args) => Host.Log(LogType.Error, string.Format(format, args));
+        public static void LogException(Exception exception) => Host.Log(LogType.Exception, exception.ToString());
+        public static void LogException(Exception exception, Object context) => Host.Log(LogType.Exception, exception.ToString());
+
+        public static void Assert(bool condition)
+        {
+            if (!condition)
+            {
+                Host.Log(LogType.Assert, "Assertion failed");
+            }
+        }
+
+        public static void Assert(bool condition, object message)
+        {
+            if (!condition)
+            {
+                Host.Log(LogType.Assert, Text(message));
+            }
+        }
+    }
+}
