@@ -18,7 +18,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     public class HeaderAttribute : PropertyAttribute
@@ -49,11 +48,6 @@ namespace UnityEngine
         public SpaceAttribute()
         {
             height = 8f;
-        }
-
-        public SpaceAttribute(float height)
-        {
-            this.height = height;
         }
     }
 

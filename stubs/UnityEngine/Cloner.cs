@@ -82,7 +82,6 @@ namespace UnityEngine
             go.m_ActiveSelf = src.m_ActiveSelf;
             go.tag = src.tag;
             go.layer = src.layer;
-            go.hideFlags = src.hideFlags;
             map[src] = go;
             if (src.m_Transform is RectTransform)
             {

@@ -1,6 +1,5 @@
 // Stands in for Unity's coroutine yield types: YieldInstruction, Coroutine, WaitForSeconds,
-// WaitForSecondsRealtime, WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction,
-// WaitUntil, WaitWhile and AsyncOperation.
+// WaitForFixedUpdate, CustomYieldInstruction, WaitUntil and AsyncOperation.
 using System;
 using System.Collections;
 
@@ -35,26 +34,7 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float m_End;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-            m_End = Time.realtimeSinceStartup + time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting => Time.realtimeSinceStartup < m_End;
-    }
-
     public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
 
@@ -86,36 +66,10 @@ namespace UnityEngine
         public override bool keepWaiting => !m_Predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting => m_Predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_Done;
 
         public bool isDone => m_Done;
-
-        public float progress => m_Done ? 1f : 0f;
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed;
-
-        internal void Complete()
-        {
-            m_Done = true;
-            completed?.Invoke(this);
-        }
     }
 }

@@ -27,26 +27,8 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Host.Log(LogType.Warning, Text(message));
         public static void LogError(object message) => Host.Log(LogType.Error, Text(message));
         public static void LogError(object message, Object context) => Host.Log(LogType.Error, Text(message));
-        public static void LogFormat(string format, params object[] args) => Host.Log(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Host.Log(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Host.Log(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Host.Log(LogType.Exception, exception.ToString());
         public static void LogException(Exception exception, Object context) => Host.Log(LogType.Exception, exception.ToString());
 
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                Host.Log(LogType.Assert, "Assertion failed");
-            }
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-            {
-                Host.Log(LogType.Assert, Text(message));
-            }
-        }
     }
 }

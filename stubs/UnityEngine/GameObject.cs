@@ -179,12 +179,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -223,18 +217,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            CollectInChildren(typeof(T), includeInactive, list);
-            return list.ToArray();
-        }
-
         public T GetComponentInParent<T>()
         {
             return GetComponentInParent<T>(false);
@@ -257,19 +239,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                {
-                    t.gameObject.CollectOwn(typeof(T), list);
-                }
-            }
-            return list.ToArray();
-        }
-
         private void CollectOwn<T>(Type type, List<T> list)
         {
             foreach (Component c in m_Components)
@@ -278,19 +247,6 @@ namespace UnityEngine
                 {
                     list.Add((T)(object)c);
                 }
-            }
-        }
-
-        private void CollectInChildren<T>(Type type, bool includeInactive, List<T> list)
-        {
-            if (!includeInactive && !activeInHierarchy)
-            {
-                return;
-            }
-            CollectOwn(type, list);
-            foreach (Transform child in m_Transform.m_Children)
-            {
-                child.gameObject.CollectInChildren(type, includeInactive, list);
             }
         }
 

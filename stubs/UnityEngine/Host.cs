@@ -46,9 +46,6 @@ namespace UnityEngine
         /// <summary>URLs passed to Application.OpenURL.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
 
-        /// <summary>True while a registered scene builder runs (lifecycle messages are deferred).</summary>
-        public static bool IsBuildingScene => SceneRuntime.Building != null;
-
         // ------------------------------------------------------------------
 
         /// <summary>Registers how a scene is built; LoadScene(index or name) runs the builder.</summary>
@@ -57,7 +54,9 @@ namespace UnityEngine
             SceneRuntime.Register(buildIndex, name, build);
         }
 
-        /// <summary>Destroys everything (silently) and clears engine state, Resources cache, Time and Input.</summary>
+        /// <summary>Destroys everything (silently, no messages) and clears engine state: scenes, pending loads,
+        /// sceneLoaded handlers, coroutines, Resources cache, Time and Input. Keeps the configuration
+        /// (Log, PersistentDataPath, platform knobs, Resources.Root) and the registered scenes.</summary>
         public static void Reset()
         {
             PlayerLoop.ResetAll();

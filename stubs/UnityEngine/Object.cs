@@ -27,8 +27,6 @@ namespace UnityEngine
         internal bool m_Destroyed;
         private readonly int m_InstanceId = ++s_NextId;
 
-        public HideFlags hideFlags { get; set; }
-
         public string name
         {
             get { return GetName(); }
@@ -43,11 +41,6 @@ namespace UnityEngine
         internal virtual void SetName(string value)
         {
             m_Name = value;
-        }
-
-        public int GetInstanceID()
-        {
-            return m_InstanceId;
         }
 
         public override string ToString()

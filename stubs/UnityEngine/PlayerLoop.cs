@@ -18,7 +18,7 @@ namespace UnityEngine
             public int Order;
         }
 
-        private const int WaitNone = 0, WaitFrame = 1, WaitSeconds = 2, WaitFixed = 3, WaitEndOfFrame = 4, WaitObject = 5;
+        private const int WaitNone = 0, WaitFrame = 1, WaitSeconds = 2, WaitFixed = 3, WaitObject = 4;
 
         private static readonly Dictionary<Type, Messages> s_Messages = new Dictionary<Type, Messages>();
         private static readonly List<MonoBehaviour> s_Registered = new List<MonoBehaviour>();
@@ -30,7 +30,6 @@ namespace UnityEngine
         private static int s_Seq;
         private static int s_FixedStep;
         private static bool s_InResumeFixed;
-        private static bool s_InEndOfFrame;
         private static bool s_InFrame;
         private static bool s_QuitPending;
 
@@ -323,7 +322,6 @@ namespace UnityEngine
                 ForEach(m => m.Update);
                 ResumeCoroutines();
                 ForEach(m => m.LateUpdate);
-                ResumeEndOfFrame();
                 ProcessDestroys();
                 Host.CallEndFrameInput();
             }
@@ -434,10 +432,6 @@ namespace UnityEngine
                     c.m_Wait = WaitFixed;
                     c.m_Until = Time.s_InFixedStep && !s_InResumeFixed ? s_FixedStep : s_FixedStep + 1;
                     break;
-                case WaitForEndOfFrame _:
-                    c.m_Wait = WaitEndOfFrame;
-                    c.m_Until = s_InEndOfFrame ? Time.s_FrameCount + 1 : Time.s_FrameCount;
-                    break;
                 case Coroutine other:
                     c.m_Wait = WaitObject;
                     c.m_WaitOn = other;
@@ -538,30 +532,11 @@ namespace UnityEngine
             }
         }
 
-        private static void ResumeEndOfFrame()
-        {
-            s_InEndOfFrame = true;
-            try
-            {
-                foreach (Coroutine c in s_Coroutines.ToArray())
-                {
-                    if (!c.m_Done && c.m_Wait == WaitEndOfFrame && Time.s_FrameCount >= c.m_Until)
-                    {
-                        Step(c);
-                    }
-                }
-            }
-            finally
-            {
-                s_InEndOfFrame = false;
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine, IEnumerator enumerator)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
         {
             foreach (Coroutine c in s_Coroutines)
             {
-                if (c.m_Owner == owner && ((routine != null && c == routine) || (enumerator != null && c.m_Routine == enumerator)))
+                if (c.m_Owner == owner && c == routine)
                 {
                     c.m_Done = true;
                 }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
@@ -12,7 +13,8 @@ namespace UnityEngine
         private static string s_Root;
         private static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
 
-        /// <summary>The Assets/Resources folder; found by walking up from the current directory, then from the app's base directory.</summary>
+        /// <summary>The Assets/Resources folder; found by walking up from the current directory, then from the
+        /// app's base directory, then from this source file's folder (builds with an outside artifacts path).</summary>
         public static string Root
         {
             get { return s_Root ?? (s_Root = FindRoot()); }
@@ -21,7 +23,7 @@ namespace UnityEngine
 
         private static string FindRoot()
         {
-            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, SourceFolder() })
             {
                 for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
                 {
@@ -33,6 +35,11 @@ namespace UnityEngine
                 }
             }
             return Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources");
+        }
+
+        private static string SourceFolder([CallerFilePath] string path = "")
+        {
+            return Path.GetDirectoryName(path) ?? "/";
         }
 
         internal static void ClearCache()

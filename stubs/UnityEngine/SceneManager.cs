@@ -23,26 +23,7 @@ namespace UnityEngine.SceneManagement
 
         public string name => m_Data?.Name;
 
-        public int buildIndex => m_Data != null ? m_Data.BuildIndex : -1;
-
         public bool isLoaded => m_Data != null && m_Data.Loaded;
-
-        public int handle => m_Data != null ? m_Data.Handle : 0;
-
-        public bool IsValid()
-        {
-            return m_Data != null;
-        }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return m_Data != null ? m_Data.Roots.ToArray() : new GameObject[0];
-        }
-
-        public static bool operator ==(Scene a, Scene b) => a.m_Data == b.m_Data;
-        public static bool operator !=(Scene a, Scene b) => a.m_Data != b.m_Data;
-        public override bool Equals(object other) => other is Scene s && s.m_Data == m_Data;
-        public override int GetHashCode() => handle;
     }
 
     public static class SceneManager
@@ -70,11 +51,6 @@ namespace UnityEngine.SceneManagement
             SceneRuntime.Request(SceneRuntime.Lookup(sceneBuildIndex, null), new AsyncOperation());
         }
 
-        public static void LoadScene(string sceneName)
-        {
-            SceneRuntime.Request(SceneRuntime.Lookup(-1, sceneName), new AsyncOperation());
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             AsyncOperation op = new AsyncOperation();
@@ -91,11 +67,8 @@ namespace UnityEngine
     /// <summary>One loaded scene: its root objects in order.</summary>
     internal sealed class SceneData
     {
-        private static int s_NextHandle;
-
         public readonly string Name;
         public readonly int BuildIndex;
-        public readonly int Handle = ++s_NextHandle;
         public readonly List<GameObject> Roots = new List<GameObject>();
         public bool Loaded;
 
@@ -237,7 +210,7 @@ namespace UnityEngine
                 KeyValuePair<Entry, AsyncOperation> p = s_Pending[0];
                 s_Pending.RemoveAt(0);
                 Load(p.Key);
-                p.Value.Complete();
+                p.Value.m_Done = true;
             }
         }
 

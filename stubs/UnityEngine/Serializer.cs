@@ -98,17 +98,20 @@ namespace UnityEngine
             return o;
         }
 
-        internal static Type ResolveType(string name)
+        /// <summary>A type named in data ("$type", "$prefab", "$components"): full name or simple name, from the
+        /// stand-ins or an assembly built on them, deriving from baseType.</summary>
+        internal static Type ResolveType(string name, Type baseType)
         {
             if (string.IsNullOrEmpty(name))
             {
                 return null;
             }
-            if (s_TypesByName.TryGetValue(name, out Type found))
+            string key = name + "|" + baseType.FullName;
+            if (s_TypesByName.TryGetValue(key, out Type found))
             {
                 return found;
             }
-            found = Search(name);
+            found = Search(name, baseType);
             if (found == null)
             {
                 try
@@ -118,22 +121,22 @@ namespace UnityEngine
                 catch (Exception)
                 {
                 }
-                found = Search(name);
+                found = Search(name, baseType);
             }
             if (found != null)
             {
-                s_TypesByName[name] = found;
+                s_TypesByName[key] = found;
             }
             return found;
         }
 
-        private static Type Search(string name)
+        private static Type Search(string name, Type baseType)
         {
             Type byName = null;
+            string stubName = StubAssembly.GetName().Name;
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
-                string an = a.GetName().Name;
-                if (an.StartsWith("System") || an.StartsWith("Microsoft") || an == "mscorlib" || an == "netstandard")
+                if (a != StubAssembly && !Array.Exists(a.GetReferencedAssemblies(), r => r.Name == stubName))
                 {
                     continue;
                 }
@@ -148,7 +151,7 @@ namespace UnityEngine
                 }
                 foreach (Type t in types)
                 {
-                    if (t == null)
+                    if (t == null || !baseType.IsAssignableFrom(t))
                     {
                         continue;
                     }
@@ -197,7 +200,7 @@ namespace UnityEngine
                     SceneRuntime.TemplateDepth--;
                 }
             }
-            Type t = ResolveType((string)json["$type"]) ?? requested;
+            Type t = ResolveType((string)json["$type"], typeof(Object)) ?? requested;
             if (t == null || t.IsAbstract || !typeof(Object).IsAssignableFrom(t) || typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject) || t == typeof(Object))
             {
                 Debug.LogError("Resources: cannot tell which asset type '" + name + "' is (add \"$type\")");
@@ -233,7 +236,7 @@ namespace UnityEngine
             SceneRuntime.TemplateDepth++;
             try
             {
-                Type main = ResolveType((string)json["$prefab"]);
+                Type main = ResolveType((string)json["$prefab"], typeof(Component));
                 if (main == null)
                 {
                     Debug.LogError("Resources: unknown $prefab type '" + json["$prefab"] + "' in " + go.name);
@@ -244,7 +247,7 @@ namespace UnityEngine
                 {
                     foreach (JToken n in extra)
                     {
-                        Type ct = ResolveType((string)n);
+                        Type ct = ResolveType((string)n, typeof(Component));
                         if (ct == null)
                         {
                             Debug.LogError("Resources: unknown component type '" + n + "' in " + go.name);
@@ -252,6 +255,19 @@ namespace UnityEngine
                         else if (go.GetComponent(ct) == null)
                         {
                             go.AddComponent(ct);
+                        }
+                    }
+                }
+                // "$children": child objects of the prefab, each described like a prefab.
+                if (json["$children"] is JArray children)
+                {
+                    foreach (JToken n in children)
+                    {
+                        if (n is JObject cj && cj["$prefab"] != null)
+                        {
+                            GameObject child = (GameObject)CreateAsset(cj, typeof(GameObject), (string)cj["name"] ?? (string)cj["$prefab"]);
+                            child.m_Transform.SetParent(go.m_Transform, false);
+                            BuildPrefab(child, cj);
                         }
                     }
                 }
@@ -388,7 +404,7 @@ namespace UnityEngine
             }
             if (tok is JObject jo)
             {
-                Type actual = ResolveType((string)jo["$type"]) ?? type;
+                Type actual = ResolveType((string)jo["$type"], type) ?? type;
                 if (actual.IsAbstract || actual.IsInterface)
                 {
                     Debug.LogWarning("Resources: abstract type " + actual.Name + " needs \"$type\"");
@@ -625,6 +641,11 @@ namespace UnityEngine
                 GameObject go = new GameObject(fieldName);
                 if (owner != null)
                 {
+                    // A child of a UI object is a UI object (it has a RectTransform).
+                    if (owner.m_Transform is RectTransform)
+                    {
+                        go.ConvertToRectTransform();
+                    }
                     go.m_Transform.SetParent(owner.m_Transform, false);
                 }
                 object result = go;

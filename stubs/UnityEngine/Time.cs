@@ -35,12 +35,6 @@ namespace UnityEngine
 
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
 
-        public static float fixedTime => (float)s_FixedTime;
-
-        public static float realtimeSinceStartup => (float)s_UnscaledTime;
-
-        public static int frameCount => s_FrameCount;
-
         public static float fixedDeltaTime
         {
             get { return s_FixedDeltaTime; }

@@ -161,11 +161,6 @@ namespace UnityEngine
             return rotation * d;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 d)
-        {
-            return Quaternion.Inverse(rotation) * d;
-        }
-
         public void Translate(Vector3 translation)
         {
             Translate(translation, Space.Self);
@@ -191,25 +186,6 @@ namespace UnityEngine
             else
             {
                 rotation = q * rotation;
-            }
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.x != 0f || d.y != 0f || d.z != 0f)
-            {
-                rotation = Quaternion.LookRotation(d, worldUp);
             }
         }
 
@@ -315,18 +291,6 @@ namespace UnityEngine
             return m_Children[index];
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public Transform Find(string n)
         {
             Transform t = this;
@@ -350,14 +314,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void DetachChildren()
-        {
-            while (m_Children.Count > 0)
-            {
-                m_Children[0].SetParent(null, true);
-            }
-        }
-
         private IList SiblingList
         {
             get
@@ -368,12 +324,6 @@ namespace UnityEngine
                 }
                 return gameObject.m_Scene != null ? (IList)gameObject.m_Scene.Roots : null;
             }
-        }
-
-        public int GetSiblingIndex()
-        {
-            IList list = SiblingList;
-            return list == null ? 0 : list.IndexOf(m_Parent != null ? (object)this : gameObject);
         }
 
         public void SetSiblingIndex(int index)
@@ -390,11 +340,6 @@ namespace UnityEngine
                 index = 0;
             }
             list.Insert(index > list.Count ? list.Count : index, item);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
         }
 
         public void SetAsLastSibling()
@@ -496,12 +441,6 @@ namespace UnityEngine
             set { m_AnchorMax = value; }
         }
 
-        public Vector2 pivot
-        {
-            get { return m_Pivot; }
-            set { m_Pivot = value; }
-        }
-
         public Rect rect
         {
             get
@@ -510,32 +449,6 @@ namespace UnityEngine
                 float w = pr.width * (m_AnchorMax.x - m_AnchorMin.x) + m_SizeDelta.x;
                 float h = pr.height * (m_AnchorMax.y - m_AnchorMin.y) + m_SizeDelta.y;
                 return new Rect(-m_Pivot.x * w, -m_Pivot.y * h, w, h);
-            }
-        }
-
-        public Vector2 offsetMin
-        {
-            get { return new Vector2(m_AnchoredPosition.x - m_SizeDelta.x * m_Pivot.x, m_AnchoredPosition.y - m_SizeDelta.y * m_Pivot.y); }
-            set
-            {
-                Vector2 o = offsetMin;
-                float dx = value.x - o.x;
-                float dy = value.y - o.y;
-                m_SizeDelta = new Vector2(m_SizeDelta.x - dx, m_SizeDelta.y - dy);
-                m_AnchoredPosition = new Vector2(m_AnchoredPosition.x + dx * (1f - m_Pivot.x), m_AnchoredPosition.y + dy * (1f - m_Pivot.y));
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return new Vector2(m_AnchoredPosition.x + m_SizeDelta.x * (1f - m_Pivot.x), m_AnchoredPosition.y + m_SizeDelta.y * (1f - m_Pivot.y)); }
-            set
-            {
-                Vector2 o = offsetMax;
-                float dx = value.x - o.x;
-                float dy = value.y - o.y;
-                m_SizeDelta = new Vector2(m_SizeDelta.x + dx, m_SizeDelta.y + dy);
-                m_AnchoredPosition = new Vector2(m_AnchoredPosition.x + dx * m_Pivot.x, m_AnchoredPosition.y + dy * m_Pivot.y);
             }
         }
 
