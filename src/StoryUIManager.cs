@@ -78,7 +78,7 @@ public class StoryUIManager : AUIManager
 	  	m_Binder.Bind(m_StoryPanel.OnPettingAreaEnter, HandlePettingEntered);
 	  	m_Binder.Bind(m_StoryPanel.OnPettingAreaExit, HandlePettingExited);
 
-	    m_GameCursor.Initialize();
+	    m_GameCursor.Initialize(true);
 
 	   	m_WhiteFadeCor = StartCoroutine(Anim_WhiteFade());
     }

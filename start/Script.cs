@@ -76,6 +76,12 @@ namespace Start
                 case "click":
                     StubInputs.Click(UI(rest));
                     break;
+                case "pointerdown":
+                    StubEvents.PointerDown(UI(rest));
+                    break;
+                case "pointerup":
+                    StubEvents.PointerUp(UI(rest));
+                    break;
                 case "hover":
                     StubInputs.Hover(UI(rest), true);
                     break;

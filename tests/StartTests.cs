@@ -37,7 +37,7 @@ public class StartTests
         Assert.Equal("game", SceneManager.GetActiveScene().name);
         Level level = ASISingleton<AppManager>.Instance.Game.LevelMgr.CurrentLevel;
         Assert.NotNull(level);
-        Assert.Equal("W1_L1", level.Data.name);
+        Assert.Equal("LVL_W1_L1", level.Data.name);
         Assert.Equal(0, Host.ExceptionCount);
     }
 

@@ -441,6 +441,12 @@ namespace UnityEngine
             set { m_AnchorMax = value; }
         }
 
+        public Vector2 pivot
+        {
+            get { return m_Pivot; }
+            set { m_Pivot = value; }
+        }
+
         public Rect rect
         {
             get
