@@ -1,6 +1,7 @@
 // Stands in for ClockStone Audio Toolkit (AudioController, AudioObject, SingletonMonoBehaviour):
 // plays nothing but keeps what would be playing: one AudioObject per Play (a child of the
-// controller), the current music, category volumes; each Play logs "[audio] play <id>".
+// controller), the current music, category volumes; each Play logs "[audio] play <id>", each
+// category volume set "[audio] volume <category> <volume>".
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -162,6 +163,7 @@ namespace ClockStone
         public static void SetCategoryVolume(string name, float volume)
         {
             Instance.m_CategoryVolumes[name] = volume;
+            Debug.Log("[audio] volume " + name + " " + volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public static float GetCategoryVolume(string name)

@@ -1,8 +1,9 @@
-// Stands in for Unity UI's scroll view pieces: ScrollRect (reports its normalized position through
-// onValueChanged when its content moves or resizes, computed as Unity does from the content and
-// viewport rects), VerticalLayoutGroup (stacks the active children from the top by their heights)
-// and ContentSizeFitter (gives its rect the height its layout group needs). There is no dragging,
-// inertia or elasticity: whatever moves the content moves it.
+// Stands in for Unity UI's scroll view pieces: ScrollRect (keeps its content within the viewport
+// and reports its normalized position through onValueChanged when the content moves or resizes,
+// computed as Unity does from the content and viewport rects), VerticalLayoutGroup (stacks the
+// active children from the top by their heights) and ContentSizeFitter (gives its rect the height
+// its layout group needs). There is no dragging or inertia, and elastic movement snaps back at once
+// as clamped movement does: whatever moves the content moves it.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -41,6 +42,7 @@ namespace UnityEngine.UI
             // As Unity's EnsureLayoutHasRebuilt: the content is laid out before it is measured.
             m_Content.GetComponent<VerticalLayoutGroup>()?.SetLayout();
             m_Content.GetComponent<ContentSizeFitter>()?.SetLayout();
+            m_Content.anchoredPosition += new Vector2(CalculateOffset(0), CalculateOffset(1));
             Vector2 position = m_Content.anchoredPosition;
             Vector2 size = m_Content.rect.size;
             if (!m_HasPrev || position != m_PrevPosition || size != m_PrevSize)
@@ -55,18 +57,47 @@ namespace UnityEngine.UI
         // As Unity: (view min - content min) / (content size - view size), in the view's space.
         private float GetNormalizedPosition(int axis)
         {
-            Rect view = ViewRect.rect;
-            Rect content = m_Content.rect;
-            Vector3 offset = ViewRect.InverseTransformPoint(m_Content.position);
-            float viewMin = axis == 0 ? view.x : view.y;
-            float viewSize = axis == 0 ? view.width : view.height;
-            float contentMin = axis == 0 ? offset.x + content.x : offset.y + content.y;
-            float contentSize = axis == 0 ? content.width : content.height;
+            GetBounds(axis, out float viewMin, out float viewSize, out float contentMin, out float contentSize);
             if (contentSize <= viewSize || Mathf.Approximately(contentSize, viewSize))
             {
                 return viewMin > contentMin ? 1f : 0f;
             }
             return (viewMin - contentMin) / (contentSize - viewSize);
+        }
+
+        // As Unity's clamped movement: the move that brings the content's edge back to the view's.
+        private float CalculateOffset(int axis)
+        {
+            GetBounds(axis, out float viewMin, out float viewSize, out float contentMin, out float contentSize);
+            float maxOffset = (viewMin + viewSize) - (contentMin + contentSize);
+            float minOffset = viewMin - contentMin;
+            if (maxOffset > 0.001f)
+            {
+                return maxOffset;
+            }
+            if (minOffset < -0.001f)
+            {
+                return minOffset;
+            }
+            return 0f;
+        }
+
+        // The view's and the content's extent along axis in the view's space; content smaller than
+        // the view counts as the view's size, grown around its pivot (as Unity's AdjustBounds).
+        private void GetBounds(int axis, out float viewMin, out float viewSize, out float contentMin, out float contentSize)
+        {
+            Rect view = ViewRect.rect;
+            Rect content = m_Content.rect;
+            Vector3 offset = ViewRect.InverseTransformPoint(m_Content.position);
+            viewMin = axis == 0 ? view.x : view.y;
+            viewSize = axis == 0 ? view.width : view.height;
+            contentMin = axis == 0 ? offset.x + content.x : offset.y + content.y;
+            contentSize = axis == 0 ? content.width : content.height;
+            if (contentSize < viewSize)
+            {
+                contentMin -= (viewSize - contentSize) * (axis == 0 ? m_Content.pivot.x : m_Content.pivot.y);
+                contentSize = viewSize;
+            }
         }
     }
 

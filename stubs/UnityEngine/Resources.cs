@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Resources: Load reads Assets/Resources/<path>.json (see CONVENTIONS.md),
+// Stands in for UnityEngine.Resources: Load reads Assets/Resources/<path>.json (format in README.md),
 // caching each asset per path so shared references stay shared.
 using System;
 using System.Collections.Generic;
