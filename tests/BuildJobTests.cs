@@ -1,0 +1,193 @@
+// Playing a level, the build phase (issue 10, jobs 17-22), run through the start's own scene
+// building: the input goes in as lines of the start's script (Start.Script), so the mouse finds
+// tiles through the camera ray and the keyboard and gamepad through the Rewired actions.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[Collection("Host")]
+public class BuildJobTests
+{
+    // ----------------------------------------------------------------------
+    private static Start.Script s_Script;
+
+    private static AppManager App => AppManager.Instance;
+    private static Level Level => App.Game.LevelMgr.CurrentLevel;
+    private static GameUIManager UI => App.Game.UIMgr;
+    private static CameraManager Cam => App.Game.CameraMgr;
+
+    private static void Run(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            s_Script.Run(line);
+        }
+    }
+
+    /// <summary>Starts the app on a new save (the first level), or on a save with the first levels of world 1 completed and opens level "1-open" from the map.</summary>
+    private static void StartApp(int completed = 0, string dir = null)
+    {
+        if (dir == null)
+        {
+            dir = Path.Combine(Path.GetTempPath(), "build-jobs-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+        }
+        for (int pass = completed > 0 ? 0 : 1; pass < 2; pass++)
+        {
+            Host.Reset();
+            Host.PersistentDataPath = dir;
+            Host.SetPlatform(RuntimePlatform.WindowsPlayer, false, false);
+            Start.Scenes.Register();
+            SceneManager.LoadScene(0);
+            s_Script = new Start.Script();
+            Run("frames 120");
+            if (pass == 0)
+            {
+                for (int i = 0; i < completed; i++)
+                {
+                    App.Save.SetLevelCompleted(App.Game.LevelMgr.LevelSelectData.Worlds[0].GetLevelAt(i));
+                }
+                App.Save.ClearLevelsQueue();
+                App.Save.Uninitialize();
+            }
+        }
+        if (completed > 0)
+        {
+            Run("click 1-" + (completed + 1), "frames 200");
+        }
+        Assert.Equal("game", SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>Holds the left mouse button over the cells in turn.</summary>
+    private static void Draw(params int[] xy)
+    {
+        Run("mousetile " + xy[0] + " " + xy[1], "mousedown 0", "frames 3");
+        for (int i = 2; i < xy.Length; i += 2)
+        {
+            Run("mousetile " + xy[i] + " " + xy[i + 1], "frames 3");
+        }
+        Run("mouseup 0", "frames 3");
+    }
+
+    private static void Step(string axis, int value)
+    {
+        Run("axis " + axis + " " + value, "frames 1", "axis " + axis + " 0", "frames 10");
+    }
+
+    private static ETileType Type(int x, int y) => Level.GetTile(x, y).Type;
+    private static ARailTile Rail(int x, int y) => Level.GetTile(x, y) as ARailTile;
+    private static string Text(string path) => Host.Find(path).GetComponent<TMPro.TMP_Text>().text;
+    private static string RailLabel => Text("m_BuildModeToggle/m_CountLabel");
+
+    // ----------------------------------------------------------------------
+    [Fact]
+    public void LoadALevel_ShowsItsGridCountsCameraAndTutorial_AndBringsBackWhatWasBuilt()
+    {
+        StartApp();
+
+        Assert.Equal((5, 3), (Level.XSize, Level.YSize));
+        Assert.Equal(ETileType.Locomotive, Type(4, 1));
+        Assert.Equal("1", Host.Find("Car_0_0/m_IDLabel").GetComponent<TMPro.TMP_Text>().text);
+        Assert.Equal("3", RailLabel);
+        Assert.False(Host.Find("m_SemaphoreButton").activeSelf);
+        Assert.Equal(new Vector3(2.5f, 0f, -1f), Cam.Pivot.position);
+        Assert.Equal(5 * 0.55f, Camera.main.orthographicSize, 3);
+        Assert.Equal(2.5f, Camera.main.transform.position.x, 3);
+        AUITutorialPanel tutorial = Host.Find("TutorialDrawRails(Clone)").GetComponent<AUITutorialPanel>();
+        Assert.True(tutorial.IsVisible);
+
+        Draw(1, 1, 2, 1, 3, 1);
+        Assert.False(tutorial.IsVisible); // its path is laid
+        Run("mousetile 3 1", "mousedown 1", "frames 3", "mouseup 1", "frames 3");
+        Run("press GAME_B_MENU", "frames 200", "click 1-1", "frames 200");
+
+        Assert.Equal(ETileType.Rail, Type(2, 1));
+        Assert.Equal(ETileType.Empty, Type(3, 1));
+        Assert.Equal("1", RailLabel);
+        Assert.True(UI.TopLeftPanel.ClearButton.IsInteractable());
+        Assert.False(UI.TopLeftPanel.UndoButton.IsInteractable());
+        Assert.True(Host.Find("TutorialDrawRails(Clone)").GetComponent<AUITutorialPanel>().IsVisible);
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    [Fact]
+    public void BuildRails_DrawJoinAndTurn_FlipATriple_StopAtZero_EraseThreeWays()
+    {
+        StartApp(completed: 1); // level 1-2: five rails, a fixed rail at (0, 0)
+
+        Draw(0, 1, 1, 1, 2, 1);
+        Assert.Equal(ERailVariant.Straight, Rail(1, 1).RailVariant);
+        Assert.Equal("2", RailLabel);
+        Draw(1, 0, 1, 1); // turns towards the fixed rail and makes (1, 1) a triple
+        Assert.Equal(ERailVariant.Corner, Rail(1, 0).RailVariant);
+        Assert.True(Rail(1, 0).CheckOpenDirections(Rail(0, 0)));
+        Assert.Equal(ERailVariant.Triple, Rail(1, 1).RailVariant);
+        bool left = Rail(1, 1).TripleLeftTurn;
+        Draw(1, 1); // a tap flips it
+        Assert.NotEqual(left, Rail(1, 1).TripleLeftTurn);
+
+        // Keyboard: the marker moves by steps; holding interact lays the last rail, then no more.
+        Run("device keyboard", "frames 2");
+        Step("MOVEVERTICAL", -1);
+        Step("MOVEHORIZONTAL", 1);
+        Assert.Equal(new Vector2Int(2, 0), App.Game.LevelMgr.CurrentSelectedTile.Position);
+        Run("hold GAME_B_INTERACT", "frames 3");
+        Step("MOVEHORIZONTAL", 1);
+        Run("release GAME_B_INTERACT", "frames 3");
+        Assert.Equal(ETileType.Rail, Type(2, 0));
+        Assert.Equal(ETileType.Empty, Type(3, 0));
+        Assert.Equal("0", RailLabel);
+
+        // Erase: the remove action, the right mouse button, the touch place/erase toggle.
+        Step("MOVEVERTICAL", 1);
+        Step("MOVEHORIZONTAL", -1);
+        Run("hold GAME_B_REMOVE", "frames 3", "release GAME_B_REMOVE", "frames 3");
+        Assert.Equal(ETileType.Empty, Type(2, 1));
+        Run("device mouse", "mousetile 2 0", "mousedown 1", "frames 3", "mouseup 1", "frames 3");
+        Assert.Equal(ETileType.Empty, Type(2, 0));
+        Run("device touch", "click m_BuildModeToggle", "frames 2");
+        Draw(0, 1);
+        Assert.Equal(ETileType.Empty, Type(0, 1));
+        Assert.Equal("3", RailLabel);
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    [Fact]
+    public void Semaphores_PlaceByDragFromTheButton_MoveRemove_AndByKeyboard()
+    {
+        StartApp(completed: 2); // level 1-3: a switch (triple) at (3, 1), one semaphore
+        Draw(1, 1, 2, 1, 3, 1);
+        Draw(3, 1, 3, 2);
+        string label = "m_SemaphoreButton/m_CountLabel";
+        Assert.Equal("1", Text(label));
+
+        // Mouse: press the button, release over a rail that can't hold one, then over one that can.
+        string button = "BottomLeftPanel/m_SemaphoreButton";
+        foreach (string tile in new[] { "mousetile 1 1", "mousetile 2 1" })
+        {
+            Run("hover " + button, "mousedown 0", "frames 1", "click " + button, "unhover " + button);
+            Run(tile, "frames 5", "mouseup 0", "frames 5");
+        }
+        Assert.Equal(ETileType.Rail, Type(1, 1));
+        Assert.Equal(ETileType.Semaphore, Type(2, 1));
+        Assert.Equal("0", Text(label));
+
+        Draw(2, 1, 3, 2); // drag it over
+        Assert.Equal(ETileType.Rail, Type(2, 1));
+        Assert.Equal(ETileType.Semaphore, Type(3, 2));
+        Run("mousetile 3 2", "mousedown 1", "frames 3", "mouseup 1", "frames 3");
+        Assert.Equal(ETileType.Rail, Type(3, 2));
+        Assert.Equal("1", Text(label));
+
+        // Keyboard on the selected rail (3, 2); with none left the action no longer opens the mode.
+        Run("device keyboard", "frames 2", "hold GAME_B_SEMAPHORE", "frames 3", "release GAME_B_SEMAPHORE", "frames 3");
+        Run("hold GAME_B_INTERACT", "frames 3", "release GAME_B_INTERACT", "frames 3");
+        Assert.Equal(ETileType.Semaphore, Type(3, 2));
+        Assert.Equal("0", Text(label));
+        Run("press GAME_B_SEMAPHORE", "frames 3");
+        Assert.Null(App.Game.LevelMgr.SemaphoreGizmo);
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+}
