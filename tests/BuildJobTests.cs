@@ -26,14 +26,11 @@ public class BuildJobTests
         }
     }
 
-    /// <summary>Starts the app on a new save (the first level), or on a save with the first levels of world 1 completed and opens level "1-open" from the map.</summary>
-    private static void StartApp(int completed = 0, string dir = null)
+    /// <summary>Starts the app on a new save (it opens the first level), or on a save with the first levels of world 1 completed and opens the next one from the map.</summary>
+    private static void StartApp(int completed = 0)
     {
-        if (dir == null)
-        {
-            dir = Path.Combine(Path.GetTempPath(), "build-jobs-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-        }
+        string dir = Path.Combine(Path.GetTempPath(), "build-jobs-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
         for (int pass = completed > 0 ? 0 : 1; pass < 2; pass++)
         {
             Host.Reset();
@@ -89,7 +86,7 @@ public class BuildJobTests
 
         Assert.Equal((5, 3), (Level.XSize, Level.YSize));
         Assert.Equal(ETileType.Locomotive, Type(4, 1));
-        Assert.Equal("1", Host.Find("Car_0_0/m_IDLabel").GetComponent<TMPro.TMP_Text>().text);
+        Assert.Equal("1", Text("Car_0_0/m_IDLabel"));
         Assert.Equal("3", RailLabel);
         Assert.False(Host.Find("m_SemaphoreButton").activeSelf);
         Assert.Equal(new Vector3(2.5f, 0f, -1f), Cam.Pivot.position);
@@ -188,6 +185,113 @@ public class BuildJobTests
         Assert.Equal("0", Text(label));
         Run("press GAME_B_SEMAPHORE", "frames 3");
         Assert.Null(App.Game.LevelMgr.SemaphoreGizmo);
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    [Fact]
+    public void UndoStepByStepAndClear_ButtonsEnabledOnlyWithSomethingToUndo()
+    {
+        StartApp();
+        LanreTec.UIButton undo = UI.TopLeftPanel.UndoButton;
+        LanreTec.UIButton clear = UI.TopLeftPanel.ClearButton;
+        Assert.False(undo.IsInteractable() || clear.IsInteractable());
+        Run("click m_UndoButton", "press GAME_B_UNDO", "frames 3"); // nothing to undo
+        Assert.Equal("3", RailLabel);
+
+        Draw(1, 1, 2, 1);
+        Draw(3, 1);
+        Assert.True(undo.IsInteractable() && clear.IsInteractable());
+        Run("click m_UndoButton", "frames 3");
+        Assert.Equal((ETileType.Rail, ETileType.Empty), (Type(2, 1), Type(3, 1)));
+        Assert.Equal("1", RailLabel);
+        Run("device keyboard", "press GAME_B_UNDO", "frames 3");
+        Assert.Equal((ETileType.Empty, ETileType.Empty), (Type(1, 1), Type(2, 1)));
+        Assert.Equal("3", RailLabel);
+        Assert.False(undo.IsInteractable());
+        Assert.True(clear.IsInteractable());
+
+        Run("device mouse");
+        Draw(1, 1, 2, 1, 3, 1);
+        Run("click m_ClearButton", "frames 3");
+        Assert.Equal((ETileType.Empty, ETileType.Empty, ETileType.Empty), (Type(1, 1), Type(2, 1), Type(3, 1)));
+        Assert.Equal("3", RailLabel);
+        Assert.False(undo.IsInteractable() || clear.IsInteractable());
+        Draw(1, 1);
+        Run("press GAME_B_CLEAR", "frames 3");
+        Assert.Equal(ETileType.Empty, Type(1, 1));
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    [Fact]
+    public void Hint_ShowsSolutionTilesThatDiffer_FollowsEdits_NoneWithHintsOff()
+    {
+        StartApp();
+        Assert.Equal(0f, HintButtonY);
+        Draw(1, 1);
+        Run("click HintButton", "frames 3");
+        Assert.Equal(new[] { 2, 3 }, Hints()); // (1, 1) already matches the solution
+
+        Draw(2, 1);
+        Assert.Equal(new[] { 3 }, Hints());
+        Run("press GAME_B_UNDO", "frames 3");
+        Assert.Equal(new[] { 2, 3 }, Hints());
+
+        App.Settings.IsHintsOn = false; // as the accessibility panel's toggle sets it
+        Run("press GAME_B_MENU", "frames 200", "click 1-1", "frames 200", "press GAME_B_HINT", "frames 3");
+        Assert.Empty(Hints());
+        Assert.True(HintButtonY > 0f); // slid out of view
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    private static float HintButtonY => Host.Find("HintButton/m_AnimContainer").GetComponent<RectTransform>().anchoredPosition.y;
+
+    private static int[] Hints()
+    {
+        System.Collections.Generic.List<int> xs = new System.Collections.Generic.List<int>();
+        foreach (HintTile hint in UnityEngine.Object.FindObjectsOfType<HintTile>())
+        {
+            Assert.Equal(1, hint.Position.y);
+            xs.Add(hint.Position.x);
+        }
+        xs.Sort();
+        return xs.ToArray();
+    }
+
+    [Fact]
+    public void Camera_PansAndZoomsByMouseAndPadWithinBounds_MarkerAndCursorFollowTheDevice()
+    {
+        StartApp();
+        Run("device mouse", "mousetile 2 1", "frames 2");
+        Assert.Equal(new Vector3(2f, 0f, -1f), App.Game.LevelMgr.SelectionMarker.transform.position);
+        Assert.True(Host.Find("m_SelectionMarker/m_Pivot").activeSelf);
+        Assert.Equal(Input.mousePosition, UI.GameCursor.transform.position);
+        Assert.True(Host.Find("GameCursor/m_Image").GetComponent<UnityEngine.UI.Image>().enabled);
+
+        // Middle button drag to the left moves the view right, past the bounds, which pull it back on release.
+        Run("mouse 960 540", "mousedown 2", "frames 1");
+        for (int x = 930; x > 0; x -= 30)
+        {
+            Run("mouse " + x + " 540", "frames 1");
+        }
+        Assert.True(Cam.Pivot.position.x > Cam.Bounds.max.x);
+        Run("mouseup 2", "frames 2");
+        Assert.Equal(Cam.Bounds.max.x, Cam.Pivot.position.x, 3);
+        float size = Camera.main.orthographicSize;
+        Run("scroll 1", "frames 1", "scroll 0", "frames 1");
+        Assert.True(Camera.main.orthographicSize < size - 0.1f);
+
+        // Gamepad: the right stick pans, the triggers zoom; the cursor hides, the marker steps.
+        Run("device gamepad", "axis CAMERAVERTICAL 1", "frames 240");
+        Assert.True(Cam.Pivot.position.z < Cam.Bounds.min.z);
+        Run("axis CAMERAVERTICAL 0", "frames 2");
+        Assert.Equal(Cam.Bounds.min.z, Cam.Pivot.position.z, 3);
+        size = Camera.main.orthographicSize;
+        Run("axis GAME_B_ZOOMOUT 1", "frames 10", "axis GAME_B_ZOOMOUT 0", "frames 1");
+        Assert.True(Camera.main.orthographicSize > size + 0.1f);
+        Assert.False(Host.Find("GameCursor/m_Image").GetComponent<UnityEngine.UI.Image>().enabled);
+        Vector3 marker = App.Game.LevelMgr.SelectionMarker.transform.position;
+        Step("MOVEHORIZONTAL", 1);
+        Assert.Equal(marker + Vector3.right, App.Game.LevelMgr.SelectionMarker.transform.position);
         Assert.Equal(0, Host.ExceptionCount);
     }
 }
