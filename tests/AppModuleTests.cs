@@ -1,11 +1,10 @@
 // Rules of the app's modules: settings kept and applied across a restart, language switching
 // the shown text, and execution speeds keeping a run's ticks.
-using System;
-using System.IO;
 using ClockStone;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class AppModuleTests
@@ -18,8 +17,6 @@ public class AppModuleTests
         app.RegisterMenu(null); // initializes the app's modules and settings
         return app;
     }
-
-    static string NewSaveDir() => Path.Combine(Path.GetTempPath(), "appmod-" + Guid.NewGuid().ToString("N"));
 
     [Fact]
     public void Settings_AreKeptAndAppliedAfterRestart()

@@ -1,45 +1,26 @@
 // Playing a level, the build phase (issue 10, jobs 17-22), run through the start's own scene
 // building: the input goes in as lines of the start's script (Start.Script), so the mouse finds
 // tiles through the camera ray and the keyboard and gamepad through the Rewired actions.
-using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class BuildJobTests
 {
     // ----------------------------------------------------------------------
-    private static Start.Script s_Script;
-
-    private static AppManager App => AppManager.Instance;
     private static Level Level => App.Game.LevelMgr.CurrentLevel;
     private static GameUIManager UI => App.Game.UIMgr;
     private static CameraManager Cam => App.Game.CameraMgr;
 
-    private static void Run(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            s_Script.Run(line);
-        }
-    }
-
     /// <summary>Starts the app on a new save (it opens the first level), or on a save with the first levels of world 1 completed and opens the next one from the map.</summary>
     private static void StartApp(int completed = 0)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "build-jobs-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
+        string dir = NewSaveDir();
         for (int pass = completed > 0 ? 0 : 1; pass < 2; pass++)
         {
-            Host.Reset();
-            Host.PersistentDataPath = dir;
-            Host.SetPlatform(RuntimePlatform.WindowsPlayer, false, false);
-            Start.Scenes.Register();
-            SceneManager.LoadScene(0);
-            s_Script = new Start.Script();
-            Run("frames 120");
+            Boot(dir);
             if (pass == 0)
             {
                 for (int i = 0; i < completed; i++)
@@ -75,7 +56,6 @@ public class BuildJobTests
 
     private static ETileType Type(int x, int y) => Level.GetTile(x, y).Type;
     private static ARailTile Rail(int x, int y) => Level.GetTile(x, y) as ARailTile;
-    private static string Text(string path) => Host.Find(path).GetComponent<TMPro.TMP_Text>().text;
     private static string RailLabel => Text("m_BuildModeToggle/m_CountLabel");
 
     // ----------------------------------------------------------------------

@@ -3,11 +3,10 @@
 // a closed semaphore and stopping at a station.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using LanreTec;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class CarTests
@@ -17,17 +16,8 @@ public class CarTests
     // ----------------------------------------------------------------------
     static Level LoadLevel(string structure, params CarData[] cars)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "car-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Host.Reset();
-        Host.PersistentDataPath = dir;
-        Host.SetPlatform(RuntimePlatform.WindowsPlayer, false, false);
-        Start.Scenes.Register();
-        SceneManager.LoadScene(0);
-        for (int i = 0; i < 1200 && !(ASISingleton<AppManager>.Instance.Game && ASISingleton<AppManager>.Instance.Game.LevelMgr.CurrentLevel != null); i++)
-        {
-            Host.RunFrame();
-        }
+        Boot(NewSaveDir(), frames: 0);
+        RunUntil(() => ASISingleton<AppManager>.Instance.Game && ASISingleton<AppManager>.Instance.Game.LevelMgr.CurrentLevel != null, 1200);
 
         GameManager game = ASISingleton<AppManager>.Instance.Game;
         game.RunningTest = true;

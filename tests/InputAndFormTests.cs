@@ -1,10 +1,8 @@
 // Rules of the input names, the tutorial conditions and the settings navigation.
-using System;
-using System.IO;
 using Rewired;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class InputAndFormTests
@@ -22,24 +20,19 @@ public class InputAndFormTests
     [Fact]
     public void MouseUser_PointerMode_ReachesTheBuildStatePointerBranch()
     {
-        Host.Reset();
-        Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "inputform-" + Guid.NewGuid().ToString("N"));
-        Host.SetPlatform(RuntimePlatform.WindowsPlayer, false, false);
+        Boot(NewSaveDir(), frames: 0); // an empty save starts the first level
         Host.Input.mousePosition = Vector3.zero; // a screen corner, over no tile
         StubInput.SetActiveController(ControllerType.Mouse);
-        Start.Scenes.Register();
-        SceneManager.LoadScene(0); // an empty save starts the first level
 
         // The pointer branch of LevelPlayBuildState selects the tile under the pointer: none here,
         // while the level's initial selection stays the last valid one.
         LevelManager levelMgr = null;
-        for (int i = 0; i < 3000; i++)
+        Host.RunFrame();
+        RunUntil(() =>
         {
-            Host.RunFrame();
             levelMgr = AppManager.Instance.Game != null ? AppManager.Instance.Game.LevelMgr : null;
-            if (levelMgr != null && levelMgr.LastValidSelectedTile != null && levelMgr.CurrentSelectedTile == null)
-                break;
-        }
+            return levelMgr != null && levelMgr.LastValidSelectedTile != null && levelMgr.CurrentSelectedTile == null;
+        }, 2999);
         Assert.Equal(EInputDevice.Mouse, AppManager.Instance.Input.CurrentDevice);
         Assert.Equal(EInputMode.Pointer, AppManager.Instance.Input.CurrentMode);
         Assert.NotNull(levelMgr.LastValidSelectedTile);

@@ -1,39 +1,27 @@
 // The main menu's jobs (issue 9, jobs 2-8), run through the start's own scene building: the saves
 // are made with the game's SaveManager, the input goes in as the start's script gives it.
 using System;
-using System.IO;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class MenuJobTests
 {
     // ----------------------------------------------------------------------
-    private static AppManager App => AppManager.Instance;
     private static UILevelSelectPanel Map => App.Menu.UIMgr.LevelSelectPanel;
     private static WorldData World(int i) => App.Menu.LevelSelectData.Worlds[i];
     private static string Scene => SceneManager.GetActiveScene().name;
 
-    private static void StartApp(string saveDir)
-    {
-        Host.Reset();
-        Host.PersistentDataPath = saveDir;
-        Host.SetPlatform(RuntimePlatform.WindowsPlayer, false, false);
-        Start.Scenes.Register();
-        SceneManager.LoadScene(0);
-        Host.RunFrames(120);
-    }
-
     /// <summary>A save with the first levels of world 1 completed (the intro's first level is the last played).</summary>
     private static string SaveWithCompleted(int levels, bool keepQueue = false)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "menu-jobs-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        StartApp(dir);
+        string dir = NewSaveDir();
+        Boot(dir);
         SaveManager save = App.Save;
         for (int i = 0; i < levels; i++)
         {
@@ -47,43 +35,6 @@ public class MenuJobTests
         return dir;
     }
 
-    private static void Click(string name, int frames = 120)
-    {
-        StubEvents.PointerClick(Host.Find(name));
-        Host.RunFrames(frames);
-    }
-
-    private static void Press(int action, int frames = 60)
-    {
-        StubInput.Press(action);
-        Host.RunFrame();
-        StubInput.Release(action);
-        Host.RunFrames(frames);
-    }
-
-    private static void Move(int axis, float value)
-    {
-        StubInput.SetAxis(axis, value);
-        Host.RunFrame();
-        StubInput.SetAxis(axis, 0f);
-        Host.RunFrames(20);
-    }
-
-    private static T[] Children<T>(string parent) where T : Component
-    {
-        System.Collections.Generic.List<T> found = new System.Collections.Generic.List<T>();
-        Transform t = Host.Find(parent).transform;
-        for (int i = 0; i < t.childCount; i++)
-        {
-            T c = t.GetChild(i).GetComponent<T>();
-            if (c != null)
-            {
-                found.Add(c);
-            }
-        }
-        return found.ToArray();
-    }
-
     private static string Sprite(string button) => Host.Find(button + "/m_ButtonSpriteRenderer").GetComponent<Image>().sprite.name;
     private static string Marked => Map.ButtonSelectionMarker.CurrentButton.Level.name;
 
@@ -91,7 +42,7 @@ public class MenuJobTests
     [Fact]
     public void BackToTheMenuFromALevelAStoryAndTheCredits_ShowsTheWorldLastPlayed()
     {
-        StartApp(SaveWithCompleted(3));
+        Boot(SaveWithCompleted(3));
         Click("2-1");
         Assert.Equal("game", Scene);
 
@@ -116,7 +67,7 @@ public class MenuJobTests
     [Fact]
     public void Map_ShowsTheSavesLocks_BrowsesWorldsAndLevels_RefusesALockedLevel()
     {
-        StartApp(SaveWithCompleted(1));
+        Boot(SaveWithCompleted(1));
         StubInput.SetActiveController(ControllerType.Keyboard);
         Host.RunFrames(10);
 
@@ -159,7 +110,7 @@ public class MenuJobTests
     [Fact]
     public void StartALevelFromTheMap_OpensItAndSavesItAsLastPlayed()
     {
-        StartApp(SaveWithCompleted(1));
+        Boot(SaveWithCompleted(1));
         Click("1-2");
 
         Assert.Equal("game", Scene);
@@ -208,7 +159,7 @@ public class MenuJobTests
     [Fact]
     public void APostcardOpens_OnlyOnceItsWorldIsCompleted()
     {
-        StartApp(SaveWithCompleted(3));
+        Boot(SaveWithCompleted(3));
         UIStoryButton[] stories = Children<UIStoryButton>("LevelButtons");
 
         StubEvents.PointerClick(stories[1].gameObject);
@@ -225,7 +176,7 @@ public class MenuJobTests
     [Fact]
     public void CreditsOpen_ByTheButtonAndByAction27()
     {
-        StartApp(SaveWithCompleted(1));
+        Boot(SaveWithCompleted(1));
         Click("m_CreditsButton");
         Assert.Equal("credits", Scene);
         Click("ExitButton");
@@ -239,7 +190,7 @@ public class MenuJobTests
     [Fact]
     public void Quit_AsksFirst_CancelReturnsToTheMap_ConfirmQuits()
     {
-        StartApp(SaveWithCompleted(1));
+        Boot(SaveWithCompleted(1));
         GameObject panel = Host.Find("ExitAppConfirmPanel");
 
         Press(18, 30);

@@ -8,37 +8,21 @@ using LanreTec;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class PlayJobTests
 {
     // ----------------------------------------------------------------------
-    private static AppManager App => AppManager.Instance;
     private static Level Current => App.Game.LevelMgr.CurrentLevel;
     private static string Scene => SceneManager.GetActiveScene().name;
 
-    private Start.Script m_Script;
     private bool? m_Finished;
 
     private void StartApp()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "play-jobs-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Host.Reset();
-        Host.PersistentDataPath = dir;
-        Host.SetPlatform(RuntimePlatform.WindowsPlayer, false, false);
-        Start.Scenes.Register();
-        SceneManager.LoadScene(0);
-        m_Script = new Start.Script();
-        Run("frames 120", "device mouse");
-    }
-
-    private void Run(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            m_Script.Run(line);
-        }
+        Boot(NewSaveDir());
+        Run("device mouse");
     }
 
     private void Open(string level)
@@ -55,12 +39,7 @@ public class PlayJobTests
         binder.Bind<bool>(App.Game.ActionManager.OnLevelFinished, won => m_Finished = won);
         Run(how);
         Run(during);
-        int frames = 0;
-        while (m_Finished == null && frames < 3000)
-        {
-            Run("frames 1");
-            frames++;
-        }
+        int frames = RunUntil(() => m_Finished != null, 3000);
         binder.Unbind();
         return frames;
     }

@@ -3,7 +3,6 @@
 // glyphs, the debug panel and expo mode. Saves are made with the game's SaveManager.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using ClockStone;
 using MoreMountains.NiceVibrations;
@@ -11,39 +10,19 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class ServiceJobTests
 {
     // ----------------------------------------------------------------------
-    private static AppManager App => AppManager.Instance;
     private static string Level => App.Game.LevelMgr.CurrentLevel.Data.name;
-
-    private Start.Script m_Script;
-
-    private void StartApp(string saveDir, bool mobile = false, bool dev = false)
-    {
-        Host.Reset();
-        Host.PersistentDataPath = saveDir;
-        Host.SetPlatform(mobile ? RuntimePlatform.Android : RuntimePlatform.WindowsPlayer, mobile, dev);
-        Start.Scenes.Register();
-        SceneManager.LoadScene(0);
-        m_Script = new Start.Script();
-        Run("frames 120");
-    }
-
-    private static string NewDir()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "service-jobs-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
 
     /// <summary>A save with the named levels completed (and the first faster-solution slots filled).</summary>
     private string Save(string[] completed, params string[] fasterSolved)
     {
-        string dir = NewDir();
-        StartApp(dir);
+        string dir = NewSaveDir();
+        Boot(dir);
         foreach (string name in completed.Concat(fasterSolved))
         {
             App.Save.SetLevelCompleted(Resources.Load<LevelData>("Levels/" + name));
@@ -59,14 +38,6 @@ public class ServiceJobTests
 
     private static readonly string[] World1 = { "LVL_W1_L1", "LVL_W1_L2", "LVL_W1_L3" };
     private static readonly string[] Worlds = { "LVL_W1_L1", "LVL_W1_L2", "LVL_W1_L3", "LVL_W2_L1", "LVL_W2_L2", "LVL_W2_L3" };
-
-    private void Run(params string[] lines)
-    {
-        foreach (string line in lines)
-        {
-            m_Script.Run(line);
-        }
-    }
 
     /// <summary>Drags the pointer over the given grid cells ("x y") with button 0 held.</summary>
     private void Drag(params string[] cells)
@@ -93,7 +64,7 @@ public class ServiceJobTests
     [Fact]
     public void Job32_WinningAWorldItsBonusAndTheCreditsLevel_ReportTheirAchievements()
     {
-        StartApp(Save(new[] { "LVL_W1_L1", "LVL_W1_L2" }));
+        Boot(Save(new[] { "LVL_W1_L1", "LVL_W1_L2" }));
         Run("device mouse", "click 1-2A", "frames 150");
         Drag("1 1");
         Drag("3 1");
@@ -110,7 +81,7 @@ public class ServiceJobTests
         Assert.Equal("story", SceneManager.GetActiveScene().name);
         Assert.True(AchievementService.IsUnlocked("ACH_WORLD_World1"));
 
-        StartApp(Save(Worlds));
+        Boot(Save(Worlds));
         Run("press MENU_B_CREDITS_OPEN", "frames 120", "axis CREDITS_SCROLLVERTICAL -1", "frames 3000", "axis CREDITS_SCROLLVERTICAL 0", "click <3", "frames 200");
         Drag("2 1", "3 1", "4 1");
         Execute();
@@ -120,7 +91,7 @@ public class ServiceJobTests
     [Fact]
     public void Job32_AnEarlySemaphoreAndAThirdFasterSolution_ReportTheirAchievements()
     {
-        StartApp(Save(Worlds, "LVL_W2_L2", "LVL_W1_L2B"));
+        Boot(Save(Worlds, "LVL_W2_L2", "LVL_W1_L2B"));
         Run("device mouse", "click 2-1A", "frames 150");
         Drag("1 1", "2 1", "3 1");
         Drag("5 1");
@@ -134,7 +105,7 @@ public class ServiceJobTests
     public void Job32_WrongOrderXCarAndTunnelCrash_ReportTheirAchievementsOnFailing()
     {
         string[] done = Worlds.Concat(new[] { "LVL_W2_L1A", "LVL_W2_L1B", "LVL_W2_L1C" }).ToArray();
-        StartApp(Save(done));
+        Boot(Save(done));
         Run("device mouse", "click 2-1B", "frames 150");
         Drag("2 1", "3 1", "4 1", "5 1", "6 1", "7 1", "8 1");
         Execute();
@@ -156,7 +127,7 @@ public class ServiceJobTests
     [Fact]
     public void Job33_OnMobile_EachGameEventPlaysItsHaptic()
     {
-        StartApp(Save(Worlds), mobile: true);
+        Boot(Save(Worlds), mobile: true);
         Run("device touch", "click 1-2A", "frames 150");
         Drag("1 1");
         Run("press GAME_B_CLEAR", "frames 30");
@@ -197,14 +168,14 @@ public class ServiceJobTests
         try
         {
             string dir = Save(World1);
-            StartApp(dir);
+            Boot(dir);
             Assert.Equal("ThemeMenu", AudioController.GetCurrentMusic().audioID);
             Run("press MENU_B_OPTIONS", "frames 60", "click SoundsCategoryButton/m_Button", "frames 10",
                 "click m_MusicShuffle/m_LeftShuffleButton", "frames 5", "click m_SFXShuffle/m_LeftShuffleButton", "frames 5",
                 "click m_SFXShuffle/m_LeftShuffleButton", "frames 5");
             AssertVolumes(0.9f, 0.8f);
 
-            StartApp(dir);
+            Boot(dir);
             AssertVolumes(0.9f, 0.8f);
             log.Clear();
             Run("device mouse", "click 2-1", "frames 150");
@@ -227,7 +198,7 @@ public class ServiceJobTests
     [Fact]
     public void Job35_EachDeviceSetsModeCursorMarkerAndGlyph()
     {
-        StartApp(NewDir());
+        Boot(NewSaveDir());
         InputManager input = App.Input;
         Image glyph = App.Game.UIMgr.BottomRightPanel.transform.Find("ExecuteGlyph/m_Image").GetComponent<Image>();
         Image cursor = App.Game.UIMgr.GameCursor.transform.Find("m_Image").GetComponent<Image>();
@@ -253,7 +224,7 @@ public class ServiceJobTests
     [Fact]
     public void Job36_DebugPanel_PrevNextAndTheBonusToggle()
     {
-        StartApp(Save(new[] { "LVL_W1_L1" }));
+        Boot(Save(new[] { "LVL_W1_L1" }));
         Run("press MENU_B_CREDITS_OPEN", "frames 120");
         for (int i = 0; i < 10; i++)
         {
@@ -276,7 +247,7 @@ public class ServiceJobTests
     public void Job37_ExpoMode_ClearsTheSaveAndRestartsAfter300IdleSeconds()
     {
         string dir = Save(World1);
-        StartApp(dir, dev: true);
+        Boot(dir, dev: true);
         Run("press MENU_B_OPTIONS", "frames 60", "click OtherCategoryButton/m_Button", "frames 30",
             "click m_ExpoModeToggle/m_Button", "frames 30", "press MENU_B_CANCEL", "frames 60");
         Assert.True(App.Settings.DEBUG_ExpoMode);

@@ -1,18 +1,15 @@
 // The menu's social buttons and settings (issue 9, jobs 9-16), run through the start's own scene
 // building and the settings UI: clicks on the named UI objects as the start's script gives them, or
 // Rewired actions for keyboard and gamepad.
-using System;
-using System.IO;
 using System.Reflection;
 using ClockStone;
 using Rewired;
-using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class SettingsJobTests
@@ -21,27 +18,13 @@ public class SettingsJobTests
     private const int SELECT = 17, OPTIONS = 19, CONFIRM = 20, CANCEL = 21, TAB_PREV = 28, TAB_NEXT = 29, DOWN = 31, LEFT = 32;
 
     // ----------------------------------------------------------------------
-    private static AppManager App => AppManager.Instance;
     private static SettingsForm Form => App.Menu.UIMgr.SettingsForm;
-    private static bool Active(string name) => Host.Find(name) != null && Host.Find(name).activeInHierarchy;
-    private static string Text(string name) => Host.Find(name).GetComponent<TMP_Text>().text;
-
-    private static void StartApp(string saveDir, bool mobile = false, bool dev = false)
-    {
-        Host.Reset();
-        Host.PersistentDataPath = saveDir;
-        Host.SetPlatform(mobile ? RuntimePlatform.Android : RuntimePlatform.WindowsPlayer, mobile, dev);
-        Start.Scenes.Register();
-        SceneManager.LoadScene(0);
-        Host.RunFrames(120);
-    }
 
     /// <summary>A save that opens the menu: the first level completed, with its input (and world 2's first level, for the review button).</summary>
     private static string MenuSave(bool world2 = false)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "settings-jobs-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        StartApp(dir);
+        string dir = NewSaveDir();
+        Boot(dir);
         LevelData first = App.Game.LevelMgr.LevelSelectData.Worlds[0].FirstLevel;
         App.Save.SetLevelCompleted(first);
         App.Save.SaveUserInput(first, first.LevelSolution);
@@ -54,38 +37,24 @@ public class SettingsJobTests
         return dir;
     }
 
-    private static void Click(string name, int frames = 5)
-    {
-        StubEvents.PointerClick(Host.Find(name));
-        Host.RunFrames(frames);
-    }
-
-    private static void Press(int action, int frames = 2)
-    {
-        StubInput.Press(action);
-        Host.RunFrame();
-        StubInput.Release(action);
-        Host.RunFrames(frames);
-    }
-
     // ----------------------------------------------------------------------
     [Fact]
     public void Job09_SocialButtonsOpenTheirAddresses_ReviewStaysHiddenOnceUsed()
     {
         string dir = MenuSave(world2: true);
-        StartApp(dir, mobile: true);
+        Boot(dir, mobile: true);
         Host.OpenedUrls.Clear();
-        Click("BottomLeftPanel/m_SocialDiscordButton");
-        Click("BottomLeftPanel/m_SocialTwitterButton");
-        Click("BottomLeftPanel/m_SocialFacebookButton");
+        Click("BottomLeftPanel/m_SocialDiscordButton", 5);
+        Click("BottomLeftPanel/m_SocialTwitterButton", 5);
+        Click("BottomLeftPanel/m_SocialFacebookButton", 5);
         Assert.Equal(3, Host.OpenedUrls.Count);
         Assert.StartsWith("https://discord.gg/", Host.OpenedUrls[0]);
 
         Assert.True(Active("BottomLeftPanel/m_ReviewButton"));
-        Click("BottomLeftPanel/m_ReviewButton");
+        Click("BottomLeftPanel/m_ReviewButton", 5);
         Assert.False(Active("BottomLeftPanel/m_ReviewButton"));
 
-        StartApp(dir, mobile: true);
+        Boot(dir, mobile: true);
         Assert.False(Active("BottomLeftPanel/m_ReviewButton"));
         Assert.Equal(0, Host.ExceptionCount);
     }
@@ -93,27 +62,27 @@ public class SettingsJobTests
     [Fact]
     public void Job10_SettingsOpenMoveAndClose_ByPointerAndByKeys()
     {
-        StartApp(MenuSave());
+        Boot(MenuSave());
         StubInput.SetActiveController(ControllerType.Mouse);
-        Click("TopLeftPanel/m_SettingsButton");
+        Click("TopLeftPanel/m_SettingsButton", 5);
         Assert.True(Active("SettingsForm/DisplayPanel"));
-        Click("SoundsCategoryButton/m_Button");
+        Click("SoundsCategoryButton/m_Button", 5);
         Assert.True(Active("SettingsForm/SoundsPanel") && !Active("SettingsForm/DisplayPanel"));
-        Click("SettingsForm/m_Close/m_Button");
+        Click("SettingsForm/m_Close/m_Button", 5);
         Assert.False(Form.gameObject.activeSelf);
 
         StubInput.SetActiveController(ControllerType.Joystick);
         Host.RunFrames(2);
-        Press(OPTIONS);
+        Press(OPTIONS, 2);
         Assert.True(Active("SettingsForm/DisplayPanel") && Active("m_SettingNavCtrl/m_Marker"));
-        Press(TAB_PREV);
+        Press(TAB_PREV, 2);
         Assert.True(Active("SettingsForm/OtherPanel"));
-        Press(TAB_NEXT);
-        Press(DOWN);
+        Press(TAB_NEXT, 2);
+        Press(DOWN, 2);
         Assert.Same(Host.Find("m_WindowModeShuffle").GetComponent<AUISettingsButton>(), Form.SettingNavCtrl.CurrentSelection);
-        Press(CANCEL);
+        Press(CANCEL, 2);
         Assert.False(Form.gameObject.activeSelf);
-        Press(OPTIONS); // the settings open again after a close
+        Press(OPTIONS, 2); // the settings open again after a close
         Assert.True(Form.gameObject.activeSelf);
         Assert.Equal(0, Host.ExceptionCount);
     }
@@ -122,27 +91,27 @@ public class SettingsJobTests
     public void Job11_DisplaySettingsApply_AreKept_AndTheGameSceneReadsQualityAndUIScale()
     {
         string dir = MenuSave();
-        StartApp(dir);
-        Click("TopLeftPanel/m_SettingsButton");
-        Click("m_ResolutionShuffle/m_LeftShuffleButton");
-        Click("m_WindowModeShuffle/m_RightShuffleButton"); // skips the maximized window
+        Boot(dir);
+        Click("TopLeftPanel/m_SettingsButton", 5);
+        Click("m_ResolutionShuffle/m_LeftShuffleButton", 5);
+        Click("m_WindowModeShuffle/m_RightShuffleButton", 5); // skips the maximized window
         Assert.Equal(1920, Screen.width); // waits for Apply
-        Click("m_ApplyChangesButton/m_Button");
+        Click("m_ApplyChangesButton/m_Button", 5);
         Assert.Equal(1600, Screen.width);
         Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
-        Click("m_QualityShuffle/m_LeftShuffleButton");
-        Click("m_VSync/m_Button");
-        Click("m_GameUIScaleShuffle/m_RightShuffleButton");
+        Click("m_QualityShuffle/m_LeftShuffleButton", 5);
+        Click("m_VSync/m_Button", 5);
+        Click("m_GameUIScaleShuffle/m_RightShuffleButton", 5);
         Assert.Equal(0, QualitySettings.vSyncCount);
 
-        StartApp(dir);
+        Boot(dir);
         Assert.Equal(1600, Screen.width);
         Assert.Equal((int)EQuality.Medium, QualitySettings.GetQualityLevel());
-        Click("TopLeftPanel/m_SettingsButton");
+        Click("TopLeftPanel/m_SettingsButton", 5);
         Assert.Equal("1600x900", Text("m_ResolutionShuffle/m_Value"));
         Assert.Equal("110%", Text("m_GameUIScaleShuffle/m_Value"));
         Assert.True(Active("m_VSync/m_DiabledMark"));
-        Click("SettingsForm/m_Close/m_Button");
+        Click("SettingsForm/m_Close/m_Button", 5);
 
         Click("1-1", 120);
         Assert.Equal("game", SceneManager.GetActiveScene().name);
@@ -155,19 +124,19 @@ public class SettingsJobTests
     public void Job12_SoundVolumesChangeTheAudioController_AndAreKept()
     {
         string dir = MenuSave();
-        StartApp(dir);
-        Click("TopLeftPanel/m_SettingsButton");
-        Click("SoundsCategoryButton/m_Button");
-        Click("m_MusicShuffle/m_LeftShuffleButton");
+        Boot(dir);
+        Click("TopLeftPanel/m_SettingsButton", 5);
+        Click("SoundsCategoryButton/m_Button", 5);
+        Click("m_MusicShuffle/m_LeftShuffleButton", 5);
         StubInput.SetActiveController(ControllerType.Joystick);
-        Press(DOWN);
+        Press(DOWN, 2);
         Press(LEFT, 30);
         Assert.Equal(AudioObject.InverseTransformVolume(0.9f), AudioController.GetCategoryVolume("Themes"), 4);
         Assert.Equal(AudioObject.InverseTransformVolume(0.9f), AudioController.GetCategoryVolume("SFX"), 4);
 
-        StartApp(dir);
+        Boot(dir);
         Assert.Equal(AudioObject.InverseTransformVolume(0.9f), AudioController.GetCategoryVolume("SFX"), 4);
-        Click("TopLeftPanel/m_SettingsButton");
+        Click("TopLeftPanel/m_SettingsButton", 5);
         Assert.Equal("9", Text("m_MusicShuffle/m_Value"));
         Assert.Equal("9", Text("m_SFXShuffle/m_Value"));
         Assert.Equal(0, Host.ExceptionCount);
@@ -177,22 +146,22 @@ public class SettingsJobTests
     public void Job13_ChoosingALanguageChangesTheTexts_AndIsKept()
     {
         string dir = MenuSave();
-        StartApp(dir);
+        Boot(dir);
         StubInput.SetActiveController(ControllerType.Keyboard);
-        Press(OPTIONS);
+        Press(OPTIONS, 2);
         string english = Text("m_QualityShuffle/m_LocText");
-        Press(TAB_NEXT);
-        Press(TAB_NEXT);
-        Press(DOWN); // the second language: Polish
-        Press(SELECT);
+        Press(TAB_NEXT, 2);
+        Press(TAB_NEXT, 2);
+        Press(DOWN, 2); // the second language: Polish
+        Press(SELECT, 2);
         Assert.NotEqual(english, Text("m_QualityShuffle/m_LocText"));
 
-        StartApp(dir);
+        Boot(dir);
         Assert.Equal(LocalizationCodes.POLISH, LocalizationManager.Language);
-        Click("TopLeftPanel/m_SettingsButton");
+        Click("TopLeftPanel/m_SettingsButton", 5);
         Assert.NotEqual(english, Text("m_QualityShuffle/m_LocText"));
-        Click("LanguageCategoryButton/m_Button");
-        Click("LanguagePanel/LanguageButton(Clone)/m_Button"); // the first: English
+        Click("LanguageCategoryButton/m_Button", 5);
+        Click("LanguagePanel/LanguageButton(Clone)/m_Button", 5); // the first: English
         Assert.Equal(english, Text("m_QualityShuffle/m_LocText"));
         Assert.Equal(0, Host.ExceptionCount);
     }
@@ -209,20 +178,20 @@ public class SettingsJobTests
     public void Job14_AccessibilityChangesTheGame()
     {
         string dir = MenuSave();
-        StartApp(dir);
+        Boot(dir);
         Assert.Equal("False True 0 True", PlayFirstLevel());
 
-        StartApp(dir);
-        Click("TopLeftPanel/m_SettingsButton");
-        Click("AccessibilityCategoryButton/m_Button");
-        Click("m_ReduceMotionToggle/m_Button");
-        Click("m_ColorAccessibilityToggle/m_Button");
+        Boot(dir);
+        Click("TopLeftPanel/m_SettingsButton", 5);
+        Click("AccessibilityCategoryButton/m_Button", 5);
+        Click("m_ReduceMotionToggle/m_Button", 5);
+        Click("m_ColorAccessibilityToggle/m_Button", 5);
         StubInput.SetActiveController(ControllerType.Keyboard);
-        Press(DOWN);
-        Press(DOWN);
-        Press(SELECT);
-        Press(DOWN);
-        Press(SELECT);
+        Press(DOWN, 2);
+        Press(DOWN, 2);
+        Press(SELECT, 2);
+        Press(DOWN, 2);
+        Press(SELECT, 2);
         Press(CANCEL, 30);
         Assert.Equal("True False 200 False", PlayFirstLevel());
         Assert.Equal(0, Host.ExceptionCount);
@@ -231,17 +200,17 @@ public class SettingsJobTests
     [Fact]
     public void Job15_BatterySaverOnMobile_ExpoToggleOnADevelopmentBuild()
     {
-        StartApp(MenuSave(), mobile: true, dev: true);
-        Click("TopLeftPanel/m_SettingsButton");
-        Click("OtherCategoryButton/m_Button");
-        Click("m_BatterySaver/m_Button");
+        Boot(MenuSave(), mobile: true, dev: true);
+        Click("TopLeftPanel/m_SettingsButton", 5);
+        Click("OtherCategoryButton/m_Button", 5);
+        Click("m_BatterySaver/m_Button", 5);
         Assert.Equal(30, Application.targetFrameRate);
 
         StubInput.SetActiveController(ControllerType.Joystick);
-        Press(DOWN);
-        Press(DOWN);
+        Press(DOWN, 2);
+        Press(DOWN, 2);
         Press(SELECT, 30);
-        Press(CANCEL);
+        Press(CANCEL, 2);
         Assert.True(App.Settings.DEBUG_ExpoMode);
         Host.RunFrames(300 * 60 + 120); // five idle minutes clear the save and restart
         Assert.Equal("game", SceneManager.GetActiveScene().name);
@@ -253,26 +222,26 @@ public class SettingsJobTests
     public void Job16_ClearSaveWithConfirmation_KeepsSettings_AndLocksTheMap()
     {
         string dir = MenuSave();
-        StartApp(dir);
+        Boot(dir);
         LevelData first = App.Menu.LevelSelectData.Worlds[0].FirstLevel;
-        Click("TopLeftPanel/m_SettingsButton");
-        Click("SoundsCategoryButton/m_Button");
-        Click("m_MusicShuffle/m_LeftShuffleButton");
-        Click("OtherCategoryButton/m_Button");
-        Click("m_ClearSave/m_Button");
+        Click("TopLeftPanel/m_SettingsButton", 5);
+        Click("SoundsCategoryButton/m_Button", 5);
+        Click("m_MusicShuffle/m_LeftShuffleButton", 5);
+        Click("OtherCategoryButton/m_Button", 5);
+        Click("m_ClearSave/m_Button", 5);
         Assert.True(Active("ClearSaveConfirmPanel"));
-        Click("ClearSaveConfirmPanel/m_CancelButton/m_Button");
+        Click("ClearSaveConfirmPanel/m_CancelButton/m_Button", 5);
         Assert.False(Active("ClearSaveConfirmPanel"));
         Assert.True(App.Save.IsLevelCompleted(first));
         Assert.NotEqual(string.Empty, App.Save.LoadUserInput(first));
 
         StubInput.SetActiveController(ControllerType.Keyboard);
-        Press(TAB_PREV);
+        Press(TAB_PREV, 2);
         Press(SELECT, 30);
         Press(CONFIRM, 30);
         Assert.False(App.Save.IsLevelCompleted(first));
         Assert.Equal(string.Empty, App.Save.LoadUserInput(first));
-        Press(CANCEL);
+        Press(CANCEL, 2);
         FieldInfo unlocked = typeof(UILevelButton).GetField("m_IsUnlocked", BindingFlags.Instance | BindingFlags.NonPublic);
         Transform buttons = Host.Find("LevelButtons").transform;
         int locked = 0;
@@ -287,7 +256,7 @@ public class SettingsJobTests
         }
         Assert.True(locked > 0 && (bool)unlocked.GetValue(Host.Find("1-1").GetComponent<UILevelButton>()));
 
-        StartApp(dir);
+        Boot(dir);
         Assert.Equal(9, App.Settings.MusicVolume);
         Assert.Equal(0, Host.ExceptionCount);
     }

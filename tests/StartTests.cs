@@ -1,38 +1,19 @@
 // The start: from an empty save the intro opens the first level; from a save holding a completed
 // level it opens the main menu. Both run through the start's own scene building.
-using System;
-using System.IO;
 using LanreTec;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class StartTests
 {
     // ----------------------------------------------------------------------
-    private static string NewSaveDir()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
-    private static void StartApp(string saveDir)
-    {
-        Host.Reset();
-        Host.PersistentDataPath = saveDir;
-        Host.SetPlatform(RuntimePlatform.WindowsPlayer, false, false);
-        Start.Scenes.Register();
-        SceneManager.LoadScene(0);
-        Host.RunFrames(120);
-    }
-
-    // ----------------------------------------------------------------------
     [Fact]
     public void EmptySaveOpensTheFirstLevel()
     {
-        StartApp(NewSaveDir());
+        Boot(NewSaveDir());
 
         Assert.Equal("game", SceneManager.GetActiveScene().name);
         Level level = ASISingleton<AppManager>.Instance.Game.LevelMgr.CurrentLevel;
@@ -45,12 +26,12 @@ public class StartTests
     public void SaveWithACompletedLevelOpensTheMenu()
     {
         string dir = NewSaveDir();
-        StartApp(dir);
+        Boot(dir);
         SaveManager save = ASISingleton<AppManager>.Instance.Save;
         save.SetLevelCompleted(ASISingleton<AppManager>.Instance.Game.LevelMgr.CurrentLevel.Data);
         save.Uninitialize();
 
-        StartApp(dir);
+        Boot(dir);
 
         Assert.Equal("menu", SceneManager.GetActiveScene().name);
         Assert.NotNull(ASISingleton<AppManager>.Instance.Menu);

@@ -1,8 +1,6 @@
 // The story's and the credits' jobs (issue 11, jobs 29-31), run through the start's own scene
 // building: the saves are made with the game's SaveManager, the input goes in as the start's script
 // gives it (Rewired actions and axes, UI events, the legacy mouse).
-using System;
-using System.IO;
 using ClockStone;
 using MoreMountains.NiceVibrations;
 using Rewired;
@@ -10,31 +8,20 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestApp;
 
 [Collection("Host")]
 public class StoryCreditsJobTests
 {
     // ----------------------------------------------------------------------
-    private static AppManager App => AppManager.Instance;
     private static UIStoryPanel Postcard => App.Story.UIMgr.StoryPanel;
     private static string Scene => SceneManager.GetActiveScene().name;
-
-    private static void StartApp(string saveDir, bool mobile = false)
-    {
-        Host.Reset();
-        Host.PersistentDataPath = saveDir;
-        Host.SetPlatform(mobile ? RuntimePlatform.Android : RuntimePlatform.WindowsPlayer, mobile, false);
-        Start.Scenes.Register();
-        SceneManager.LoadScene(0);
-        Host.RunFrames(120);
-    }
 
     /// <summary>A save with the given levels ("world:level", 0-based; world 2 is the credits world) completed.</summary>
     private static string SaveWithCompleted(string language, params string[] levels)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "story-credits-jobs-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        StartApp(dir);
+        string dir = NewSaveDir();
+        Boot(dir);
         LevelSelectData data = App.Game.LevelMgr.LevelSelectData;
         foreach (string level in levels)
         {
@@ -54,20 +41,6 @@ public class StoryCreditsJobTests
 
     private static readonly string[] BothWorlds = { "0:0", "0:1", "0:2", "1:0", "1:1", "1:2" };
 
-    private static void Click(string name, int frames = 120)
-    {
-        StubEvents.PointerClick(Host.Find(name));
-        Host.RunFrames(frames);
-    }
-
-    private static void Press(int action, int frames = 60)
-    {
-        StubInput.Press(action);
-        Host.RunFrame();
-        StubInput.Release(action);
-        Host.RunFrames(frames);
-    }
-
     /// <summary>The pointer to the screen point of grid cell (x, y), as the script's mousetile.</summary>
     private static void MouseTile(int x, int y)
     {
@@ -80,7 +53,7 @@ public class StoryCreditsJobTests
     [Fact]
     public void Job29_PostcardsFromTheMap_MoveAmongCompletedWorldsByActionButtonAndSwipe_ExitToTheMenu()
     {
-        StartApp(SaveWithCompleted(null, BothWorlds));
+        Boot(SaveWithCompleted(null, BothWorlds));
         Click("StoryButton(Clone)");
         Assert.Equal("story", Scene);
         Assert.Equal(0, Postcard.CurrentWorldIndex);
@@ -106,7 +79,7 @@ public class StoryCreditsJobTests
     [Fact]
     public void Job29_AfterAWorldsLastLevel_ThePostcardOpens_AndAMoveGoesToTheMenu()
     {
-        StartApp(SaveWithCompleted(null, "0:0", "0:1", "0:2", "1:0", "1:1"));
+        Boot(SaveWithCompleted(null, "0:0", "0:1", "0:2", "1:0", "1:1"));
         Click("2-3", 200);
         StubInput.SetActiveController(ControllerType.Mouse);
         MouseTile(3, 1);
@@ -131,7 +104,7 @@ public class StoryCreditsJobTests
     [Fact]
     public void Job30_PettingWithThePointerAndTheGamepadCursor_ChangesTheFace_SoundAndHapticWhileHeld()
     {
-        StartApp(SaveWithCompleted(null, BothWorlds), true);
+        Boot(SaveWithCompleted(null, BothWorlds), true);
         Click("StoryButton(Clone)");
         StoryData story = App.Story.LevelSelectData.Worlds[0].StoryData;
 
@@ -176,7 +149,7 @@ public class StoryCreditsJobTests
     [Fact]
     public void Job31_Credits_InTheChosenLanguage_ScrollToTheBonus_LogoTurnsDebugOn_BonusStoryAndExit()
     {
-        StartApp(SaveWithCompleted("pl-PL", "0:0", "0:1", "0:2", "1:0", "1:1", "1:2", "2:0"));
+        Boot(SaveWithCompleted("pl-PL", "0:0", "0:1", "0:2", "1:0", "1:1", "1:2", "2:0"));
         Click("m_CreditsButton");
         Assert.Equal("credits", Scene);
         UICreditsPanel panel = App.Credits.UIMgr.CreditsPanel;
@@ -215,14 +188,14 @@ public class StoryCreditsJobTests
     [Fact]
     public void Job31_BonusLevelAndStory_LockedUntilEveryLevelIsCompleted_ThenTheBonusLevelOpens()
     {
-        StartApp(SaveWithCompleted(null, "0:0"));
+        Boot(SaveWithCompleted(null, "0:0"));
         Click("m_CreditsButton");
         Click("<3");
         Click("BonusStoryButton");
         Assert.Equal("credits", Scene);
         Assert.False(Host.Find("BonusStoryButton/m_Card").activeSelf);
 
-        StartApp(SaveWithCompleted(null, BothWorlds));
+        Boot(SaveWithCompleted(null, BothWorlds));
         Click("m_CreditsButton");
         Click("<3");
         Assert.Equal("game", Scene);
