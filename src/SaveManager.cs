@@ -219,7 +219,7 @@ public class SaveManager
 
     public bool AreAllLevelsCompleted(LevelSelectData selectData)
     {
-        for (int i = 0; i < selectData.Worlds.Count - 1; ++i)
+        for (int i = 0; i < selectData.Worlds.Count; ++i)
         {
             WorldData worldData = selectData.Worlds[i];
             for (int j = 0; j < worldData.Levels.Count; ++j)

@@ -188,7 +188,7 @@ public class StoryCreditsJobTests
     [Fact]
     public void Job31_BonusLevelAndStory_LockedUntilEveryLevelIsCompleted_ThenTheBonusLevelOpens()
     {
-        Boot(SaveWithCompleted(null, "0:0"));
+        Boot(SaveWithCompleted(null, "0:0", "0:1", "0:2"));
         Click("m_CreditsButton");
         Click("<3");
         Click("BonusStoryButton");
