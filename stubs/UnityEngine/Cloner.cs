@@ -10,7 +10,6 @@ namespace UnityEngine
 {
     internal static class Cloner
     {
-        private const BindingFlags InstanceDeclared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private const int MaxDepth = 10;
 
         internal static Object Instantiate(Object original, Transform parent, bool hasPose, Vector3 position, Quaternion rotation, bool worldStays)
@@ -47,21 +46,16 @@ namespace UnityEngine
                 if (parent != null)
                 {
                     t.SetParent(parent, false);
-                    if (worldStays && !hasPose)
-                    {
-                        t.position = src.m_Transform.position;
-                        t.rotation = src.m_Transform.rotation;
-                    }
-                }
-                else if (!hasPose && src.m_Transform.m_Parent != null)
-                {
-                    t.position = src.m_Transform.position;
-                    t.rotation = src.m_Transform.rotation;
                 }
                 if (hasPose)
                 {
                     t.position = position;
                     t.rotation = rotation;
+                }
+                else if (parent != null ? worldStays : src.m_Transform.m_Parent != null)
+                {
+                    t.position = src.m_Transform.position;
+                    t.rotation = src.m_Transform.rotation;
                 }
             }
             finally
@@ -126,8 +120,7 @@ namespace UnityEngine
             if (clone is ScriptableObject so)
             {
                 Serializer.AfterDeserialize(so);
-                PlayerLoop.SendAssetMessage(so, "Awake");
-                PlayerLoop.SendAssetMessage(so, "OnEnable");
+                PlayerLoop.AwakeAsset(so);
             }
             return clone;
         }
@@ -139,18 +132,9 @@ namespace UnityEngine
         {
             if (!s_Fields.TryGetValue(t, out List<FieldInfo> list))
             {
-                list = new List<FieldInfo>();
-                for (Type k = t; k != null && !Serializer.IsEngineBase(k); k = k.BaseType)
-                {
-                    bool stub = k.Assembly == Serializer.StubAssembly;
-                    foreach (FieldInfo f in k.GetFields(InstanceDeclared))
-                    {
-                        if (!f.IsLiteral && (stub ? !f.IsNotSerialized : Serializer.IsSerializedField(f)) && Copyable(f.FieldType))
-                        {
-                            list.Add(f);
-                        }
-                    }
-                }
+                list = Serializer.Fields(t, f => !f.IsLiteral
+                    && (f.DeclaringType.Assembly == Serializer.StubAssembly ? !f.IsNotSerialized : Serializer.IsSerializedField(f))
+                    && Copyable(f.FieldType));
                 s_Fields[t] = list;
             }
             return list;
@@ -227,7 +211,7 @@ namespace UnityEngine
                 }
                 return na;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (Serializer.IsList(t))
             {
                 IList nl = (IList)Activator.CreateInstance(t);
                 foreach (object item in (IList)v)

@@ -101,8 +101,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-            PlayerLoop.SendAssetMessage(so, "Awake");
-            PlayerLoop.SendAssetMessage(so, "OnEnable");
+            PlayerLoop.AwakeAsset(so);
             return so;
         }
     }

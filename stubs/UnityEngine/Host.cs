@@ -64,7 +64,6 @@ namespace UnityEngine
             QuitRequested = false;
             OpenedUrls.Clear();
             ResetInput();
-            ResetOther();
             EngineState.Reset();
         }
 
@@ -84,7 +83,7 @@ namespace UnityEngine
         /// <summary>Sends OnApplicationPause(paused) to every active behaviour.</summary>
         public static void Pause(bool paused)
         {
-            PlayerLoop.Broadcast("OnApplicationPause", paused);
+            PlayerLoop.BroadcastPause(paused);
         }
 
         /// <summary>Finds a live GameObject (active or not) by name, or by an "A/B/C" path.</summary>
@@ -101,18 +100,11 @@ namespace UnityEngine
 
         // Hooks other stand-in files implement (Input state, EventSystem, ...).
         static partial void ResetInput();
-        static partial void ResetOther();
         static partial void BeginFrameInput();
-        static partial void EndFrameInput();
 
         internal static void CallBeginFrameInput()
         {
             BeginFrameInput();
-        }
-
-        internal static void CallEndFrameInput()
-        {
-            EndFrameInput();
         }
 
         private static void DefaultLog(LogType type, string message)

@@ -101,19 +101,26 @@ namespace UnityEngine
             Debug.LogException(e, context);
         }
 
-        internal static void SendAssetMessage(ScriptableObject so, string name)
+        /// <summary>A new asset (ScriptableObject) gets Awake and OnEnable.</summary>
+        internal static void AwakeAsset(ScriptableObject so)
         {
-            Send(so, Find(so.GetType(), name));
+            Messages m = Get(so.GetType());
+            Send(so, m.Awake);
+            Send(so, m.OnEnable);
         }
 
-        internal static void Broadcast(string name, bool arg)
+        internal static void BroadcastPause(bool paused)
+        {
+            Broadcast(m => m.OnApplicationPause, new object[] { paused });
+        }
+
+        private static void Broadcast(Func<Messages, MethodInfo> pick, object[] args)
         {
             foreach (MonoBehaviour b in s_Registered.ToArray())
             {
                 if (b.m_Registered)
                 {
-                    Send(b, name == "OnApplicationPause" ? Get(b.GetType()).OnApplicationPause : Get(b.GetType()).OnApplicationQuit,
-                        name == "OnApplicationPause" ? new object[] { arg } : null);
+                    Send(b, pick(Get(b.GetType())), args);
                 }
             }
         }
@@ -125,6 +132,7 @@ namespace UnityEngine
             return go == null || go.m_Scene == null || SceneRuntime.Building != null || Suspend > 0;
         }
 
+        /// <summary>The behaviour joins the update lists (and Start, once) and gets OnEnable.</summary>
         private static void Register(MonoBehaviour b)
         {
             b.m_Registered = true;
@@ -134,12 +142,25 @@ namespace UnityEngine
             {
                 s_PendingStart.Add(b);
             }
+            Send(b, Get(b.GetType()).OnEnable);
         }
 
+        /// <summary>The behaviour leaves the update lists and gets OnDisable.</summary>
         private static void Unregister(MonoBehaviour b)
         {
             b.m_Registered = false;
             s_Registered.Remove(b);
+            Send(b, Get(b.GetType()).OnDisable);
+        }
+
+        /// <summary>The behaviour's object goes inactive or away: OnDisable if it was enabled, and its coroutines stop.</summary>
+        private static void Stop(MonoBehaviour b)
+        {
+            if (b.m_Registered)
+            {
+                Unregister(b);
+            }
+            StopAllCoroutines(b);
         }
 
         private static void ActivateBehaviour(MonoBehaviour b)
@@ -161,7 +182,6 @@ namespace UnityEngine
             if (b.m_Enabled && !b.m_Registered)
             {
                 Register(b);
-                Send(b, Get(b.GetType()).OnEnable);
             }
         }
 
@@ -183,12 +203,10 @@ namespace UnityEngine
             if (b.m_Enabled && !b.m_Registered)
             {
                 Register(b);
-                Send(b, Get(b.GetType()).OnEnable);
             }
             else if (!b.m_Enabled && b.m_Registered)
             {
                 Unregister(b);
-                Send(b, Get(b.GetType()).OnDisable);
             }
         }
 
@@ -240,12 +258,7 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour b in Behaviours(go, false))
             {
-                if (b.m_Registered)
-                {
-                    Unregister(b);
-                    Send(b, Get(b.GetType()).OnDisable);
-                }
-                StopAllCoroutines(b);
+                Stop(b);
             }
         }
 
@@ -323,7 +336,6 @@ namespace UnityEngine
                 ResumeCoroutines();
                 ForEach(m => m.LateUpdate);
                 ProcessDestroys();
-                Host.CallEndFrameInput();
             }
             finally
             {
@@ -612,8 +624,8 @@ namespace UnityEngine
                     c.m_Destroyed = true;
                     break;
                 case ScriptableObject so:
-                    SendAssetMessage(so, "OnDisable");
-                    SendAssetMessage(so, "OnDestroy");
+                    Send(so, Get(so.GetType()).OnDisable);
+                    Send(so, Get(so.GetType()).OnDestroy);
                     so.m_Destroyed = true;
                     break;
                 default:
@@ -624,12 +636,7 @@ namespace UnityEngine
 
         private static void Retire(MonoBehaviour b)
         {
-            if (b.m_Registered)
-            {
-                Unregister(b);
-                Send(b, Get(b.GetType()).OnDisable);
-            }
-            StopAllCoroutines(b);
+            Stop(b);
             if (b.m_Awoken && !b.m_Destroyed)
             {
                 Send(b, Get(b.GetType()).OnDestroy);
@@ -645,12 +652,7 @@ namespace UnityEngine
                 List<MonoBehaviour> list = Behaviours(go, false);
                 foreach (MonoBehaviour b in list)
                 {
-                    if (b.m_Registered)
-                    {
-                        Unregister(b);
-                        Send(b, Get(b.GetType()).OnDisable);
-                    }
-                    StopAllCoroutines(b);
+                    Stop(b);
                 }
                 foreach (MonoBehaviour b in list)
                 {
@@ -661,7 +663,12 @@ namespace UnityEngine
                 }
             }
             go.m_Transform.Detach();
-            foreach (GameObject g in all)
+            MarkDestroyed(all);
+        }
+
+        private static void MarkDestroyed(List<GameObject> objects)
+        {
+            foreach (GameObject g in objects)
             {
                 g.m_Destroyed = true;
                 foreach (Component c in g.m_Components)
@@ -693,7 +700,7 @@ namespace UnityEngine
                 return;
             }
             Host.QuitRequested = true;
-            Broadcast("OnApplicationQuit", false);
+            Broadcast(m => m.OnApplicationQuit, null);
             foreach (SceneData scene in new List<SceneData>(SceneRuntime.LoadedScenes()))
             {
                 foreach (GameObject root in scene.Roots.ToArray())
@@ -705,22 +712,7 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            foreach (SceneData scene in new List<SceneData>(SceneRuntime.LoadedScenes()))
-            {
-                foreach (GameObject root in scene.Roots.ToArray())
-                {
-                    List<GameObject> all = new List<GameObject>();
-                    SceneRuntime.Collect(root, all);
-                    foreach (GameObject g in all)
-                    {
-                        g.m_Destroyed = true;
-                        foreach (Component c in g.m_Components)
-                        {
-                            c.m_Destroyed = true;
-                        }
-                    }
-                }
-            }
+            MarkDestroyed(SceneRuntime.AllObjects());
             s_Registered.Clear();
             s_PendingStart.Clear();
             s_Coroutines.Clear();
@@ -737,19 +729,6 @@ namespace UnityEngine
 
         // ------------------------------------------------------------------ queries
 
-        private static IEnumerable<GameObject> AllLive()
-        {
-            List<GameObject> all = new List<GameObject>();
-            foreach (SceneData scene in SceneRuntime.LoadedScenes())
-            {
-                foreach (GameObject root in scene.Roots)
-                {
-                    SceneRuntime.Collect(root, all);
-                }
-            }
-            return all;
-        }
-
         internal static GameObject FindLive(string nameOrPath, bool activeOnly = false)
         {
             string first = nameOrPath.TrimStart('/');
@@ -761,7 +740,7 @@ namespace UnityEngine
                 first = first.Substring(0, slash);
             }
             GameObject fallback = null;
-            foreach (GameObject go in AllLive())
+            foreach (GameObject go in SceneRuntime.AllObjects())
             {
                 if (go.m_Name != first)
                 {
@@ -791,7 +770,7 @@ namespace UnityEngine
 
         internal static IEnumerable<Object> FindAllOfType(Type type, bool includeInactive)
         {
-            foreach (GameObject go in AllLive())
+            foreach (GameObject go in SceneRuntime.AllObjects())
             {
                 if (type == typeof(GameObject))
                 {

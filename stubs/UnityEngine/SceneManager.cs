@@ -147,11 +147,6 @@ namespace UnityEngine
             return Active;
         }
 
-        internal static SceneData SceneForReparentedRoot(GameObject go)
-        {
-            return go.m_Scene;
-        }
-
         internal static void SetSceneRecursive(GameObject go, SceneData scene)
         {
             if (go.m_Transform.m_Parent == null && scene != null && !scene.Roots.Contains(go))
@@ -253,16 +248,22 @@ namespace UnityEngine
                 Building = null;
             }
             scene.Loaded = true;
+            PlayerLoop.ActivateDeferred(AllObjects());
+            SceneManager.RaiseSceneLoaded(new Scene(scene), LoadSceneMode.Single);
+        }
+
+        /// <summary>Every object of every loaded scene (and DontDestroyOnLoad), parents first.</summary>
+        internal static List<GameObject> AllObjects()
+        {
             List<GameObject> all = new List<GameObject>();
-            foreach (SceneData loaded in LoadedScenes())
+            foreach (SceneData scene in LoadedScenes())
             {
-                foreach (GameObject root in loaded.Roots.ToArray())
+                foreach (GameObject root in scene.Roots)
                 {
                     Collect(root, all);
                 }
             }
-            PlayerLoop.ActivateDeferred(all);
-            SceneManager.RaiseSceneLoaded(new Scene(scene), LoadSceneMode.Single);
+            return all;
         }
 
         internal static void Collect(GameObject go, List<GameObject> list)

@@ -38,22 +38,29 @@ namespace UnityEngine
                 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
         }
 
+        /// <summary>Instance fields of a type that pass keep, base classes included (engine base classes excluded).</summary>
+        internal static List<FieldInfo> Fields(Type t, Func<FieldInfo, bool> keep)
+        {
+            List<FieldInfo> list = new List<FieldInfo>();
+            for (Type k = t; k != null && !IsEngineBase(k); k = k.BaseType)
+            {
+                foreach (FieldInfo f in k.GetFields(InstanceDeclared))
+                {
+                    if (keep(f))
+                    {
+                        list.Add(f);
+                    }
+                }
+            }
+            return list;
+        }
+
         /// <summary>Serialized fields of a type, base classes included (engine base classes excluded).</summary>
         internal static List<FieldInfo> SerializedFields(Type t)
         {
             if (!s_Fields.TryGetValue(t, out List<FieldInfo> list))
             {
-                list = new List<FieldInfo>();
-                for (Type k = t; k != null && !IsEngineBase(k); k = k.BaseType)
-                {
-                    foreach (FieldInfo f in k.GetFields(InstanceDeclared))
-                    {
-                        if (IsSerializedField(f))
-                        {
-                            list.Add(f);
-                        }
-                    }
-                }
+                list = Fields(t, IsSerializedField);
                 s_Fields[t] = list;
             }
             return list;
@@ -224,8 +231,7 @@ namespace UnityEngine
             AfterDeserialize(asset);
             if (asset is ScriptableObject so)
             {
-                PlayerLoop.SendAssetMessage(so, "Awake");
-                PlayerLoop.SendAssetMessage(so, "OnEnable");
+                PlayerLoop.AwakeAsset(so);
             }
         }
 
@@ -557,8 +563,7 @@ namespace UnityEngine
                     List<Type> sub = new List<Type>(chain) { ft };
                     FillNulls(so, null, depth + 1, 0, sub);
                     AfterDeserialize(so);
-                    PlayerLoop.SendAssetMessage(so, "Awake");
-                    PlayerLoop.SendAssetMessage(so, "OnEnable");
+                    PlayerLoop.AwakeAsset(so);
                     return so;
                 }
                 return null;

@@ -35,9 +35,7 @@ namespace UnityEngine
             {
                 m_Parent.m_Children[m_Parent.m_Children.IndexOf(other)] = this;
             }
-            m_LocalPosition = other.m_LocalPosition;
-            m_LocalRotation = other.m_LocalRotation;
-            m_LocalScale = other.m_LocalScale;
+            CopyPose(other);
         }
 
         internal virtual void CopyPose(Transform other)
@@ -227,7 +225,7 @@ namespace UnityEngine
             {
                 parent.m_Children.Add(this);
             }
-            SceneRuntime.SetSceneRecursive(gameObject, parent != null ? parent.gameObject.m_Scene : SceneRuntime.SceneForReparentedRoot(gameObject));
+            SceneRuntime.SetSceneRecursive(gameObject, parent != null ? parent.gameObject.m_Scene : gameObject.m_Scene);
 
             if (worldPositionStays)
             {
