@@ -10,8 +10,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>();
-        private readonly HashSet<string> m_Keywords = new HashSet<string>();
-        private Shader m_Shader;
         private int m_RenderQueue = -1;
 
         // Blank placeholder (missing art, a renderer without a material).
@@ -21,60 +19,39 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            m_Shader = shader;
             name = shader != null ? shader.name : "";
         }
 
-        // A copy of the source's shader and properties (a null source gives a blank material).
+        // A copy of the source's properties (a null source gives a blank material).
         public Material(Material source)
         {
             if (source is null) return;
-            m_Shader = source.m_Shader;
             m_RenderQueue = source.m_RenderQueue;
             foreach (var pair in source.m_Properties) m_Properties[pair.Key] = pair.Value is Array array ? array.Clone() : pair.Value;
-            foreach (string keyword in source.m_Keywords) m_Keywords.Add(keyword);
             name = source.name;
         }
 
-        public Shader shader { get => m_Shader; set => m_Shader = value; }
         public int renderQueue { get => m_RenderQueue < 0 ? 2000 : m_RenderQueue; set => m_RenderQueue = value; }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-
-        public bool HasProperty(string name) => m_Properties.ContainsKey(name);
 
         private T Get<T>(string name, T fallback) => m_Properties.TryGetValue(name, out object v) && v is T t ? t : fallback;
 
         public void SetColor(string name, Color value) => m_Properties[name] = value;
         public Color GetColor(string name) => Get(name, name == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f));
         public void SetFloat(string name, float value) => m_Properties[name] = value;
-        public float GetFloat(string name) => Get(name, 0f);
-        public void SetInt(string name, int value) => m_Properties[name] = (float)value;
-        public int GetInt(string name) => (int)Get(name, 0f);
         public void SetVector(string name, Vector4 value) => m_Properties[name] = value;
-        public Vector4 GetVector(string name) => Get(name, Vector4.zero);
-        public void SetMatrix(string name, Matrix4x4 value) => m_Properties[name] = value;
-        public Matrix4x4 GetMatrix(string name) => Get(name, Matrix4x4.identity);
         public void SetTexture(string name, Texture value) => m_Properties[name] = value;
         public void SetTexture(string name, RenderTexture value, RenderTextureSubElement element) => m_Properties[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public void SetTextureScale(string name, Vector2 value) => m_Properties[name + "_ST.scale"] = value;
         public Vector2 GetTextureScale(string name) => Get(name + "_ST.scale", Vector2.one);
-        public void SetTextureOffset(string name, Vector2 value) => m_Properties[name + "_ST.offset"] = value;
-        public Vector2 GetTextureOffset(string name) => Get(name + "_ST.offset", Vector2.zero);
         public void SetColorArray(string name, Color[] values) => m_Properties[name] = (Color[])values.Clone();
         public void SetColorArray(string name, List<Color> values) => m_Properties[name] = values.ToArray();
-        public Color[] GetColorArray(string name) => Get<Color[]>(name, null);
         public void SetFloatArray(string name, float[] values) => m_Properties[name] = (float[])values.Clone();
         public void SetFloatArray(string name, List<float> values) => m_Properties[name] = values.ToArray();
-        public float[] GetFloatArray(string name) => Get<float[]>(name, null);
-
-        public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
     }
 
     // ------------------------------------------------------------------------------------------------
@@ -83,7 +60,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
         private static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
-        private static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
 
         internal Shader()
         {
@@ -101,30 +77,10 @@ namespace UnityEngine
             return shader;
         }
 
-        public static int PropertyToID(string name)
-        {
-            if (!s_Ids.TryGetValue(name, out int id))
-            {
-                id = s_Ids.Count + 1;
-                s_Ids[name] = id;
-            }
-            return id;
-        }
-
-        private static T GetGlobal<T>(string name, T fallback) => s_Globals.TryGetValue(name, out object v) && v is T t ? t : fallback;
-
         public static void SetGlobalFloat(string name, float value) => s_Globals[name] = value;
-        public static float GetGlobalFloat(string name) => GetGlobal(name, 0f);
-        public static void SetGlobalInt(string name, int value) => s_Globals[name] = (float)value;
         public static void SetGlobalColor(string name, Color value) => s_Globals[name] = value;
-        public static Color GetGlobalColor(string name) => GetGlobal(name, new Color(0f, 0f, 0f, 0f));
-        public static void SetGlobalVector(string name, Vector4 value) => s_Globals[name] = value;
-        public static Vector4 GetGlobalVector(string name) => GetGlobal(name, Vector4.zero);
         public static void SetGlobalMatrix(string name, Matrix4x4 value) => s_Globals[name] = value;
-        public static Matrix4x4 GetGlobalMatrix(string name) => GetGlobal(name, Matrix4x4.identity);
-        public static void SetGlobalTexture(string name, Texture value) => s_Globals[name] = value;
         public static void SetGlobalTexture(string name, RenderTexture value, RenderTextureSubElement element) => s_Globals[name] = value;
-        public static Texture GetGlobalTexture(string name) => GetGlobal<Texture>(name, null);
 
         // Host side: forget global properties and shaders.
         internal static void ResetState()
@@ -185,10 +141,6 @@ namespace UnityEngine
             m_Bounds = b;
         }
 
-        public void RecalculateNormals()
-        {
-        }
-
         // Renderers without a mesh are taken as a unit cube, the usual tile and prop shape.
         internal static Bounds DefaultBounds => new Bounds(Vector3.zero, Vector3.one);
     }
@@ -213,33 +165,12 @@ namespace UnityEngine
         internal Texture2D()
         {
         }
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public enum RenderTextureFormat
     {
         ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
-        Shadowmap = 3,
-        RGB565 = 4,
-        ARGB4444 = 5,
-        ARGB1555 = 6,
-        Default = 7,
-        ARGB2101010 = 8,
-        DefaultHDR = 9,
         ARGB64 = 10,
-        ARGBFloat = 11,
-        RGFloat = 12,
-        RGHalf = 13,
-        RFloat = 14,
-        RHalf = 15,
-        R8 = 16
     }
 
     public sealed class RenderTexture : Texture

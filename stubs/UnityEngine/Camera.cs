@@ -1,22 +1,11 @@
 // Stands in for Unity's engine API: Camera (real projection maths from its Transform pose, nothing is
-// drawn), Screen, Resolution, FullScreenMode, QualitySettings and Light (state only).
+// drawn), Screen, Resolution, FullScreenMode, QualitySettings and Light.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
-    // ------------------------------------------------------------------------------------------------
-
     public sealed class Camera : Behaviour
     {
         [SerializeField] private bool m_Orthographic;
@@ -24,9 +13,6 @@ namespace UnityEngine
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
         [SerializeField] private float m_FarClipPlane = 1000f;
-        [SerializeField] private float m_Depth;
-        [SerializeField] private CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
-        [SerializeField] private Color m_BackgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         [SerializeField] private int m_CullingMask = -1;
         private RenderTexture m_TargetTexture;
         private float m_Aspect = -1f;
@@ -52,12 +38,6 @@ namespace UnityEngine
 
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
-        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
-        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
-        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
-        public float depth { get => m_Depth; set => m_Depth = value; }
-        public CameraClearFlags clearFlags { get => m_ClearFlags; set => m_ClearFlags = value; }
-        public Color backgroundColor { get => m_BackgroundColor; set => m_BackgroundColor = value; }
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
 
@@ -68,11 +48,6 @@ namespace UnityEngine
         {
             get { return m_Aspect > 0f ? m_Aspect : (float)pixelWidth / Math.Max(1, pixelHeight); }
             set { m_Aspect = value; }
-        }
-
-        public void ResetAspect()
-        {
-            m_Aspect = -1f;
         }
 
         public Matrix4x4 projectionMatrix
@@ -94,13 +69,8 @@ namespace UnityEngine
             }
         }
 
-        public void ResetProjectionMatrix()
-        {
-            m_HasProjection = false;
-        }
-
         // Camera space looks down -Z (OpenGL convention); the Transform's scale is ignored.
-        public Matrix4x4 worldToCameraMatrix => Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1f, 1f, -1f)).inverse;
+        public Matrix4x4 worldToCameraMatrix => cameraToWorldMatrix.inverse;
         public Matrix4x4 cameraToWorldMatrix => Matrix4x4.TRS(transform.position, transform.rotation, new Vector3(1f, 1f, -1f));
 
         // ------------------------------------------------------------------
@@ -139,7 +109,7 @@ namespace UnityEngine
         public Ray ViewportPointToRay(Vector3 position)
         {
             Vector3 origin = ViewportToWorldPoint(new Vector3(position.x, position.y, m_NearClipPlane));
-            Vector3 direction = m_Orthographic ? transform.rotation * Vector3.forward : origin - transform.position;
+            Vector3 direction = m_Orthographic ? transform.forward : origin - transform.position;
             return new Ray(origin, direction);
         }
 
@@ -150,11 +120,6 @@ namespace UnityEngine
         public void AddCommandBuffer(CameraEvent evt, CommandBuffer buffer)
         {
             m_CommandBuffers.Add(new KeyValuePair<CameraEvent, CommandBuffer>(evt, buffer));
-        }
-
-        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
-        {
-            m_CommandBuffers.RemoveAll(p => p.Key == evt && p.Value == buffer);
         }
     }
 
@@ -198,15 +163,7 @@ namespace UnityEngine
 
         public static int width => s_Width;
         public static int height => s_Height;
-        public static float dpi => 96f;
         public static Resolution[] resolutions => (Resolution[])s_Resolutions.Clone();
-        public static Resolution currentResolution => new Resolution { width = s_Width, height = s_Height, refreshRate = 60 };
-        public static Rect safeArea => new Rect(0f, 0f, s_Width, s_Height);
-        public static bool fullScreen
-        {
-            get { return s_Mode != FullScreenMode.Windowed; }
-            set { s_Mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        }
         public static FullScreenMode fullScreenMode { get => s_Mode; set => s_Mode = value; }
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
@@ -214,11 +171,6 @@ namespace UnityEngine
             s_Width = width;
             s_Height = height;
             s_Mode = fullscreenMode;
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
         }
 
         // Host side: back to 1920x1080 full-screen window.
@@ -235,7 +187,6 @@ namespace UnityEngine
         private static readonly string[] s_Names = { "Low", "Medium", "High" };
         private static int s_Level = 2;
 
-        public static string[] names => (string[])s_Names.Clone();
         public static int vSyncCount { get; set; } = 1;
         public static int antiAliasing { get; set; }
         public static float shadowDistance { get; set; } = 150f;
@@ -260,11 +211,6 @@ namespace UnityEngine
 
     public sealed class Light : Behaviour
     {
-        [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private float m_Intensity = 1f;
-
-        public Color color { get => m_Color; set => m_Color = value; }
-        public float intensity { get => m_Intensity; set => m_Intensity = value; }
     }
 
     // ------------------------------------------------------------------------------------------------

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         UseGlobal = 0,
         Ignore = 1,
-        Collide = 2
     }
 
     // ------------------------------------------------------------------------------------------------
@@ -20,13 +19,6 @@ namespace UnityEngine
         {
             { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
         };
-
-        private int m_Mask;
-
-        public int value { get => m_Mask; set => m_Mask = value; }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
         // The project's own layer names are not known here: each new name gets the next free user layer (8..31).
         public static int NameToLayer(string layerName)
@@ -41,26 +33,6 @@ namespace UnityEngine
                 s_Layers[layerName] = next;
                 return next;
             }
-        }
-
-        public static string LayerToName(int layer)
-        {
-            lock (s_Layers)
-            {
-                foreach (var pair in s_Layers) if (pair.Value == layer) return pair.Key;
-            }
-            return "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer >= 0) mask |= 1 << layer;
-            }
-            return mask;
         }
     }
 
@@ -85,9 +57,6 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
 
-        // World-space axis-aligned box around the collider.
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-
         // Distance along the (normalized) ray to the first entry point, or false.
         internal virtual bool IntersectRay(Ray ray, float maxDistance, out float distance, out Vector3 normal)
         {
@@ -95,25 +64,12 @@ namespace UnityEngine
             normal = Vector3.zero;
             return false;
         }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            if (!IntersectRay(ray, maxDistance, out float distance, out Vector3 normal)) return false;
-            hitInfo = new RaycastHit { collider = this, distance = distance, point = ray.GetPoint(distance), normal = normal };
-            return true;
-        }
     }
 
     public class BoxCollider : Collider
     {
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private Vector3 m_Size = Vector3.one;
-
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 size { get => m_Size; set => m_Size = value; }
-
-        public override Bounds bounds => Physics.TransformBounds(transform.localToWorldMatrix, new Bounds(m_Center, m_Size));
 
         internal override bool IntersectRay(Ray ray, float maxDistance, out float distance, out Vector3 normal)
         {
@@ -143,16 +99,9 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-            => Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
             => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(ray.origin, ray.direction, out _, maxDistance, layerMask);
 
         // Nearest hit among enabled colliders on active objects whose layer is in layerMask.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -173,27 +122,6 @@ namespace UnityEngine
             }
             return found;
         }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            var hits = new List<RaycastHit>();
-            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
-            {
-                if (collider == null || !collider.enabled || !collider.gameObject.activeInHierarchy) continue;
-                if ((layerMask & (1 << collider.gameObject.layer)) == 0) continue;
-                if (collider.IntersectRay(ray, maxDistance, out float distance, out Vector3 normal))
-                {
-                    hits.Add(new RaycastHit { collider = collider, distance = distance, point = ray.GetPoint(distance), normal = normal });
-                }
-            }
-            return hits.ToArray();
-        }
-
-        // ------------------------------------------------------------------
-        // Helpers shared with Bounds and the renderers.
-
-        internal static bool RayBox(Vector3 origin, Vector3 direction, Vector3 min, Vector3 max, out float tEnter, out float tExit)
-            => RayBox(origin, direction, min, max, out tEnter, out tExit, out _, out _);
 
         // Slab test; axis/sign name the face entered first.
         internal static bool RayBox(Vector3 origin, Vector3 direction, Vector3 min, Vector3 max, out float tEnter, out float tExit, out int axis, out float sign)

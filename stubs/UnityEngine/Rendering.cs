@@ -9,12 +9,9 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials;
         private bool m_Instanced;
         private MaterialPropertyBlock m_PropertyBlock;
-
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
         // A renderer always has a material, as in a real scene: a blank one when none was given.
         public Material sharedMaterial
@@ -32,12 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return m_Materials == null ? new Material[0] : (Material[])m_Materials.Clone(); }
-            set { m_Materials = value == null ? null : (Material[])value.Clone(); m_Instanced = false; }
-        }
-
         // The renderer's own copy of its material, made on first use.
         public Material material
         {
@@ -49,20 +40,6 @@ namespace UnityEngine
             set
             {
                 sharedMaterial = value;
-                m_Instanced = true;
-            }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                MakeInstances();
-                return (Material[])m_Materials.Clone();
-            }
-            set
-            {
-                sharedMaterials = value;
                 m_Instanced = true;
             }
         }
@@ -126,7 +103,6 @@ namespace UnityEngine
         private readonly Dictionary<int, float> m_BlendShapeWeights = new Dictionary<int, float>();
 
         public void SetBlendShapeWeight(int index, float value) => m_BlendShapeWeights[index] = value;
-        public float GetBlendShapeWeight(int index) => m_BlendShapeWeights.TryGetValue(index, out float v) ? v : 0f;
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -164,13 +140,6 @@ namespace UnityEngine
         {
             int n = Math.Min(positions.Length, m_Positions.Length);
             Array.Copy(positions, m_Positions, n);
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
         }
     }
 
@@ -230,13 +199,8 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>();
 
-        public bool isEmpty => m_Properties.Count == 0;
-
         public void SetColor(string name, Color value) => m_Properties[name] = value;
-        public Color GetColor(string name) => m_Properties.TryGetValue(name, out object v) && v is Color c ? c : new Color(0f, 0f, 0f, 0f);
         public void SetFloat(string name, float value) => m_Properties[name] = value;
-        public float GetFloat(string name) => m_Properties.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public void Clear() => m_Properties.Clear();
 
         internal void CopyFrom(MaterialPropertyBlock other)
         {
@@ -250,15 +214,19 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        private bool m_Playing;
         private Color m_StartColor = Color.white;
 
-        public bool isPlaying => m_Playing;
         public int particleCount { get; private set; }
         public MainModule main => new MainModule(this);
 
-        public void Play() => m_Playing = true;
-        public void Stop() => m_Playing = false;
+        public void Play()
+        {
+        }
+
+        public void Stop()
+        {
+        }
+
         public void Clear() => particleCount = 0;
         public void Emit(int count) => particleCount += count;
 
@@ -298,10 +266,6 @@ namespace UnityEngine
         private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
 
         public void SetBool(string name, bool value) => m_Parameters[name] = value;
-        public bool GetBool(string name) => m_Parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetFloat(string name, float value) => m_Parameters[name] = value;
-        public float GetFloat(string name) => m_Parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public void SetTrigger(string name) => m_Parameters[name] = true;
     }
 
     // ------------------------------------------------------------------------------------------------
@@ -309,17 +273,12 @@ namespace UnityEngine
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
-        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
         public static void DrawCube(Vector3 center, Vector3 size)
         {
         }
 
         public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-
-        public static void DrawLine(Vector3 from, Vector3 to)
         {
         }
     }
@@ -333,10 +292,6 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest)
-        {
-        }
-
         public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
         }
@@ -347,29 +302,19 @@ namespace UnityEngine.Rendering
 {
     public enum CameraEvent
     {
-        BeforeDepthTexture = 0,
-        AfterDepthTexture = 1,
-        BeforeForwardOpaque = 8,
         AfterForwardOpaque = 9,
-        BeforeImageEffects = 18,
-        AfterImageEffects = 19,
-        AfterEverything = 20
     }
 
     public enum BuiltinRenderTextureType
     {
         None = 0,
-        CurrentActive = 1,
         CameraTarget = 2,
-        Depth = 3
     }
 
     public enum RenderTextureSubElement
     {
         Color = 0,
         Depth = 1,
-        Stencil = 2,
-        Default = 3
     }
 
     public struct RenderTargetIdentifier
@@ -400,14 +345,12 @@ namespace UnityEngine.Rendering
         private readonly List<string> m_Commands = new List<string>();
 
         public string name { get; set; } = "";
-        public int sizeInBytes => m_Commands.Count;
 
         public void Blit(RenderTargetIdentifier source, RenderTargetIdentifier dest, Material mat)
         {
             m_Commands.Add("Blit " + source + " -> " + dest);
         }
 
-        public void Clear() => m_Commands.Clear();
         public void Release() => m_Commands.Clear();
         public void Dispose() => Release();
     }
@@ -418,10 +361,8 @@ namespace UnityEngine.Experimental.Rendering
     public enum GraphicsFormat
     {
         None = 0,
-        R8G8B8A8_UNorm = 8,
         R16_UNorm = 17,
         D16_UNorm = 90,
-        D24_UNorm_S8_UInt = 92
     }
 }
 
@@ -434,7 +375,6 @@ namespace UnityEngine.Rendering.PostProcessing
             None,
             FastApproximateAntialiasing,
             SubpixelMorphologicalAntialiasing,
-            TemporalAntialiasing
         }
 
         public Antialiasing antialiasingMode = Antialiasing.None;
@@ -448,10 +388,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         [SerializeField] private PostProcessProfile m_Profile;
 
-        public bool isGlobal = true;
-        public float weight = 1f;
-
         public PostProcessProfile profile { get => m_Profile; set => m_Profile = value; }
-        public PostProcessProfile sharedProfile { get => m_Profile; set => m_Profile = value; }
     }
 }
