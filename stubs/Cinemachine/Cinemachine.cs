@@ -9,11 +9,7 @@ namespace Cinemachine
     [System.Serializable]
     public struct LensSettings
     {
-        public float FieldOfView;
         public float OrthographicSize;
-        public float NearClipPlane;
-        public float FarClipPlane;
-        public float Dutch;
 
         /// <summary>Whether the output camera is orthographic (as in Cinemachine, the brain leaves the camera's mode alone).</summary>
         public bool Orthographic;
@@ -23,11 +19,7 @@ namespace Cinemachine
             get
             {
                 LensSettings lens = new LensSettings();
-                lens.FieldOfView = 40f;
                 lens.OrthographicSize = 10f;
-                lens.NearClipPlane = 0.1f;
-                lens.FarClipPlane = 5000f;
-                lens.Dutch = 0f;
                 return lens;
             }
         }
@@ -40,10 +32,7 @@ namespace Cinemachine
 
         public int m_Priority = 10;
 
-        public int Priority { get { return m_Priority; } set { m_Priority = value; } }
-        public string Name => name;
         public abstract Transform Follow { get; set; }
-        public abstract Transform LookAt { get; set; }
 
         public abstract LensSettings Lens { get; }
 
@@ -96,8 +85,6 @@ namespace Cinemachine
         public float m_XDamping = 1f;
         public float m_YDamping = 1f;
         public float m_ZDamping = 1f;
-        public float m_ScreenX = 0.5f;
-        public float m_ScreenY = 0.5f;
         public float m_CameraDistance = 10f;
     }
 
@@ -108,7 +95,6 @@ namespace Cinemachine
         public LensSettings m_Lens = LensSettings.Default;
 
         public override Transform Follow { get { return m_Follow; } set { m_Follow = value; } }
-        public override Transform LookAt { get { return m_LookAt; } set { m_LookAt = value; } }
         public override LensSettings Lens => m_Lens;
 
         /// <summary>
@@ -173,8 +159,6 @@ namespace Cinemachine
                 return m_OutputCamera;
             }
         }
-
-        public CinemachineVirtualCameraBase ActiveVirtualCamera => CinemachineVirtualCameraBase.FindLive();
 
         private void LateUpdate()
         {

@@ -66,7 +66,6 @@ namespace ClockStone
         private readonly Dictionary<string, float> m_CategoryVolumes = new Dictionary<string, float>();
         private readonly List<AudioObject> m_Playing = new List<AudioObject>();
         private AudioObject m_CurrentMusic;
-        private bool m_Paused;
 
         protected override void Awake()
         {
@@ -80,25 +79,15 @@ namespace ClockStone
         // ------------------------------------------------------------------
         public static AudioObject Play(string audioID)
         {
-            return Instance.PlayInternal(audioID, false, 1f);
-        }
-
-        public static AudioObject Play(string audioID, float volume)
-        {
-            return Instance.PlayInternal(audioID, false, volume);
+            return Instance.PlayInternal(audioID, false);
         }
 
         public static AudioObject PlayMusic(string audioID, float volume = 1f, float delay = 0f, float startTime = 0f)
         {
             AudioController controller = Instance;
             controller.StopMusicInternal();
-            controller.m_CurrentMusic = controller.PlayInternal(audioID, true, volume);
+            controller.m_CurrentMusic = controller.PlayInternal(audioID, true);
             return controller.m_CurrentMusic;
-        }
-
-        public static bool StopMusic()
-        {
-            return Instance.StopMusicInternal();
         }
 
         public static AudioObject GetCurrentMusic()
@@ -125,17 +114,6 @@ namespace ClockStone
             return stopped;
         }
 
-        public static void StopAll()
-        {
-            foreach (AudioObject audio in Instance.m_Playing.ToArray())
-            {
-                if (audio != null)
-                {
-                    audio.Stop();
-                }
-            }
-        }
-
         public static bool IsPlaying(string audioID)
         {
             foreach (AudioObject audio in Instance.m_Playing)
@@ -147,18 +125,6 @@ namespace ClockStone
             }
             return false;
         }
-
-        public static void PauseAll()
-        {
-            Instance.m_Paused = true;
-        }
-
-        public static void UnpauseAll()
-        {
-            Instance.m_Paused = false;
-        }
-
-        public static bool IsPaused => Instance.m_Paused;
 
         public static void SetCategoryVolume(string name, float volume)
         {
@@ -172,40 +138,26 @@ namespace ClockStone
             return Instance.m_CategoryVolumes.TryGetValue(name, out volume) ? volume : 1f;
         }
 
-        /// <summary>The AudioObjects now playing (for the start and tests).</summary>
-        public static IReadOnlyList<AudioObject> PlayingAudioObjects
-        {
-            get
-            {
-                AudioController controller = Instance;
-                controller.m_Playing.RemoveAll(a => a == null);
-                return controller.m_Playing.AsReadOnly();
-            }
-        }
-
         // ------------------------------------------------------------------
-        private AudioObject PlayInternal(string audioID, bool loop, float volume)
+        private AudioObject PlayInternal(string audioID, bool loop)
         {
             Debug.Log("[audio] play " + audioID);
             GameObject go = new GameObject("AudioObject:" + audioID);
             go.transform.SetParent(transform, false);
             AudioObject audio = go.AddComponent<AudioObject>();
-            audio.Setup(this, audioID, loop || LoopingAudioIDs.Contains(audioID), volume);
+            audio.Setup(this, audioID, loop || LoopingAudioIDs.Contains(audioID));
             m_Playing.RemoveAll(a => a == null);
             m_Playing.Add(audio);
             return audio;
         }
 
-        private bool StopMusicInternal()
+        private void StopMusicInternal()
         {
-            if (m_CurrentMusic == null)
+            if (m_CurrentMusic != null)
             {
-                m_CurrentMusic = null;
-                return false;
+                m_CurrentMusic.Stop();
             }
-            m_CurrentMusic.Stop();
             m_CurrentMusic = null;
-            return true;
         }
 
         internal void Remove(AudioObject audio)
@@ -233,26 +185,18 @@ namespace ClockStone
 
         public string audioID => m_AudioID;
         public float pitch { get; set; } = 1f;
-        public float volume { get; set; } = 1f;
-        public bool isLooping => m_Loop;
 
         /// <summary>ClockStone's perceptual volume curve is not reproduced: volumes pass through unchanged.</summary>
-        public static float TransformVolume(float volume)
-        {
-            return volume;
-        }
-
         public static float InverseTransformVolume(float volume)
         {
             return volume;
         }
 
-        internal void Setup(AudioController controller, string id, bool loop, float vol)
+        internal void Setup(AudioController controller, string id, bool loop)
         {
             m_Controller = controller;
             m_AudioID = id;
             m_Loop = loop;
-            volume = vol;
             m_Playing = true;
             m_TimeLeft = AudioController.DefaultClipLength;
         }
@@ -278,7 +222,7 @@ namespace ClockStone
 
         private void Update()
         {
-            if (m_Loop || !m_Playing || AudioController.IsPaused)
+            if (m_Loop || !m_Playing)
             {
                 return;
             }

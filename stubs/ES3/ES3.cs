@@ -33,20 +33,6 @@ public class ES3Settings
         }
     }
 
-    public ES3Settings(string path, ES3Settings settings)
-    {
-        if (settings != null)
-        {
-            location = settings.location;
-            directory = settings.directory;
-            this.path = settings.path;
-        }
-        if (path != null)
-        {
-            this.path = path;
-        }
-    }
-
     /// <summary>The file on disk: path as given when absolute, else under persistentDataPath.</summary>
     public string FullPath
     {
@@ -81,9 +67,6 @@ public static class ES3
     // ------------------------------------------------------------------
     // Save / Load
 
-    public static void Save<T>(string key, T value) { Save(key, value, new ES3Settings()); }
-    public static void Save<T>(string key, T value, string filePath) { Save(key, value, new ES3Settings(filePath)); }
-
     public static void Save<T>(string key, T value, ES3Settings settings)
     {
         Dictionary<string, ES3Store.Entry> data = ES3Store.Read(settings);
@@ -91,32 +74,11 @@ public static class ES3
         ES3Store.Write(settings, data);
     }
 
-    public static T Load<T>(string key) { return Load<T>(key, new ES3Settings()); }
-    public static T Load<T>(string key, string filePath) { return Load<T>(key, new ES3Settings(filePath)); }
-
-    public static T Load<T>(string key, ES3Settings settings)
-    {
-        return ES3Store.FromEntry<T>(ES3Store.Read(settings), key, settings);
-    }
-
-    public static T Load<T>(string key, T defaultValue, ES3Settings settings)
-    {
-        Dictionary<string, ES3Store.Entry> data = ES3Store.Read(settings);
-        return data.ContainsKey(key) ? ES3Store.FromEntry<T>(data, key, settings) : defaultValue;
-    }
-
     // ------------------------------------------------------------------
-    // Exists / Delete / Keys / Copy
+    // Exists / Delete / Copy
 
-    public static bool KeyExists(string key) { return KeyExists(key, new ES3Settings()); }
-    public static bool KeyExists(string key, string filePath) { return KeyExists(key, new ES3Settings(filePath)); }
     public static bool KeyExists(string key, ES3Settings settings) { return ES3Store.Read(settings).ContainsKey(key); }
 
-    public static bool FileExists() { return FileExists(new ES3Settings()); }
-    public static bool FileExists(string filePath) { return FileExists(new ES3Settings(filePath)); }
-    public static bool FileExists(ES3Settings settings) { return File.Exists(settings.FullPath); }
-
-    public static void DeleteFile() { DeleteFile(new ES3Settings()); }
     public static void DeleteFile(string filePath) { DeleteFile(new ES3Settings(filePath)); }
 
     public static void DeleteFile(ES3Settings settings)
@@ -126,22 +88,6 @@ public static class ES3
             File.Delete(settings.FullPath);
         }
     }
-
-    public static void DeleteKey(string key) { DeleteKey(key, new ES3Settings()); }
-    public static void DeleteKey(string key, string filePath) { DeleteKey(key, new ES3Settings(filePath)); }
-
-    public static void DeleteKey(string key, ES3Settings settings)
-    {
-        Dictionary<string, ES3Store.Entry> data = ES3Store.Read(settings);
-        if (data.Remove(key))
-        {
-            ES3Store.Write(settings, data);
-        }
-    }
-
-    public static string[] GetKeys() { return GetKeys(new ES3Settings()); }
-    public static string[] GetKeys(string filePath) { return GetKeys(new ES3Settings(filePath)); }
-    public static string[] GetKeys(ES3Settings settings) { return ES3Store.Read(settings).Keys.ToArray(); }
 
     public static void CopyFile(string oldFilePath, string newFilePath)
     {
@@ -166,16 +112,8 @@ public class ES3File
 
     private Dictionary<string, ES3Store.Entry> m_Cache;
 
-    public ES3File() : this(new ES3Settings(), true)
-    {
-    }
-
     /// <summary>Opens the file, loading what it holds; throws if it is not a readable store.</summary>
     public ES3File(string filePath) : this(new ES3Settings(filePath), true)
-    {
-    }
-
-    public ES3File(string filePath, ES3Settings settings) : this(new ES3Settings(filePath, settings), true)
     {
     }
 
@@ -199,38 +137,13 @@ public class ES3File
         return ES3Store.FromEntry<T>(m_Cache, key, settings);
     }
 
-    public T Load<T>(string key, T defaultValue)
-    {
-        return m_Cache.ContainsKey(key) ? ES3Store.FromEntry<T>(m_Cache, key, settings) : defaultValue;
-    }
-
-    public bool KeyExists(string key)
-    {
-        return m_Cache.ContainsKey(key);
-    }
-
     public string[] GetKeys()
     {
         return m_Cache.Keys.ToArray();
     }
 
-    public void DeleteKey(string key)
-    {
-        m_Cache.Remove(key);
-    }
-
-    public void Clear()
-    {
-        m_Cache.Clear();
-    }
-
     /// <summary>Writes the in-memory copy to the file (an empty copy deletes the file).</summary>
     public void Sync()
-    {
-        Sync(settings);
-    }
-
-    public void Sync(ES3Settings settings)
     {
         if (m_Cache.Count == 0)
         {
@@ -246,20 +159,10 @@ public class ES3File
         return Encoding.UTF8.GetBytes(ES3Store.Serialize(m_Cache));
     }
 
-    public string LoadRawString()
-    {
-        return ES3Store.Serialize(m_Cache);
-    }
-
     /// <summary>Replaces the in-memory copy with the store held in bytes (Sync writes it).</summary>
     public void SaveRaw(byte[] bytes, ES3Settings settings = null)
     {
         m_Cache = ES3Store.Parse(Encoding.UTF8.GetString(bytes), (settings ?? this.settings).path);
-    }
-
-    public void SaveRaw(string str, ES3Settings settings = null)
-    {
-        m_Cache = ES3Store.Parse(str, (settings ?? this.settings).path);
     }
 }
 
@@ -309,14 +212,41 @@ internal static class ES3Store
         return entry.Value.ToObject<T>(s_Serializer);
     }
 
+    // Each file's entries as last read or written, with the file's time and length then: the
+    // game reads its files again and again, and an unchanged file is not read and parsed anew.
+    private sealed class Known
+    {
+        public DateTime Time;
+        public long Length;
+        public Dictionary<string, Entry> Data;
+    }
+
+    private static readonly Dictionary<string, Known> s_Known = new Dictionary<string, Known>();
+
+    /// <summary>A copy of the file's entries (the caller may change it).</summary>
     public static Dictionary<string, Entry> Read(ES3Settings settings)
     {
-        string path = settings.FullPath;
-        if (!File.Exists(path))
+        FileInfo file = new FileInfo(settings.FullPath);
+        if (!file.Exists)
         {
             return new Dictionary<string, Entry>();
         }
-        return Parse(File.ReadAllText(path), settings.path);
+        Known known;
+        if (!s_Known.TryGetValue(file.FullName, out known) || known.Time != file.LastWriteTimeUtc || known.Length != file.Length)
+        {
+            known = Remember(file, Parse(File.ReadAllText(file.FullName), settings.path));
+        }
+        return new Dictionary<string, Entry>(known.Data);
+    }
+
+    private static Known Remember(FileInfo file, Dictionary<string, Entry> data)
+    {
+        Known known = new Known();
+        known.Time = file.LastWriteTimeUtc;
+        known.Length = file.Length;
+        known.Data = data;
+        s_Known[file.FullName] = known;
+        return known;
     }
 
     public static Dictionary<string, Entry> Parse(string text, string name)
@@ -381,5 +311,6 @@ internal static class ES3Store
             System.IO.Directory.CreateDirectory(dir);
         }
         File.WriteAllText(path, Serialize(data));
+        Remember(new FileInfo(path), new Dictionary<string, Entry>(data));
     }
 }

@@ -22,26 +22,15 @@ namespace MoreMountains.NiceVibrations
     public static class MMVibrationManager
     {
         private static readonly List<string> s_Played = new List<string>();
-        private static bool s_HapticsActive = true;
 
         /// <summary>Every haptic played, in order ("Success", "Continuous", "StopContinuous"...).</summary>
         public static IReadOnlyList<string> Played => s_Played;
 
         public static bool ContinuousActive { get; private set; }
 
-        public static void SetHapticsActive(bool status)
-        {
-            s_HapticsActive = status;
-        }
-
-        public static bool HapticsSupported()
-        {
-            return true;
-        }
-
         public static void Haptic(HapticTypes type, bool defaultToRegularVibrate = false, bool alsoRumble = false, MonoBehaviour coroutineSupport = null, int controllerID = -1)
         {
-            if (!s_HapticsActive || type == HapticTypes.None)
+            if (type == HapticTypes.None)
             {
                 return;
             }
@@ -50,10 +39,6 @@ namespace MoreMountains.NiceVibrations
 
         public static void ContinuousHaptic(float intensity, float sharpness, float duration, HapticTypes fallbackOldiOS = HapticTypes.None, MonoBehaviour mono = null, bool alsoRumble = false, int controllerID = -1, bool threaded = false)
         {
-            if (!s_HapticsActive)
-            {
-                return;
-            }
             ContinuousActive = true;
             Record("Continuous");
         }
@@ -71,7 +56,6 @@ namespace MoreMountains.NiceVibrations
         internal static void Reset()
         {
             s_Played.Clear();
-            s_HapticsActive = true;
             ContinuousActive = false;
         }
 

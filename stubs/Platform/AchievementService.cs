@@ -9,9 +9,6 @@ public static class AchievementService
 
     public static IReadOnlyList<string> Unlocked => s_Unlocked;
 
-    /// <summary>How often the platform's achievement screen was asked for.</summary>
-    public static int ShowCount { get; private set; }
-
     public static void Unlock(string id)
     {
         if (s_Unlocked.Contains(id))
@@ -29,13 +26,11 @@ public static class AchievementService
 
     public static void Show()
     {
-        ShowCount++;
         Debug.Log("[achievement] show");
     }
 
     internal static void Reset()
     {
         s_Unlocked.Clear();
-        ShowCount = 0;
     }
 }

@@ -1,6 +1,7 @@
-// Stands in for the Rewired input plug-in: ReInput, Player (buttons and axes by action id, map
-// enabling), ControllerType and the Rewired.Dev attribute on the generated RewiredConsts. No
-// device is read: the start drives it through Rewired.StubInput, edges are computed per frame.
+// Stands in for the Rewired input plug-in: ReInput, Player (buttons and axes by action id; map
+// enabling is taken and changes nothing), ControllerType and the Rewired.Dev attribute on the
+// generated RewiredConsts. No device is read: the start drives it through Rewired.StubInput,
+// edges are computed per frame.
 using System;
 using System.Collections.Generic;
 
@@ -19,7 +20,6 @@ namespace Rewired
         private static readonly PlayerHelper s_Players = new PlayerHelper();
         private static readonly ControllerHelper s_Controllers = new ControllerHelper();
 
-        public static bool isReady => true;
         public static PlayerHelper players => s_Players;
         public static ControllerHelper controllers => s_Controllers;
 
@@ -27,8 +27,6 @@ namespace Rewired
         public sealed class PlayerHelper
         {
             private readonly Dictionary<int, Player> m_Players = new Dictionary<int, Player>();
-
-            public int playerCount => 1;
 
             public Player GetPlayer(int playerId)
             {
@@ -87,14 +85,9 @@ namespace Rewired
 
             public sealed class MapHelper
             {
+                /// <summary>The input layout (which actions a category holds) is not here: no action is silenced.</summary>
                 public void SetMapsEnabled(bool state, int categoryId)
                 {
-                    StubInput.SetMapCategoryEnabled(categoryId, state);
-                }
-
-                public void SetAllMapsEnabled(bool state)
-                {
-                    StubInput.SetAllMapCategoriesEnabled(state);
                 }
             }
         }
@@ -103,15 +96,11 @@ namespace Rewired
     /// <summary>
     /// The start's side of the Rewired stand-in (player 0's actions). Button down/up edges last
     /// one frame. An action reads as pressed while its button is held or its axis is not zero.
-    /// Map categories are recorded; an action is silenced by a disabled category only when the
-    /// start has said which categories hold it (MapAction), since the input layout is not here.
     /// </summary>
     public static class StubInput
     {
         private static readonly UnityEngine.ButtonStates<int> s_Buttons = new UnityEngine.ButtonStates<int>();
         private static readonly Dictionary<int, float> s_Axes = new Dictionary<int, float>();
-        private static readonly Dictionary<int, bool> s_Categories = new Dictionary<int, bool>();
-        private static readonly Dictionary<int, int[]> s_ActionCategories = new Dictionary<int, int[]>();
 
         public static ControllerType ActiveController { get; private set; } = ControllerType.Mouse;
 
@@ -119,29 +108,6 @@ namespace Rewired
         public static void Release(int actionId) { s_Buttons.Set(actionId, false); }
         public static void SetAxis(int actionId, float value) { s_Axes[actionId] = value; }
         public static void SetActiveController(ControllerType type) { ActiveController = type; }
-
-        /// <summary>Names the map categories an action belongs to (otherwise it is always live).</summary>
-        public static void MapAction(int actionId, params int[] categoryIds) { s_ActionCategories[actionId] = categoryIds; }
-
-        /// <summary>Whether the player's maps of a category are enabled (all start enabled).</summary>
-        public static bool IsMapCategoryEnabled(int categoryId)
-        {
-            bool enabled;
-            return !s_Categories.TryGetValue(categoryId, out enabled) || enabled;
-        }
-
-        internal static void SetMapCategoryEnabled(int categoryId, bool enabled) { s_Categories[categoryId] = enabled; }
-
-        internal static void SetAllMapCategoriesEnabled(bool enabled)
-        {
-            foreach (int id in new List<int>(s_Categories.Keys))
-            {
-                s_Categories[id] = enabled;
-            }
-            s_AllDefault = enabled;
-        }
-
-        private static bool s_AllDefault = true;
 
         /// <summary>Called by the frame loop before Update: turns the set state into this frame's edges.</summary>
         public static void BeginFrame()
@@ -158,9 +124,6 @@ namespace Rewired
         {
             s_Buttons.Clear();
             s_Axes.Clear();
-            s_Categories.Clear();
-            s_ActionCategories.Clear();
-            s_AllDefault = true;
             ActiveController = ControllerType.Mouse;
             ReInput.players.Clear();
         }
@@ -169,54 +132,24 @@ namespace Rewired
         // Axis-driven presses are tracked under a separate key so they do not mix with Press/Release.
         private static int AxisKey(int actionId) { return ~actionId; }
 
-        private static bool IsLive(int actionId)
-        {
-            int[] categories;
-            if (!s_ActionCategories.TryGetValue(actionId, out categories))
-            {
-                return true;
-            }
-            foreach (int id in categories)
-            {
-                bool enabled;
-                if (s_Categories.TryGetValue(id, out enabled) ? enabled : s_AllDefault)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         internal static bool GetButton(int actionId)
         {
-            return IsLive(actionId) && (s_Buttons.Get(actionId) || s_Buttons.Get(AxisKey(actionId)));
+            return s_Buttons.Get(actionId) || s_Buttons.Get(AxisKey(actionId));
         }
 
         internal static bool GetButtonDown(int actionId)
         {
-            if (!IsLive(actionId))
-            {
-                return false;
-            }
             bool wasHeld = (s_Buttons.Get(actionId) && !s_Buttons.GetDown(actionId)) || (s_Buttons.Get(AxisKey(actionId)) && !s_Buttons.GetDown(AxisKey(actionId)));
             return !wasHeld && (s_Buttons.GetDown(actionId) || s_Buttons.GetDown(AxisKey(actionId)));
         }
 
         internal static bool GetButtonUp(int actionId)
         {
-            if (!IsLive(actionId))
-            {
-                return false;
-            }
             return !GetButton(actionId) && (s_Buttons.GetUp(actionId) || s_Buttons.GetUp(AxisKey(actionId)));
         }
 
         internal static float GetAxis(int actionId)
         {
-            if (!IsLive(actionId))
-            {
-                return 0f;
-            }
             float value;
             if (s_Axes.TryGetValue(actionId, out value) && value != 0f)
             {

@@ -18,7 +18,6 @@ namespace UnityEngine.EventSystems
     {
         private static EventSystem s_Current;
 
-        [SerializeField] private GameObject m_FirstSelected;
         [SerializeField] private int m_DragThreshold = 10;
 
         private GameObject m_CurrentSelected;
@@ -43,10 +42,7 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject currentSelectedGameObject => m_CurrentSelected;
-        public GameObject firstSelectedGameObject { get { return m_FirstSelected; } set { m_FirstSelected = value; } }
-        public bool alreadySelecting => m_SelectionGuard;
         public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
-        public bool sendNavigationEvents { get; set; } = true;
 
         protected virtual void OnEnable()
         {
@@ -59,11 +55,6 @@ namespace UnityEngine.EventSystems
             {
                 s_Current = null;
             }
-        }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            SetSelectedGameObject(selected, new BaseEventData(this));
         }
 
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
@@ -99,28 +90,10 @@ namespace UnityEngine.EventSystems
     }
 
     // ------------------------------------------------------------------
-    public abstract class AbstractEventData
+    public class BaseEventData
     {
-        protected bool m_Used;
-
-        public virtual bool used => m_Used;
-        public virtual void Reset() { m_Used = false; }
-        public virtual void Use() { m_Used = true; }
-    }
-
-    public class BaseEventData : AbstractEventData
-    {
-        private readonly EventSystem m_EventSystem;
-
         public BaseEventData(EventSystem eventSystem)
         {
-            m_EventSystem = eventSystem;
-        }
-
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-            set { m_EventSystem.SetSelectedGameObject(value, this); }
         }
     }
 
@@ -171,11 +144,6 @@ namespace UnityEngine.EventSystems
         {
             return delta.sqrMagnitude > 0f;
         }
-
-        public bool IsScrolling()
-        {
-            return scrollDelta.sqrMagnitude > 0f;
-        }
     }
 
     // ------------------------------------------------------------------
@@ -211,11 +179,9 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag((PointerEventData)d);
         public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag((PointerEventData)d);
         public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop((PointerEventData)d);
-        public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll((PointerEventData)d);
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
         public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-        public static EventFunction<ICancelHandler> cancelHandler { get; } = (h, d) => h.OnCancel(d);
 
         /// <summary>Calls every active and enabled T on the target; true when one was found.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler

@@ -107,12 +107,6 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.ExecuteHierarchy(target, new BaseEventData(EventSystem.current), ExecuteEvents.submitHandler);
         }
 
-        /// <summary>Makes target the EventSystem's selected object (deselect/select events).</summary>
-        public static void Select(GameObject target)
-        {
-            EventSystem.current.SetSelectedGameObject(target);
-        }
-
         // ------------------------------------------------------------------
         private static PointerEventData NewPress(int button)
         {

@@ -44,16 +44,6 @@ namespace UnityEngine.Events
         {
             return Listeners.ToArray();
         }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
-        }
-
-        public int GetPersistentEventCount()
-        {
-            return 0;
-        }
     }
 
     [Serializable]

@@ -15,27 +15,14 @@ namespace UnityEngine
         [SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] private Camera m_Camera;
         [SerializeField] private int m_SortingOrder;
-        [SerializeField] private bool m_OverrideSorting;
-        [SerializeField] private float m_PlaneDistance = 100f;
         private float m_ScaleFactor = 1f;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public Camera worldCamera { get { return m_Camera; } set { m_Camera = value; } }
         public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
-        public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
-        public float planeDistance { get { return m_PlaneDistance; } set { m_PlaneDistance = value; } }
 
         /// <summary>Set by a CanvasScaler on the same object (1 without one).</summary>
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
-
-        public bool isRootCanvas
-        {
-            get
-            {
-                Transform parent = transform.parent;
-                return parent == null || parent.GetComponentInParent<Canvas>() == null;
-            }
-        }
     }
 
     public sealed class CanvasGroup : Behaviour

@@ -105,8 +105,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private float m_Spacing;
 
-        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-
         /// <summary>The height of the stacked active children and the spacing between them.</summary>
         public float preferredHeight { get; private set; }
 

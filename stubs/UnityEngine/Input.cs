@@ -20,7 +20,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum CursorLockMode
@@ -111,7 +110,6 @@ namespace UnityEngine
         public bool GetDown(TKey key) { return m_Down.Contains(key); }
         public bool GetUp(TKey key) { return m_Up.Contains(key); }
         public bool Any => m_Prev.Count > 0;
-        public bool AnyDown => m_Down.Count > 0;
 
         public void Clear()
         {
@@ -145,15 +143,12 @@ namespace UnityEngine
         public void SetMouseButton(int button, bool held) { m_Mouse.Set(button, held); }
         public bool GetMouseButton(int button) { return m_Mouse.IsSet(button); }
         public void SetKey(KeyCode key, bool held) { m_Keys.Set(key, held); }
-        public bool GetKey(KeyCode key) { return m_Keys.IsSet(key); }
 
         /// <summary>Puts a finger down at, or moves it to, a screen position.</summary>
         public void SetTouch(int fingerId, Vector2 position) { m_Fingers[fingerId] = position; }
 
         /// <summary>Lifts a finger; the next frame reports it once as Ended.</summary>
         public void ReleaseTouch(int fingerId) { m_Fingers.Remove(fingerId); }
-
-        public void ReleaseAllTouches() { m_Fingers.Clear(); }
     }
 
     public static class Input
@@ -185,7 +180,6 @@ namespace UnityEngine
                 Touch touch = new Touch();
                 touch.fingerId = finger.Key;
                 touch.position = finger.Value;
-                touch.tapCount = 1;
                 Vector2 prev;
                 if (!s_PrevFingers.TryGetValue(finger.Key, out prev))
                 {
@@ -208,7 +202,6 @@ namespace UnityEngine
                     touch.fingerId = prev.Key;
                     touch.position = prev.Value;
                     touch.phase = TouchPhase.Ended;
-                    touch.tapCount = 1;
                     touches.Add(touch);
                 }
             }
@@ -231,7 +224,6 @@ namespace UnityEngine
         public static Vector3 mousePosition => s_MousePosition;
         public static Vector2 mouseScrollDelta => s_ScrollDelta;
         public static bool touchSupported => s_State.touchSupported;
-        public static bool mousePresent => true;
 
         public static bool GetMouseButton(int button) { return s_State.m_Mouse.Get(button); }
         public static bool GetMouseButtonDown(int button) { return s_State.m_Mouse.GetDown(button); }
@@ -239,10 +231,8 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return s_State.m_Keys.Get(key); }
         public static bool GetKeyDown(KeyCode key) { return s_State.m_Keys.GetDown(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_State.m_Keys.GetUp(key); }
 
         public static bool anyKey => s_State.m_Keys.Any || s_State.m_Mouse.Any;
-        public static bool anyKeyDown => s_State.m_Keys.AnyDown || s_State.m_Mouse.AnyDown;
 
         public static int touchCount => s_Touches.Length;
 
