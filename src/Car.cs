@@ -142,7 +142,7 @@ public class Car : CachedMonoBehaviour
         WrongOrder = false;
 
         Vector2Int start = Data.InitialPosition;
-        Transform.localPosition = new Vector3(start.x, 0f, -start.y);
+        Transform.localPosition = DirHelper.LogicToWorld(start);
         SetLogicDirection(DirHelper.GetLogicDirectionFromRotation(Data.InitialRotation), true);
         SetTile(m_Level.GetTile(start) as ARailTile, true);
         LastActionPosition = start;
@@ -260,8 +260,7 @@ public class Car : CachedMonoBehaviour
 
         CurrentTile.AssignCurrentCar(this);
 
-        ABarrierTile barrier = CurrentTile as ABarrierTile;
-        if (barrier != null && !barrier.IsOpen)
+        if (IsClosedBarrier(CurrentTile))
         {
             HandleCrash();
             return;

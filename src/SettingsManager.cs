@@ -47,7 +47,7 @@ public class SettingsManager : AppSettings
     private const int DEFAULT_GAME_UI_SCALE = 100;
     private static readonly Vector2 GAME_UI_REFERENCE_RESOLUTION = new Vector2(1920f, 1080f);
 
-    private const int MAX_VOLUME = 10;
+    public const int MAX_VOLUME = 10;
     private const int BATTERY_SAVER_FRAME_RATE = 30;
     private const int DEFAULT_FRAME_RATE = 60;
 

@@ -3,19 +3,17 @@ using UnityEngine;
 
 public class UISoundPanel : AUISettingsPanel
 {
-    private const int MAX_VOLUME = 10;
-
     [SerializeField] private UISettingsShuffle m_MusicShuffle;
     [SerializeField] private UISettingsShuffle m_SFXShuffle;
 
     protected override void HandleContentInitialization()
     {
         m_MusicShuffle.Initialize(m_Settings.MusicVolume.ToString());
-        SetShuffleState(m_MusicShuffle, m_Settings.MusicVolume, MAX_VOLUME, 0);
+        SetShuffleState(m_MusicShuffle, m_Settings.MusicVolume, SettingsManager.MAX_VOLUME, 0);
         m_Binder.Bind<int>(m_MusicShuffle.OnShuffleButtonClicked, HandleMusicVolumeChanged);
 
         m_SFXShuffle.Initialize(m_Settings.SFXVolume.ToString());
-        SetShuffleState(m_SFXShuffle, m_Settings.SFXVolume, MAX_VOLUME, 0);
+        SetShuffleState(m_SFXShuffle, m_Settings.SFXVolume, SettingsManager.MAX_VOLUME, 0);
         m_Binder.Bind<int>(m_SFXShuffle.OnShuffleButtonClicked, HandleSFXVolumeChanged);
     }
 
@@ -27,15 +25,15 @@ public class UISoundPanel : AUISettingsPanel
 
     private void HandleMusicVolumeChanged(int offset)
     {
-        m_Settings.MusicVolume = Mathf.Clamp(m_Settings.MusicVolume + offset, 0, MAX_VOLUME);
-        SetShuffleState(m_MusicShuffle, m_Settings.MusicVolume, MAX_VOLUME, 0);
+        m_Settings.MusicVolume += offset;
+        SetShuffleState(m_MusicShuffle, m_Settings.MusicVolume, SettingsManager.MAX_VOLUME, 0);
         m_MusicShuffle.SetValueText(m_Settings.MusicVolume.ToString());
     }
 
     private void HandleSFXVolumeChanged(int offset)
     {
-        m_Settings.SFXVolume = Mathf.Clamp(m_Settings.SFXVolume + offset, 0, MAX_VOLUME);
-        SetShuffleState(m_SFXShuffle, m_Settings.SFXVolume, MAX_VOLUME, 0);
+        m_Settings.SFXVolume += offset;
+        SetShuffleState(m_SFXShuffle, m_Settings.SFXVolume, SettingsManager.MAX_VOLUME, 0);
         m_SFXShuffle.SetValueText(m_Settings.SFXVolume.ToString());
     }
 }

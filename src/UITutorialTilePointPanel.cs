@@ -10,6 +10,6 @@ public class UITutorialTilePointPanel : AUITutorialPointPanel
     protected override Vector3 GetPosition()
     {
         ATile t_tile = m_LevelMgr.CurrentLevel.GetTile(m_TilePosition);
-        return t_tile != null ? t_tile.Transform.position : new Vector3(m_TilePosition.x, 0f, -m_TilePosition.y);
+        return t_tile != null ? t_tile.Transform.position : DirHelper.LogicToWorld(m_TilePosition);
     }
 }

@@ -13,8 +13,6 @@ namespace LanreTec
 		[System.NonSerialized]
 		private bool m_IsSpawned = false;
 
-		public bool IsSpawned => m_IsSpawned;
-
 		internal void SetPool(ComponentPool pool)
 		{
 			m_Pool = pool;
