@@ -2,7 +2,6 @@
 // scene 0 and runs frames while it reads the input script (a file or standard input, one command
 // a line; see README.md).
 using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -35,18 +35,18 @@ namespace Start
                     Frames(Int(parts, 1));
                     break;
                 case "press":
-                    StubInputs.SetButton(Action(parts, 1), true);
+                    Rewired.StubInput.Press(Action(parts, 1));
                     m_Pressed.Add(Action(parts, 1));
                     Frames(1);
                     break;
                 case "hold":
-                    StubInputs.SetButton(Action(parts, 1), true);
+                    Rewired.StubInput.Press(Action(parts, 1));
                     break;
                 case "release":
-                    StubInputs.SetButton(Action(parts, 1), false);
+                    Rewired.StubInput.Release(Action(parts, 1));
                     break;
                 case "axis":
-                    StubInputs.SetAxis(Action(parts, 1), Float(parts, 2));
+                    Rewired.StubInput.SetAxis(Action(parts, 1), Float(parts, 2));
                     break;
                 case "device":
                     Device(Arg(parts, 1));
@@ -61,10 +61,10 @@ namespace Start
                     StubInputs.SetMouseButton(Int(parts, 1), false, m_Touch);
                     break;
                 case "scroll":
-                    StubInputs.SetScroll(Float(parts, 1));
+                    Host.Input.mouseScrollDelta = new Vector2(0f, Float(parts, 1));
                     break;
                 case "key":
-                    StubInputs.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(parts, 1), true), Arg(parts, 2).ToLowerInvariant() == "down");
+                    Host.Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), Arg(parts, 1), true), Arg(parts, 2).ToLowerInvariant() == "down");
                     break;
                 case "mouseat":
                     MouseAtWorld(new Vector3(Float(parts, 1), 0f, Float(parts, 2)));
@@ -74,7 +74,7 @@ namespace Start
                     MouseAtWorld(new Vector3(Float(parts, 1), 0f, -Float(parts, 2)));
                     break;
                 case "click":
-                    StubInputs.Click(UI(rest));
+                    StubEvents.PointerClick(UI(rest));
                     break;
                 case "pointerdown":
                     StubEvents.PointerDown(UI(rest));
@@ -83,16 +83,16 @@ namespace Start
                     StubEvents.PointerUp(UI(rest));
                     break;
                 case "hover":
-                    StubInputs.Hover(UI(rest), true);
+                    StubEvents.PointerEnter(UI(rest));
                     break;
                 case "unhover":
-                    StubInputs.Hover(UI(rest), false);
+                    StubEvents.PointerExit(UI(rest));
                     break;
                 case "drag":
                     StubInputs.Drag(UI(parts[1]), new Vector2(Float(parts, 2), Float(parts, 3)));
                     break;
                 case "submit":
-                    StubInputs.Submit(UI(rest));
+                    StubEvents.Submit(UI(rest));
                     break;
                 case "dump":
                     Console.Out.Write(Host.DumpScene());
@@ -117,7 +117,7 @@ namespace Start
                 {
                     foreach (int action in m_Pressed)
                     {
-                        StubInputs.SetButton(action, false);
+                        Rewired.StubInput.Release(action);
                     }
                     m_Pressed.Clear();
                 }
@@ -214,23 +214,6 @@ namespace Start
     {
         private const int DRAG_STEPS = 5;
 
-        public static void SetButton(int action, bool held)
-        {
-            if (held)
-            {
-                Rewired.StubInput.Press(action);
-            }
-            else
-            {
-                Rewired.StubInput.Release(action);
-            }
-        }
-
-        public static void SetAxis(int action, float value)
-        {
-            Rewired.StubInput.SetAxis(action, value);
-        }
-
         public static void SetController(Rewired.ControllerType type)
         {
             Rewired.StubInput.SetActiveController(type);
@@ -265,44 +248,12 @@ namespace Start
             }
         }
 
-        public static void SetScroll(float dy)
-        {
-            Host.Input.mouseScrollDelta = new Vector2(0f, dy);
-        }
-
-        public static void SetKey(KeyCode key, bool held)
-        {
-            Host.Input.SetKey(key, held);
-        }
-
-        public static void Click(GameObject target)
-        {
-            StubEvents.PointerClick(target);
-        }
-
-        public static void Hover(GameObject target, bool enter)
-        {
-            if (enter)
-            {
-                StubEvents.PointerEnter(target);
-            }
-            else
-            {
-                StubEvents.PointerExit(target);
-            }
-        }
-
         public static void Drag(GameObject target, Vector2 delta)
         {
             Vector3 p = Host.Input.mousePosition;
             Vector2 from = new Vector2(p.x, p.y);
             StubEvents.Drag(target, from, from + delta, DRAG_STEPS);
             Host.Input.mousePosition = new Vector3(from.x + delta.x, from.y + delta.y, 0f);
-        }
-
-        public static void Submit(GameObject target)
-        {
-            StubEvents.Submit(target);
         }
     }
 }

@@ -243,12 +243,10 @@ public class SettingsJobTests
         Assert.Equal(string.Empty, App.Save.LoadUserInput(first));
         Press(CANCEL, 2);
         FieldInfo unlocked = typeof(UILevelButton).GetField("m_IsUnlocked", BindingFlags.Instance | BindingFlags.NonPublic);
-        Transform buttons = Host.Find("LevelButtons").transform;
         int locked = 0;
-        for (int i = 0; i < buttons.childCount; i++)
+        foreach (UILevelButton button in Children<UILevelButton>("LevelButtons"))
         {
-            UILevelButton button = buttons.GetChild(i).GetComponent<UILevelButton>();
-            if (button != null && button.Level != first)
+            if (button.Level != first)
             {
                 locked += (bool)unlocked.GetValue(button) ? 0 : 1;
                 Assert.False((bool)unlocked.GetValue(button));

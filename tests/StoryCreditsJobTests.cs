@@ -41,14 +41,6 @@ public class StoryCreditsJobTests
 
     private static readonly string[] BothWorlds = { "0:0", "0:1", "0:2", "1:0", "1:1", "1:2" };
 
-    /// <summary>The pointer to the screen point of grid cell (x, y), as the script's mousetile.</summary>
-    private static void MouseTile(int x, int y)
-    {
-        Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(x, 0f, -y));
-        Host.Input.mousePosition = new Vector3(p.x, p.y, 0f);
-        Host.RunFrames(5);
-    }
-
     // ----------------------------------------------------------------------
     [Fact]
     public void Job29_PostcardsFromTheMap_MoveAmongCompletedWorldsByActionButtonAndSwipe_ExitToTheMenu()
@@ -82,14 +74,8 @@ public class StoryCreditsJobTests
         Boot(SaveWithCompleted(null, "0:0", "0:1", "0:2", "1:0", "1:1"));
         Click("2-3", 200);
         StubInput.SetActiveController(ControllerType.Mouse);
-        MouseTile(3, 1);
-        Host.Input.SetMouseButton(0, true);
-        MouseTile(4, 1);
-        MouseTile(4, 2);
-        MouseTile(4, 3);
-        MouseTile(5, 3);
-        Host.Input.SetMouseButton(0, false);
-        Host.RunFrames(5);
+        Run("mousetile 3 1", "frames 5", "mousedown 0", "mousetile 4 1", "frames 5", "mousetile 4 2", "frames 5",
+            "mousetile 4 3", "frames 5", "mousetile 5 3", "frames 5", "mouseup 0", "frames 5");
         Press(RewiredConsts.Action.GAME_B_EXECUTE, 900);
 
         Assert.Equal("story", Scene);
