@@ -18,7 +18,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-[CreateAssetMenu(fileName = "NewLevel", menuName = "TrainConnector/New Level", order = 2)]
 public class LevelData : ScriptableObject
 {
     public string LevelStructure = string.Empty;

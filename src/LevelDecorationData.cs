@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-[CreateAssetMenu(fileName = "NewLevelDecoration", menuName = "TrainConnector/New Level Decoration", order = 3)]
 public class LevelDecorationData : ScriptableObject
 {
     public Vector3 FloorPosition;

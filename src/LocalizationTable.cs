@@ -5,7 +5,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-[CreateAssetMenu(fileName = "NewLocalizationTable", menuName = "TrainConnector/New Localization Table", order = 12)]
 public class LocalizationTable : ScriptableObject
 {
     public List<LocalizationEntry> Entries = new List<LocalizationEntry>();

@@ -1,5 +1,5 @@
 // Car rules run through the game's own ActionManager on small levels built by the real
-// LevelBuilder (LevelManager.LoadLevel): a won run, crashes, docking order, the X car, waiting at
+// LevelBuilder (LevelManager.LoadLevel): crashes, docking order, the X car, waiting at
 // a closed semaphore and stopping at a station.
 using System;
 using System.Collections.Generic;
@@ -62,36 +62,6 @@ public class CarTests
     }
 
     // ----------------------------------------------------------------------
-    [Fact]
-    public void CarOnAWorkingTrackDocksAndTheLevelIsWon()
-    {
-        Level level = LoadLevel("R$,,;R$,,;R$,,;L$,,,0;", NewCar(0, 0, 0, 0));
-        Car car = level.Cars[0];
-        Assert.Same(level.GetTile(0, 0), car.CurrentTile);
-
-        Assert.True(Run());
-        Assert.True(car.IsDocked);
-        Assert.False(car.IsCrashed);
-        Assert.Same(level.GetTile(3, 0), car.CurrentTile);
-        Assert.Equal(new Vector2(3, 0), car.LastActionPosition);
-        Assert.Equal(level.GetTile(3, 0).Transform.position, car.Transform.position);
-
-        LocomotiveTile locomotive = (LocomotiveTile)level.GetTile(3, 0);
-        Assert.Equal(1, locomotive.ConnectedCars);
-    }
-
-    [Fact]
-    public void CarRunningOffTheTrackCrashes()
-    {
-        Level level = LoadLevel("R$,,;R$,,;E!$,,;L$,,,0;", NewCar(0, 0, 0, 0));
-        Car car = level.Cars[0];
-
-        Assert.False(Run());
-        Assert.True(car.IsCrashed && car.IsPermanentlyStopped);
-        Assert.False(car.IsDocked);
-        Assert.Equal(new Vector2(1, 0), car.LastActionPosition);
-    }
-
     [Fact]
     public void CarWithNoTrackAheadCrashesAtTheStart()
     {

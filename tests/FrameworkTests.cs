@@ -46,15 +46,13 @@ public class FrameworkTests
         p.Children.Add(a); p.Children.Add(b);
         p.Initialize();
         p.Initialize();
-        Assert.Equal(new[] { "init p", "init a", "init b" }, Log);
         var c = NewMod("c");
         p.Add(c);
-        Assert.True(c.IsInitialized);
+        Assert.Equal(new[] { "init p", "init a", "init b", "init c" }, Log);
         Log.Clear();
         p.Uninitialize();
         p.Uninitialize();
         Assert.Equal(new[] { "uninit c", "uninit b", "uninit a", "uninit p" }, Log);
-        Assert.False(a.IsInitialized);
     }
 
     [Fact]

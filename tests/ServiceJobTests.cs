@@ -60,6 +60,16 @@ public class ServiceJobTests
         Run("press GAME_B_SEMAPHORE", "frames 5", "mousetile " + cell, "frames 5", "mousedown 0", "frames 5", "mouseup 0", "frames 5");
     }
 
+    /// <summary>Lays level 1-3's rails and semaphore and runs it.</summary>
+    private void SolveLevel13()
+    {
+        Drag("3 2");
+        Drag("4 1");
+        Drag("2 1");
+        PlaceSemaphore("2 1");
+        Execute();
+    }
+
     // ----------------------------------------------------------------------
     [Fact]
     public void Job32_WinningAWorldItsBonusAndTheCreditsLevel_ReportTheirAchievements()
@@ -73,11 +83,7 @@ public class ServiceJobTests
         Assert.False(AchievementService.IsUnlocked("ACH_WORLD_World1"));
 
         Run("click 1-3", "frames 150");
-        Drag("3 2");
-        Drag("4 1");
-        Drag("2 1");
-        PlaceSemaphore("2 1");
-        Execute();
+        SolveLevel13();
         Assert.Equal("story", SceneManager.GetActiveScene().name);
         Assert.True(AchievementService.IsUnlocked("ACH_WORLD_World1"));
 
@@ -135,11 +141,7 @@ public class ServiceJobTests
         Drag("3 1");
         Execute();
         Run("click 1-3", "frames 150");
-        Drag("3 2");
-        Drag("4 1");
-        Drag("2 1");
-        PlaceSemaphore("2 1");
-        Execute();
+        SolveLevel13();
         Run("press STORY_EXIT_TO_MENU", "frames 200", "click 2-2", "frames 150");
         Drag("2 1");
         Drag("4 1");

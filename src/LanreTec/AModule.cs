@@ -19,8 +19,6 @@ namespace LanreTec
 		[System.NonSerialized]
 		private bool m_IsInitialized = false;
 
-		public bool IsInitialized => m_IsInitialized;
-
 		// ----------------------------------------------------------------------
 		public void Initialize()
 		{
