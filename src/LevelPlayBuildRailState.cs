@@ -438,7 +438,7 @@ public class LevelPlayBuildRailState : AGameState
         {
             m_LevelMgr.UndoMgr.PushTileData(rail, true);
 
-            rail.ToggleTripleLeftTurn();
+            rail.ToggleTripleLeftTurn(true);
             ASISingleton<AppManager>.Instance.Vibrations.TripleRailDirChangeVibration();
 
             m_LevelMgr.MarkPlayerInteractionFinished();

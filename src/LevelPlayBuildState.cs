@@ -172,6 +172,7 @@ public class LevelPlayBuildState : AGameState
             
             m_DebugPanel.PrevLvlDebug.SetVisibility(true, false, true);
             m_DebugPanel.NextLvlDebug.SetVisibility(true, false, true);
+            m_DebugPanel.BonusToggle.onValueChanged.RemoveListener(HandleBonusToggleChanged);
         }
         m_ActionManager.ResetActionManager();
     }

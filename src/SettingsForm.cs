@@ -1,7 +1,8 @@
 /*
  * The settings window: the five category buttons, each holding its panel, the close and category
  * arrow buttons, the navigation controller and the clear-save confirm panel. Initialize sets the
- * buttons and panels up once, hides the confirm panel, and starts on the first category.
+ * buttons and panels up once, hides the confirm panel, and on each open shows the display settings
+ * held and starts on the first category.
  */
 using System.Collections.Generic;
 using LanreTec;
@@ -71,6 +72,9 @@ public class SettingsForm : MonoBehaviour
             m_IsContentInitialized = true;
         }
 
+        // Leaving drops a resolution or window mode not applied (SettingsManager.ResetVisuals), so
+        // each open shows the ones the settings hold.
+        ((UIDisplayPanel)DisplayPanel).ShowCurrentDisplay();
         CurrentCategory = m_Categories[0];
     }
 }

@@ -107,6 +107,19 @@ public class UIDisplayPanel : AUISettingsPanel
         m_PanelButtons.Add(m_GameUIScaleShuffle);
     }
 
+    /// <summary>
+    /// Shows the resolution and window mode that the settings hold, with nothing left to apply.
+    /// </summary>
+    public void ShowCurrentDisplay()
+    {
+        if (m_Platform.IsDesktop)
+        {
+            HandleResolutionChange(0);
+            HandleWindowModeChanged(0);
+            m_ApplyChangesButton.DeactivateButton();
+        }
+    }
+
     private void HandleResolutionChange(int value)
     {
         Resolution t_current = m_Settings.Str2Res(m_Settings.Resolution);

@@ -102,7 +102,14 @@ public class BuildJobTests
         Assert.True(Rail(1, 0).CheckOpenDirections(Rail(0, 0)));
         Assert.Equal(ERailVariant.Triple, Rail(1, 1).RailVariant);
         bool left = Rail(1, 1).TripleLeftTurn;
-        Draw(1, 1); // a tap flips it
+        Draw(1, 1); // a tap flips it; undo takes the flip back
+        Assert.NotEqual(left, Rail(1, 1).TripleLeftTurn);
+        Run("press GAME_B_UNDO", "frames 3");
+        Assert.Equal(left, Rail(1, 1).TripleLeftTurn);
+        Draw(1, 1); // the flip is part of the build: kept after a run and in the saved build
+        Run("press GAME_B_EXECUTE", "frames 100", "press GAME_B_EXECUTE", "frames 100");
+        Assert.NotEqual(left, Rail(1, 1).TripleLeftTurn);
+        Run("press GAME_B_MENU", "frames 200", "click 1-2", "frames 200");
         Assert.NotEqual(left, Rail(1, 1).TripleLeftTurn);
 
         // Keyboard: the marker moves by steps; holding interact lays the last rail, then no more.

@@ -1,6 +1,7 @@
 // The main menu's jobs (issue 9, jobs 2-8), run through the start's own scene building: the saves
 // are made with the game's SaveManager, the input goes in as the start's script gives it.
 using System;
+using System.Linq;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -78,6 +79,8 @@ public class MenuJobTests
         UIWorldButton[] worlds = Children<UIWorldButton>("TopPanel");
         Assert.Equal(Color.cyan, worlds[0].transform.Find("m_Ring").GetComponent<Image>().color); // selected, unlocked
         Assert.Equal(Color.gray, worlds[1].transform.Find("m_Ring").GetComponent<Image>().color); // locked
+        Vector2[] places = Children<AUILevelSelectButton>("LevelButtons").Select(b => b.RectTransform.anchoredPosition).ToArray();
+        Assert.Equal(13, places.Distinct().Count()); // each level button and postcard has a place of its own
 
         // Keyboard: from the last played level right to the next ones, up to the bonus level.
         Assert.Equal("LVL_W1_L1", Marked);

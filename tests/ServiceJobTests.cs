@@ -237,7 +237,20 @@ public class ServiceJobTests
 
         Run("click m_NextLvlDebug", "frames 150");
         Assert.Equal("LVL_W1_L2", Level);
-        Run("click m_BonusToggle", "frames 2", "click m_NextLvlDebug", "frames 150");
+        Run("press GAME_B_EXECUTE", "frames 60", "press GAME_B_EXECUTE", "frames 60"); // a run, and building again
+        int clickSounds = 0;
+        Action<LogType, string> keep = Host.Log;
+        Host.Log = (type, message) => clickSounds += message == "[audio] play RegularButton" ? 1 : 0;
+        try
+        {
+            Run("click m_BonusToggle", "frames 2");
+        }
+        finally
+        {
+            Host.Log = keep;
+        }
+        Assert.Equal(1, clickSounds);
+        Run("click m_NextLvlDebug", "frames 150");
         Assert.Equal("LVL_W1_L2B", Level);
         Run("click m_NextLvlDebug", "frames 150");
         Assert.Equal("LVL_W1_L3", Level);

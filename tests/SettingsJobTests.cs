@@ -111,11 +111,18 @@ public class SettingsJobTests
         Assert.Equal("1600x900", Text("m_ResolutionShuffle/m_Value"));
         Assert.Equal("110%", Text("m_GameUIScaleShuffle/m_Value"));
         Assert.True(Active("m_VSync/m_DiabledMark"));
+        Assert.Equal("Off", Text("m_VSync/m_LocText"));
+        Click("m_ResolutionShuffle/m_LeftShuffleButton", 5); // dropped on closing without Apply
+        Click("SettingsForm/m_Close/m_Button", 5);
+        Click("TopLeftPanel/m_SettingsButton", 5);
+        Assert.Equal("1600x900", Text("m_ResolutionShuffle/m_Value"));
+        Assert.False(Host.Find("m_ApplyChangesButton").GetComponent<AUISettingsButton>().IsMainButtonActive);
         Click("SettingsForm/m_Close/m_Button", 5);
 
         Click("1-1", 120);
         Assert.Equal("game", SceneManager.GetActiveScene().name);
         Assert.Equal(1920f / 1.1f, Host.Find("GameUI").GetComponent<CanvasScaler>().referenceResolution.x, 1);
+        Assert.Equal(1600f * 1.1f / 1920f, Host.Find("GameUI").GetComponent<Canvas>().scaleFactor, 3);
         Assert.Equal(PostProcessLayer.Antialiasing.FastApproximateAntialiasing, Host.Find("Main Camera").GetComponent<PostProcessLayer>().antialiasingMode);
         Assert.Equal(0, Host.ExceptionCount);
     }
@@ -160,6 +167,7 @@ public class SettingsJobTests
         Assert.Equal(LocalizationCodes.POLISH, LocalizationManager.Language);
         Click("TopLeftPanel/m_SettingsButton", 5);
         Assert.NotEqual(english, Text("m_QualityShuffle/m_LocText"));
+        Assert.Equal("Wł.", Text("m_VSync/m_LocText"));
         Click("LanguageCategoryButton/m_Button", 5);
         Click("LanguagePanel/LanguageButton(Clone)/m_Button", 5); // the first: English
         Assert.Equal(english, Text("m_QualityShuffle/m_LocText"));

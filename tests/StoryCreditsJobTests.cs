@@ -100,6 +100,7 @@ public class StoryCreditsJobTests
         StubEvents.PointerDown(bigDog);
         Host.RunFrames(20);
         Assert.Same(story.BigDogPetFaceSprite, Postcard.BigDogFaceImage.sprite);
+        Assert.Contains("m_BigDogFaceImage [active] (-200, 0, 0) sprite=\"story_1_bigdogpetface\"", Host.DumpScene()); // what the start's dump shows
         Assert.True(AudioController.IsPlaying("Petting"));
         Assert.True(MMVibrationManager.ContinuousActive);
         StubEvents.PointerUp(bigDog);

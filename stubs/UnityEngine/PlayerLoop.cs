@@ -794,7 +794,22 @@ namespace UnityEngine
             }
         }
 
-        private static readonly Dictionary<Type, PropertyInfo> s_TextProps = new Dictionary<Type, PropertyInfo>();
+        private static readonly Dictionary<(Type, string), PropertyInfo> s_ShownProps = new Dictionary<(Type, string), PropertyInfo>();
+
+        /// <summary>The type's readable public property of that name that holds a string or a Sprite, or null.</summary>
+        private static PropertyInfo ShownProperty(Type type, string name)
+        {
+            if (!s_ShownProps.TryGetValue((type, name), out PropertyInfo prop))
+            {
+                prop = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+                if (prop != null && ((prop.PropertyType != typeof(string) && prop.PropertyType != typeof(Sprite)) || !prop.CanRead || prop.GetIndexParameters().Length > 0))
+                {
+                    prop = null;
+                }
+                s_ShownProps[(type, name)] = prop;
+            }
+            return prop;
+        }
 
         internal static string Dump()
         {
@@ -818,29 +833,24 @@ namespace UnityEngine
             sb.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.##}, {1:0.##}, {2:0.##})", p.x, p.y, p.z));
             foreach (Component c in go.m_Components)
             {
-                Type t = c.GetType();
-                if (!s_TextProps.TryGetValue(t, out PropertyInfo prop))
+                // A component's text and sprite, as the screen would show them.
+                foreach (string name in new[] { "text", "sprite" })
                 {
-                    prop = t.GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
-                    if (prop != null && (prop.PropertyType != typeof(string) || !prop.CanRead || prop.GetIndexParameters().Length > 0))
-                    {
-                        prop = null;
-                    }
-                    s_TextProps[t] = prop;
-                }
-                if (prop != null)
-                {
-                    string text = null;
+                    object value = null;
                     try
                     {
-                        text = (string)prop.GetValue(c);
+                        value = ShownProperty(c.GetType(), name)?.GetValue(c);
                     }
                     catch (Exception)
                     {
                     }
-                    if (text != null)
+                    if (value is string text)
                     {
                         sb.Append(" text=\"").Append(text.Replace("\n", "\\n")).Append('"');
+                    }
+                    else if (value is Sprite sprite && sprite != null)
+                    {
+                        sb.Append(" sprite=\"").Append(sprite.name).Append('"');
                     }
                 }
             }
