@@ -10,7 +10,6 @@ namespace MoreMountains.NiceVibrations
         Selection,
         Success,
         Warning,
-        Failure,
         LightImpact,
         MediumImpact,
         HeavyImpact,

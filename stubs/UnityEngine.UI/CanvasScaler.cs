@@ -10,8 +10,7 @@ namespace UnityEngine.UI
         public enum ScaleMode
         {
             ConstantPixelSize = 0,
-            ScaleWithScreenSize = 1,
-            ConstantPhysicalSize = 2
+            ScaleWithScreenSize = 1
         }
 
         public enum ScreenMatchMode
