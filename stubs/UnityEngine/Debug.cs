@@ -23,10 +23,7 @@ namespace UnityEngine
         public static void Log(object message) => Host.Log(LogType.Log, Text(message));
         public static void Log(object message, Object context) => Host.Log(LogType.Log, Text(message));
         public static void LogWarning(object message) => Host.Log(LogType.Warning, Text(message));
-        public static void LogWarning(object message, Object context) => Host.Log(LogType.Warning, Text(message));
         public static void LogError(object message) => Host.Log(LogType.Error, Text(message));
-        public static void LogError(object message, Object context) => Host.Log(LogType.Error, Text(message));
-        public static void LogException(Exception exception) => Host.Log(LogType.Exception, exception.ToString());
         public static void LogException(Exception exception, Object context) => Host.Log(LogType.Exception, exception.ToString());
 
     }

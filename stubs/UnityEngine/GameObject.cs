@@ -127,12 +127,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes<RequireComponent>(true))
             {
-                foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
                 {
-                    if (r != null && GetComponent(r) == null)
-                    {
-                        AddComponent(r);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             Component c = (Component)Activator.CreateInstance(type, true);
@@ -215,28 +212,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return GetComponentInParent<T>(false);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive)
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                GameObject go = t.gameObject;
-                if (includeInactive || go.activeInHierarchy)
-                {
-                    Component c = go.GetComponent(typeof(T));
-                    if (c != null)
-                    {
-                        return (T)(object)c;
-                    }
-                }
-            }
-            return default;
         }
 
         private void CollectOwn<T>(Type type, List<T> list)

@@ -80,12 +80,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to every active behaviour.</summary>
-        public static void Pause(bool paused)
-        {
-            PlayerLoop.BroadcastPause(paused);
-        }
-
         /// <summary>Finds a live GameObject (active or not) by name, or by an "A/B/C" path.</summary>
         public static GameObject Find(string nameOrPath)
         {

@@ -1,5 +1,5 @@
 // Stands in for Unity's player loop: message dispatch by reflection (Awake, OnEnable, Start,
-// FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause/Quit) honouring
+// FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit) honouring
 // [DefaultExecutionOrder], the coroutine scheduler, deferred destruction and the simulated clock.
 using System;
 using System.Collections;
@@ -14,7 +14,7 @@ namespace UnityEngine
     {
         private sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit, OnApplicationPause;
+            public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
             public int Order;
         }
 
@@ -58,7 +58,6 @@ namespace UnityEngine
                     OnDisable = Find(t, "OnDisable"),
                     OnDestroy = Find(t, "OnDestroy"),
                     OnApplicationQuit = Find(t, "OnApplicationQuit"),
-                    OnApplicationPause = Find(t, "OnApplicationPause", typeof(bool)),
                     Order = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0
                 };
                 s_Messages[t] = m;
@@ -107,11 +106,6 @@ namespace UnityEngine
             Messages m = Get(so.GetType());
             Send(so, m.Awake);
             Send(so, m.OnEnable);
-        }
-
-        internal static void BroadcastPause(bool paused)
-        {
-            Broadcast(m => m.OnApplicationPause, new object[] { paused });
         }
 
         private static void Broadcast(Func<Messages, MethodInfo> pick, object[] args)

@@ -594,15 +594,12 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in obj.GetType().GetCustomAttributes<RequireComponent>(true))
             {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (req.m_Type0 != null && ft.IsAssignableFrom(req.m_Type0))
                 {
-                    if (t != null && ft.IsAssignableFrom(t))
+                    Component c = owner.GetComponent(ft);
+                    if (c != null)
                     {
-                        Component c = owner.GetComponent(ft);
-                        if (c != null)
-                        {
-                            return c;
-                        }
+                        return c;
                     }
                 }
             }
