@@ -90,7 +90,6 @@ namespace Cinemachine
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
     {
-        public Transform m_LookAt;
         public Transform m_Follow;
         public LensSettings m_Lens = LensSettings.Default;
 

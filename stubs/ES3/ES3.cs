@@ -17,8 +17,6 @@ public class ES3Settings
 {
     public const string DefaultPath = "SaveFile.es3";
 
-    public ES3.Location location = ES3.Location.File;
-    public ES3.Directory directory = ES3.Directory.PersistentDataPath;
     public string path = DefaultPath;
 
     public ES3Settings()
@@ -49,21 +47,6 @@ public class ES3Settings
 
 public static class ES3
 {
-    public enum Location
-    {
-        File = 0,
-        PlayerPrefs = 1,
-        InternalMS = 2,
-        Resources = 3,
-        Cache = 4
-    }
-
-    public enum Directory
-    {
-        PersistentDataPath = 0,
-        DataPath = 1
-    }
-
     // ------------------------------------------------------------------
     // Save / Load
 

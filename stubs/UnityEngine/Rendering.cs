@@ -214,10 +214,7 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        private Color m_StartColor = Color.white;
-
         public int particleCount { get; private set; }
-        public MainModule main => new MainModule(this);
 
         public void Play()
         {
@@ -232,18 +229,7 @@ namespace UnityEngine
 
         public struct MainModule
         {
-            private readonly ParticleSystem m_System;
-
-            internal MainModule(ParticleSystem system)
-            {
-                m_System = system;
-            }
-
-            public MinMaxGradient startColor
-            {
-                get { return new MinMaxGradient(m_System.m_StartColor); }
-                set { m_System.m_StartColor = value.color; }
-            }
+            public MinMaxGradient startColor { get; set; }
         }
 
         public struct MinMaxGradient

@@ -104,19 +104,12 @@ namespace UnityEngine
     [Serializable]
     public struct Vector4 : IEquatable<Vector4>
     {
-        public const float kEpsilon = 1e-5f;
         public float x;
         public float y;
         public float z;
         public float w;
 
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-
-        public float sqrMagnitude => x * x + y * y + z * z + w * w;
-
-        public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        public static bool operator ==(Vector4 lhs, Vector4 rhs) => (lhs - rhs).sqrMagnitude < kEpsilon * kEpsilon;
-        public static bool operator !=(Vector4 lhs, Vector4 rhs) => !(lhs == rhs);
 
         public bool Equals(Vector4 other) => x == other.x && y == other.y && z == other.z && w == other.w;
         public override bool Equals(object other) => other is Vector4 v && Equals(v);
