@@ -85,7 +85,7 @@ public class CarTests
         Assert.False(Run(i => frontal |= a.CurrentAction is CarBumpCrashAction && b.CurrentAction is CarBumpCrashAction));
         Assert.True(a.IsCrashed && b.IsCrashed);
         Assert.True(frontal);
-        Assert.Equal(1f, Vector2.Distance(a.LastActionPosition, b.LastActionPosition));
+        Assert.Equal(1f, (a.LastActionPosition - b.LastActionPosition).magnitude);
     }
 
     [Fact]

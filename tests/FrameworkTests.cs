@@ -129,7 +129,7 @@ public class FrameworkTests
         var first = flow.A;
         flow.Initialize();
         Assert.Same(first, flow.A);
-        Host.RunFrames(3);
+        for (int i = 0; i < 3; i++) Host.RunFrame();
         Assert.Equal(3, flow.A.Updates);
         flow.Uninitialize();
         Assert.Equal(-1, flow.FSM.CurrentStateId);

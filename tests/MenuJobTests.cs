@@ -69,7 +69,7 @@ public class MenuJobTests
     {
         Boot(SaveWithCompleted(1));
         StubInput.SetActiveController(ControllerType.Keyboard);
-        Host.RunFrames(10);
+        Run("frames 10");
 
         Assert.Equal("m_BaseCompleteSprite", Sprite("1-1"));
         Assert.Equal("m_BaseUnlockedSpriteLeft", Sprite("1-2"));
@@ -134,7 +134,7 @@ public class MenuJobTests
             Host.PersistentDataPath = dir;
             Start.Scenes.Register();
             SceneManager.LoadScene(0);
-            Host.RunFrames(10);
+            Run("frames 10");
             Assert.Equal("m_BaseUnlockedSpriteLeft", Sprite("1-3"));
             for (int i = 0; i < 240; i++)
             {
@@ -163,11 +163,11 @@ public class MenuJobTests
         UIStoryButton[] stories = Children<UIStoryButton>("LevelButtons");
 
         StubEvents.PointerClick(stories[1].gameObject);
-        Host.RunFrames(120);
+        Run("frames 120");
         Assert.Equal("menu", Scene);
 
         StubEvents.PointerClick(stories[0].gameObject);
-        Host.RunFrames(120);
+        Run("frames 120");
         Assert.Equal("story", Scene);
         Assert.Equal(0, App.Story.UIMgr.StoryPanel.CurrentWorldIndex);
         Assert.Equal(0, Host.ExceptionCount);

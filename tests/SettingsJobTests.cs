@@ -72,7 +72,7 @@ public class SettingsJobTests
         Assert.False(Form.gameObject.activeSelf);
 
         StubInput.SetActiveController(ControllerType.Joystick);
-        Host.RunFrames(2);
+        Run("frames 2");
         Press(OPTIONS, 2);
         Assert.True(Active("SettingsForm/DisplayPanel") && Active("m_SettingNavCtrl/m_Marker"));
         Press(TAB_PREV, 2);
@@ -212,7 +212,7 @@ public class SettingsJobTests
         Press(SELECT, 30);
         Press(CANCEL, 2);
         Assert.True(App.Settings.DEBUG_ExpoMode);
-        Host.RunFrames(300 * 60 + 120); // five idle minutes clear the save and restart
+        Run("frames " + (300 * 60 + 120)); // five idle minutes clear the save and restart
         Assert.Equal("game", SceneManager.GetActiveScene().name);
         Assert.False(App.Save.IsLevelCompleted(App.Game.LevelMgr.LevelSelectData.Worlds[0].FirstLevel));
         Assert.Equal(0, Host.ExceptionCount);

@@ -60,7 +60,7 @@ public class StoryCreditsJobTests
         Assert.Equal(1, Postcard.CurrentWorldIndex);
         Host.Input.mousePosition = new Vector3(960f, 540f, 0f);
         StubEvents.Drag(Host.Find("PostcardDragHandler"), new Vector2(960f, 540f), new Vector2(1920f, 540f), 5); // to the right border: previous
-        Host.RunFrames(60);
+        Run("frames 60");
         Assert.Equal(0, Postcard.CurrentWorldIndex);
 
         Press(35, 120);
@@ -98,34 +98,34 @@ public class StoryCreditsJobTests
         GameObject bigDog = Host.Find("m_BigDogMobilePetButton");
         StubEvents.PointerEnter(bigDog);
         StubEvents.PointerDown(bigDog);
-        Host.RunFrames(20);
+        Run("frames 20");
         Assert.Same(story.BigDogPetFaceSprite, Postcard.BigDogFaceImage.sprite);
         Assert.True(AudioController.IsPlaying("Petting"));
         Assert.True(MMVibrationManager.ContinuousActive);
         StubEvents.PointerUp(bigDog);
         StubEvents.PointerExit(bigDog);
-        Host.RunFrames(5);
+        Run("frames 5");
         Assert.Same(story.BigDogDefaultFaceSprite, Postcard.BigDogFaceImage.sprite);
         Assert.False(AudioController.IsPlaying("Petting"));
         Assert.False(MMVibrationManager.ContinuousActive);
 
         // Gamepad: the cursor moves onto the small dog (200, -50) and the pet action is held there.
         StubInput.SetActiveController(ControllerType.Joystick);
-        Host.RunFrames(2);
+        Run("frames 2");
         Assert.True(App.Story.UIMgr.GameCursor.IsGamepadVisible);
         StubInput.SetAxis(RewiredConsts.Action.STORY_MOVE_CURSOR_HORIZONTAL, 1f);
-        Host.RunFrames(20);
+        Run("frames 20");
         StubInput.SetAxis(RewiredConsts.Action.STORY_MOVE_CURSOR_HORIZONTAL, 0f);
         StubInput.SetAxis(RewiredConsts.Action.STORY_MOVE_CURSOR_VERTICAL, -1f);
-        Host.RunFrames(5);
+        Run("frames 5");
         StubInput.SetAxis(RewiredConsts.Action.STORY_MOVE_CURSOR_VERTICAL, 0f);
         StubInput.Press(RewiredConsts.Action.STORY_ACTION);
-        Host.RunFrames(20);
+        Run("frames 20");
         Assert.Same(story.SmallDogPetFaceSprite, Postcard.SmallDogFaceImage.sprite);
         Assert.True(AudioController.IsPlaying("Petting"));
         Assert.True(MMVibrationManager.ContinuousActive);
         StubInput.Release(RewiredConsts.Action.STORY_ACTION);
-        Host.RunFrames(5);
+        Run("frames 5");
         Assert.Same(story.SmallDogDefaultFaceSprite, Postcard.SmallDogFaceImage.sprite);
         Assert.False(AudioController.IsPlaying("Petting"));
         Assert.False(MMVibrationManager.ContinuousActive);
@@ -154,11 +154,11 @@ public class StoryCreditsJobTests
 
         // The text scrolls by itself and faster with axis 39; at the end the bonus shows.
         float top = panel.transform.Find("ScrollView/Viewport/CreditsDir").position.y;
-        Host.RunFrames(60);
+        Run("frames 60");
         Assert.True(panel.transform.Find("ScrollView/Viewport/CreditsDir").position.y > top + 50f);
         Assert.False(panel.BonusVisible);
         StubInput.SetAxis(RewiredConsts.Action.CREDITS_SCROLLVERTICAL, -1f);
-        Host.RunFrames(400);
+        Run("frames 400");
         StubInput.SetAxis(RewiredConsts.Action.CREDITS_SCROLLVERTICAL, 0f);
         Assert.True(panel.BonusVisible);
 

@@ -35,7 +35,7 @@ internal static class TestApp
         Start.Scenes.Register();
         SceneManager.LoadScene(0);
         Script = new Start.Script();
-        Host.RunFrames(frames);
+        Run("frames " + frames);
     }
 
     /// <summary>Runs frames until the condition holds (checked before each frame and after the last), at most maxFrames; returns the frames run.</summary>
@@ -66,7 +66,7 @@ internal static class TestApp
         StubInput.Press(action);
         Host.RunFrame();
         StubInput.Release(action);
-        Host.RunFrames(frames);
+        Run("frames " + frames);
     }
 
     /// <summary>Holds a Rewired axis at the value for one frame, then runs the frames.</summary>
@@ -75,14 +75,14 @@ internal static class TestApp
         StubInput.SetAxis(axis, value);
         Host.RunFrame();
         StubInput.SetAxis(axis, 0f);
-        Host.RunFrames(frames);
+        Run("frames " + frames);
     }
 
     /// <summary>Clicks the named UI object, then runs the frames.</summary>
     public static void Click(string name, int frames = 120)
     {
         StubEvents.PointerClick(Host.Find(name));
-        Host.RunFrames(frames);
+        Run("frames " + frames);
     }
 
     // ----------------------------------------------------------------------

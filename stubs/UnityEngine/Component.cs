@@ -79,12 +79,7 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject
         {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            T so = (T)Activator.CreateInstance(typeof(T), true);
             PlayerLoop.AwakeAsset(so);
             return so;
         }

@@ -72,14 +72,6 @@ namespace UnityEngine
             PlayerLoop.RunFrame();
         }
 
-        public static void RunFrames(int n)
-        {
-            for (int i = 0; i < n && !QuitRequested; i++)
-            {
-                PlayerLoop.RunFrame();
-            }
-        }
-
         /// <summary>Finds a live GameObject (active or not) by name, or by an "A/B/C" path.</summary>
         public static GameObject Find(string nameOrPath)
         {
