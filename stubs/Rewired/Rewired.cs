@@ -33,7 +33,7 @@ namespace Rewired
                 Player player;
                 if (!m_Players.TryGetValue(playerId, out player))
                 {
-                    player = new Player(playerId);
+                    player = new Player();
                     m_Players[playerId] = player;
                 }
                 return player;
@@ -59,15 +59,11 @@ namespace Rewired
     {
         private readonly ControllerHelper m_Controllers;
 
-        internal Player(int id)
+        internal Player()
         {
-            this.id = id;
-            name = id == 0 ? "Player0" : "Player" + id;
             m_Controllers = new ControllerHelper();
         }
 
-        public int id { get; }
-        public string name { get; }
         public ControllerHelper controllers => m_Controllers;
 
         public bool GetButton(int actionId) { return StubInput.GetButton(actionId); }

@@ -63,7 +63,6 @@ namespace UnityEngine.EventSystems
             if (data.pointerPress == null && data.pointerDrag == null && data.pointerClick == null)
             {
                 data.button = (PointerEventData.InputButton)button;
-                data.pointerId = -1 - button;
             }
             data.position = Input.mousePosition;
             Release(data, target);
@@ -112,7 +111,6 @@ namespace UnityEngine.EventSystems
         {
             PointerEventData data = Pointer;
             data.button = (PointerEventData.InputButton)button;
-            data.pointerId = -1 - button;
             data.delta = Vector2.zero;
             return data;
         }
@@ -139,10 +137,7 @@ namespace UnityEngine.EventSystems
             {
                 newPressed = newClick;
             }
-            data.clickTime = Time.unscaledTime;
-            data.clickCount = 1;
             data.pointerPress = newPressed;
-            data.rawPointerPress = currentOverGo;
             data.pointerClick = newClick;
 
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(currentOverGo);
@@ -175,7 +170,6 @@ namespace UnityEngine.EventSystems
                     ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
                     data.eligibleForClick = false;
                     data.pointerPress = null;
-                    data.rawPointerPress = null;
                 }
                 ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
             }
@@ -197,7 +191,6 @@ namespace UnityEngine.EventSystems
 
             data.eligibleForClick = false;
             data.pointerPress = null;
-            data.rawPointerPress = null;
             data.pointerClick = null;
 
             if (data.pointerDrag != null && data.dragging)

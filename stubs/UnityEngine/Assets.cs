@@ -185,24 +185,16 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
-            this.format = format;
         }
 
         public RenderTexture(int width, int height, GraphicsFormat colorFormat, GraphicsFormat depthStencilFormat)
         {
             this.width = width;
             this.height = height;
-            graphicsFormat = colorFormat;
-            this.depthStencilFormat = depthStencilFormat;
         }
 
         public static RenderTexture active { get; set; }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public GraphicsFormat graphicsFormat { get; set; }
-        public GraphicsFormat depthStencilFormat { get; set; }
 
         public bool Create()
         {

@@ -188,8 +188,6 @@ namespace UnityEngine
         private static int s_Level = 2;
 
         public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
-        public static float shadowDistance { get; set; } = 150f;
 
         public static int GetQualityLevel() => s_Level;
 
@@ -202,8 +200,6 @@ namespace UnityEngine
         {
             s_Level = 2;
             vSyncCount = 1;
-            antiAliasing = 0;
-            shadowDistance = 150f;
         }
     }
 

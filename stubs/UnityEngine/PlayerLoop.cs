@@ -300,7 +300,6 @@ namespace UnityEngine
                 Time.s_FrameCount++;
                 float dt = Host.FrameTime;
                 Time.s_UnscaledDeltaTime = dt;
-                Time.s_UnscaledTime += dt;
                 Time.s_DeltaTime = dt * Time.timeScale;
                 Time.s_Time += Time.s_DeltaTime;
                 Host.CallBeginFrameInput();

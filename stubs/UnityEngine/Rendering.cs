@@ -234,14 +234,7 @@ namespace UnityEngine
 
         public struct MinMaxGradient
         {
-            public MinMaxGradient(Color color)
-            {
-                this.color = color;
-            }
-
-            public Color color { get; set; }
-
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient();
         }
     }
 

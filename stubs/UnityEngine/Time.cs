@@ -5,7 +5,6 @@ namespace UnityEngine
     public static class Time
     {
         internal static double s_Time;
-        internal static double s_UnscaledTime;
         internal static double s_FixedTime;
         internal static float s_DeltaTime;
         internal static float s_UnscaledDeltaTime;
@@ -17,7 +16,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_Time = 0;
-            s_UnscaledTime = 0;
             s_FixedTime = 0;
             s_DeltaTime = 0f;
             s_UnscaledDeltaTime = 0f;
@@ -30,8 +28,6 @@ namespace UnityEngine
         public static float time => s_InFixedStep ? (float)s_FixedTime : (float)s_Time;
 
         public static float deltaTime => s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime;
-
-        public static float unscaledTime => (float)s_UnscaledTime;
 
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
 
