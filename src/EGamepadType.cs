@@ -3,8 +3,5 @@
  */
 public enum EGamepadType : int
 {
-	Xbox,
-	PlayStation,
-	Switch,
-	Generic
+	Xbox
 }
