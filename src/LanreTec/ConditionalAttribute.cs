@@ -9,11 +9,8 @@ namespace LanreTec
 	[AttributeUsage(AttributeTargets.Field)]
 	public class ConditionalAttribute : PropertyAttribute
 	{
-		public readonly string BoolFieldName;
-
 		public ConditionalAttribute(string boolFieldName)
 		{
-			BoolFieldName = boolFieldName;
 		}
 	}
 }
