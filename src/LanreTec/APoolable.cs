@@ -18,13 +18,6 @@ namespace LanreTec
 			m_Pool = pool;
 		}
 
-		internal void Spawn()
-		{
-			m_IsSpawned = true;
-			gameObject.SetActive(true);
-
-			HandleSpawn();
-		}
 		protected virtual void HandleSpawn() { }
 
 		protected void Despawn()
