@@ -458,9 +458,9 @@ public abstract class ARailTile : ATile
         ETileDir dir;
 
         if (neighbour1.Y > neighbour2.Y)
-            dir = neighbour1.X < neighbour2.X ? ETileDir.Right : ETileDir.Up;
+            dir = neighbour1.X < neighbour2.X ? ETileDir.Right : ETileDir.Down;
         else
-            dir = neighbour1.X > neighbour2.X ? ETileDir.Left : ETileDir.Down;
+            dir = neighbour1.X > neighbour2.X ? ETileDir.Left : ETileDir.Up;
 
         SetRotation(dir);
 

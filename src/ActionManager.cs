@@ -56,6 +56,7 @@ public class ActionManager : AModule
         TickCount = 0;
         m_Counter = 0;
         m_WaitTickCounter = WAIT_TICK_COUNT;
+        m_LevelFinished = false;
     }
     
     //---------------------------------------------------------------------------------

@@ -226,7 +226,10 @@ public class AudioManager : LanreTec.AModule
         {
             m_CarRidingAuidoObject = null;
         }
-        AudioController.Stop(SFX_TROLLEY_RIDE, 0f);
+        if (AudioController.Stop(SFX_TROLLEY_RIDE, 0f))
+        {
+            m_CarRidingAuidoObject = null;
+        }
     }
 
     public void FastForwardCarSound()

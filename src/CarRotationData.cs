@@ -20,17 +20,17 @@ public struct CarRotationData
         }
 
         Vector3 meanPosition = Vector3.zero;
-        Quaternion currentMultipliedRotation = carRotationDatas[0].Rotation;
+        Quaternion meanRotation = carRotationDatas[0].Rotation;
         for (int i = 0; i < carRotationDatas.Count; i++)
         {
             meanPosition += carRotationDatas[i].Position;
             if (i > 0)
             {
-                currentMultipliedRotation *= carRotationDatas[i].Rotation;
+                meanRotation = Quaternion.Lerp(meanRotation, carRotationDatas[i].Rotation, 1f / (i + 1));
             }
         }
 
         meanPosition /= carRotationDatas.Count;
-        return new CarRotationData(meanPosition, currentMultipliedRotation);
+        return new CarRotationData(meanPosition, meanRotation);
     }
 }

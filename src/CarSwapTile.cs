@@ -19,7 +19,7 @@ public class CarSwapTile : ARailTile
     }
     protected override void HandleUninitialization(bool playerTile = false)
     {
-        base.HandleUninitialization(); 
+        base.HandleUninitialization(playerTile);
     }
 
     public override AAction HandleCarAction(Car car, bool exiting)
@@ -34,13 +34,14 @@ public class CarSwapTile : ARailTile
 
     public void AddToGroupList(CarSwapTile t)
     {
-        GroupList.Add(t);
+        if (!GroupList.Contains(t))
+            GroupList.Add(t);
     }
     protected override void HandleUpdatePairings(Palette_ColorChannels c)
     {
         base.HandleUpdatePairings(c);
 
-        Material mat = new Material(m_CarSwapRenderer.sharedMaterial);
+        Material mat = m_CarSwapRenderer.material;
         c.SetMaterialData(mat);
         m_CarSwapRenderer.material = mat;
     }

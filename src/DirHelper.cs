@@ -2,7 +2,7 @@
  * Conversions between tile rotations, open sides (ETileDir), grid steps and world vectors.
  * A grid step (x, y) is a world vector (x, 0, -y). Rotation r turns a tile by -90 * r degrees
  * about the world y axis, so rotations 0/1/2/3 face grid (1,0)/(0,-1)/(-1,0)/(0,1): screen right,
- * up, left and down. In ETileDir names (see ETileDir) those sides are Right, Down, Left and Up.
+ * up, left and down. In ETileDir names (see ETileDir) those sides are Right, Up, Left and Down.
  */
 using UnityEngine;
 
@@ -17,9 +17,9 @@ public static class DirHelper
         switch (((rotation % 4) + 4) % 4)
         {
             case 0: return ETileDir.Right;
-            case 1: return ETileDir.Down;
+            case 1: return ETileDir.Up;
             case 2: return ETileDir.Left;
-            default: return ETileDir.Up;
+            default: return ETileDir.Down;
         }
     }
 
@@ -27,9 +27,9 @@ public static class DirHelper
     {
         switch (dir)
         {
-            case ETileDir.Down: return 1;
+            case ETileDir.Up: return 1;
             case ETileDir.Left: return 2;
-            case ETileDir.Up: return 3;
+            case ETileDir.Down: return 3;
             default: return 0;
         }
     }
@@ -57,10 +57,10 @@ public static class DirHelper
     {
         switch (dir)
         {
-            case ETileDir.Up: return ETileDir.Left;
-            case ETileDir.Left: return ETileDir.Down;
-            case ETileDir.Down: return ETileDir.Right;
-            case ETileDir.Right: return ETileDir.Up;
+            case ETileDir.Up: return ETileDir.Right;
+            case ETileDir.Right: return ETileDir.Down;
+            case ETileDir.Down: return ETileDir.Left;
+            case ETileDir.Left: return ETileDir.Up;
             default: return dir;
         }
     }
@@ -69,10 +69,10 @@ public static class DirHelper
     {
         switch (dir)
         {
-            case ETileDir.Up: return ETileDir.Right;
-            case ETileDir.Right: return ETileDir.Down;
-            case ETileDir.Down: return ETileDir.Left;
-            case ETileDir.Left: return ETileDir.Up;
+            case ETileDir.Up: return ETileDir.Left;
+            case ETileDir.Left: return ETileDir.Down;
+            case ETileDir.Down: return ETileDir.Right;
+            case ETileDir.Right: return ETileDir.Up;
             default: return dir;
         }
     }
@@ -126,11 +126,11 @@ public static class DirHelper
         }
         if (direction == new Vector2Int(0, 1))
         {
-            return ETileDir.Up;
+            return ETileDir.Down;
         }
         if (direction == new Vector2Int(0, -1))
         {
-            return ETileDir.Down;
+            return ETileDir.Up;
         }
         return ETileDir.None;
     }
@@ -146,11 +146,11 @@ public static class DirHelper
         {
             result += new Vector2Int(-1, 0);
         }
-        if ((dir & ETileDir.Up) != 0)
+        if ((dir & ETileDir.Down) != 0)
         {
             result += new Vector2Int(0, 1);
         }
-        if ((dir & ETileDir.Down) != 0)
+        if ((dir & ETileDir.Up) != 0)
         {
             result += new Vector2Int(0, -1);
         }

@@ -418,7 +418,8 @@ public class GameFlow : AFSMModule
 
         if (nextLevel != null)
         {
-            UnloadLevel(HandleGoToNextLevel);
+            m_CurrentLevel = nextLevel;
+            UnloadLevel(HandleReloadLevel);
         }
         else
         {

@@ -52,7 +52,7 @@ public class LevelLoadState : AGameState
         }
 
         levelMgr.SetUndoClearActive();
-        OnFinished.Invoke();
+        m_SingleFrameWaited = false;
         levelMgr.CloudsOverlay.Initialize(palette.CloudsOverlayColor);
     }
 

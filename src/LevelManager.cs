@@ -123,7 +123,7 @@ public class LevelManager : AModule
 
         OnLevelLoaded.Invoke(CurrentLevel);
 
-        if (!AppManager.Instance.Game.RunningTest)
+        if (data != null && !AppManager.Instance.Game.RunningTest)
         {
             DecorationScene deco = Instantiate(LevelSelectData.FallbackDecorationScene);
             LoadDecoration(data, deco);
@@ -282,10 +282,9 @@ public class LevelManager : AModule
                             return false;
                         }
                     }
-                    if (!levelTile.IsRemovable) // checks if not removable tiles have been modified
+                    if (!levelTile.IsRemovable && structure[x, y].Type == ETileType.Semaphore) // checks if not removable tiles have been modified
                     {
-                        if (structure[x, y].Type != ETileType.Semaphore
-                            || levelTile.Rotation != structure[x, y].Rotation
+                        if (levelTile.Rotation != structure[x, y].Rotation
                             || levelTile.RailVariant != structure[x, y].RailVariant
                             || levelTile.TripleLeftTurn != structure[x, y].TripleLeftTurn)
                         {

@@ -52,6 +52,7 @@ public class LevelPlayBuildSemaphoreState : AGameState
         m_LevelMgr.SetSemaphoreGizmo(m_SemaphoreGizmo);
 
         m_WasEnteringInputReleased = false;
+        m_WasInteractHeld = false;
     }
 
     protected override void HandleFixedUpdate()
@@ -186,7 +187,7 @@ public class LevelPlayBuildSemaphoreState : AGameState
             for (int x = 0; x < level.XSize; x++)
             {
                 ARailTile rail = level.Tiles[x, y] as ARailTile;
-                if (CanBuildSemaphore(rail))
+                if (set ? CanBuildSemaphore(rail) : rail != null)
                     rail.SetSemGizmo(set);
             }
         }

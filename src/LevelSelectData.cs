@@ -409,7 +409,7 @@ public class LevelSelectData : ScriptableObject
             return world.WorldPalette;
         }
 
-        if(world == null && CreditsBonusWorld.FirstLevel == data)
+        if(world == null && CreditsBonusWorld != null && CreditsBonusWorld.FirstLevel == data)
         {
             return CreditsBonusWorld.WorldPalette;
         }
@@ -447,7 +447,8 @@ public class LevelSelectData : ScriptableObject
 
         }
 
-        CreditsBonusWorld.GetLevelAt(0).SetLevelNumber("<3");
+        if (CreditsBonusWorld != null)
+            CreditsBonusWorld.GetLevelAt(0).SetLevelNumber("<3");
     }
 
     public void SetStoryCardsNumbers()

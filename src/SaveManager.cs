@@ -473,6 +473,10 @@ public class SaveManager
             case 2:
                 return HasLevelBeenSolvedFaster(FASTER_SOLUTION_LEVEL_0, level) ||
                        HasLevelBeenSolvedFaster(FASTER_SOLUTION_LEVEL_1, level);
+            case 3:
+                return HasLevelBeenSolvedFaster(FASTER_SOLUTION_LEVEL_0, level) ||
+                       HasLevelBeenSolvedFaster(FASTER_SOLUTION_LEVEL_1, level) ||
+                       HasLevelBeenSolvedFaster(FASTER_SOLUTION_LEVEL_2, level);
             default:
                 return false;
         }

@@ -123,7 +123,9 @@ public class SemaphoreTile : ABarrierTile {
       if (tile != null && tile.Data.RailVariant == ERailVariant.Triple) {
         m_TripleConnections.Add(tile);
       }
-      m_Binder.Bind(tile.OnCarFullyEntered, HandleNeighbourVisited);
+      if (tile != null) {
+        m_Binder.Bind(tile.OnCarFullyEntered, HandleNeighbourVisited);
+      }
     }
   }
 

@@ -44,8 +44,8 @@ public class SwitchRailTile : ARailTile {
   }
 
   public override void UpdatePairings(WorldPalette palette) {    
-    Material matPressurePlate = new Material(m_PressurePlateRenderer.sharedMaterial);
-    Material matSwitch = new Material(m_SwitchRenderer.sharedMaterial);
+    Material matPressurePlate = m_PressurePlateRenderer.material;
+    Material matSwitch = m_SwitchRenderer.material;
 
     matPressurePlate.SetColor("_Color", palette.SwitchRailColor);
     matSwitch.SetColor("_RChannel", palette.SwitchRailColor);

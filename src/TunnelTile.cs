@@ -119,7 +119,7 @@ public class TunnelTile : ARailTile
         base.HandleUpdatePairings(c);
         
         // Per-tile material copy, for the same reason as the crash particle material.
-        var carRenderer_new = new Material(m_TunnelRenderer.sharedMaterial);
+        var carRenderer_new = m_TunnelRenderer.material;
         c.SetMaterialData(carRenderer_new);
         m_TunnelRenderer.material = carRenderer_new;
     }

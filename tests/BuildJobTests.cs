@@ -86,6 +86,13 @@ public class BuildJobTests
         Assert.True(UI.TopLeftPanel.ClearButton.IsInteractable());
         Assert.False(UI.TopLeftPanel.UndoButton.IsInteractable());
         Assert.True(Host.Find("TutorialDrawRails(Clone)").GetComponent<AUITutorialPanel>().IsVisible);
+
+        // Loading waits a frame in the load state, then hands over to play.
+        var flow = App.Game.Flow.FSM;
+        App.Game.Flow.SafeLoadLevel(Level.Data);
+        Assert.Equal((int)EStateID.LevelLoad, flow.CurrentStateId);
+        Run("frames 2");
+        Assert.Equal((int)EStateID.LevelPlay, flow.CurrentStateId);
         Assert.Equal(0, Host.ExceptionCount);
     }
 
@@ -135,6 +142,17 @@ public class BuildJobTests
         Draw(0, 1);
         Assert.Equal(ETileType.Empty, Type(0, 1));
         Assert.Equal("3", RailLabel);
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    [Fact]
+    public void BuildRails_ATappedRailLinesUpWithANeighbourOpenTowardsIt_NotWithAClosedSide()
+    {
+        StartApp(completed: 2); // level 1-3: the switch at (3, 1) opens left, right and down
+        Draw(3, 2);
+        Assert.Equal(1, Rail(3, 2).Rotation % 2);
+        Draw(3, 0);
+        Assert.Equal(0, Rail(3, 0).Rotation % 2);
         Assert.Equal(0, Host.ExceptionCount);
     }
 

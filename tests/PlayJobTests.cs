@@ -188,6 +188,11 @@ public class PlayJobTests
         Assert.Equal(grid, Current.SaveUserInput());
         Assert.Equal(1, Current.RailCount);
 
+        // A solution that writes out the fixed rail and the locomotive as they stand loads too.
+        Current.Data.LevelSolution = Current.Data.LevelStructure.Replace("|R$,,;E!$,,;E!$,,;E!$,,;", "|R$,,;R!$,,;R!$,,;R!$,,;");
+        Run("click LevelSolutionUI/m_LoadButton", "frames 2");
+        Assert.Equal(0, Current.RailCount);
+
         List<string> warnings = new List<string>();
         Action<LogType, string> log = Host.Log;
         Host.Log = (type, text) => { if (type == LogType.Warning) warnings.Add(text); };

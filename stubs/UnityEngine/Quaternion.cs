@@ -32,6 +32,14 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
+        // Normalized linear interpolation along the shorter arc; t is clamped to [0, 1].
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float s = Dot(a, b) < 0f ? -1f : 1f;
+            return Normalize(new Quaternion(a.x + (s * b.x - a.x) * t, a.y + (s * b.y - a.y) * t, a.z + (s * b.z - a.z) * t, a.w + (s * b.w - a.w) * t));
+        }
+
         public static Quaternion Euler(float x, float y, float z)
         {
             // Unity rotates about Z, then X, then Y: q = qY * qX * qZ.
