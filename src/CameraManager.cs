@@ -220,6 +220,7 @@ public class CameraManager : AModule
     {
         Vector3 pivotPos = new Vector3(level.XSize / 2f, 0f, (-level.YSize / 2f) + 0.5f);
 
+        m_StartPos = pivotPos;
         m_Pivot.position = pivotPos;
         SetDefaultZoom(m_GameVCamera, level);
         SetDefaultZoom(m_IntroVCamera, level);
@@ -228,6 +229,8 @@ public class CameraManager : AModule
         SetBoundsValues(level);
         SetZoomOutAndIn(level);
 
+        if (level.Data.CameraData.CameraZoomOutBound != 0f)
+            return;
         m_MaxCameraSizeValue = CAMERA_DEFAULT_ZOOM_OUT;
         if (m_GameVCamera.m_Lens.OrthographicSize > CAMERA_DEFAULT_ZOOM_OUT)
         {
