@@ -26,13 +26,18 @@ public class CustomShadowCaster : MonoBehaviour
     public Bounds GetShadowBounds()
     {
         Bounds bounds = new Bounds();
+        bool found = false;
 
         for (int i = 0; i < m_Renderers.Count; i++)
         {
             MeshRenderer renderer = m_Renderers[i];
             if (renderer != null)
             {
-                bounds.Encapsulate(renderer.bounds);
+                if (found)
+                    bounds.Encapsulate(renderer.bounds);
+                else
+                    bounds = renderer.bounds;
+                found = true;
             }
         }
 

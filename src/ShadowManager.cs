@@ -28,6 +28,8 @@ public class ShadowManager : MonoBehaviour
     RenderTexture  m_MergedShadowMap;
 
     ShadowCapture  m_ShadowCapture;
+    CommandBuffer  m_MergeBuffer;
+    Material       m_MergeMaterial;
     bool           m_IsInitialized;
 
     int    m_ShadowUpdateFrame = SHADOW_UPDATE_DELAY + 1;
@@ -56,6 +58,13 @@ public class ShadowManager : MonoBehaviour
         if (!m_IsInitialized || force)
         {
             var quality = CheckCurrentQuality();
+
+            if (m_IsInitialized)
+            {
+                m_StaticShadowMap.Release();
+                m_DynamicShadowMap.Release();
+                m_MergedShadowMap.Release();
+            }
 
             m_StaticShadowMap  = PrepareTexture(quality, UnityEngine.Experimental.Rendering.GraphicsFormat.None, UnityEngine.Experimental.Rendering.GraphicsFormat.D16_UNorm);
             m_DynamicShadowMap = PrepareTexture(quality, UnityEngine.Experimental.Rendering.GraphicsFormat.None, UnityEngine.Experimental.Rendering.GraphicsFormat.D16_UNorm);
@@ -128,6 +137,13 @@ public class ShadowManager : MonoBehaviour
         {
             m_ShadowCapture.PrepareDynamicCapture(m_DynamicShadowMap);
 
+            if (m_MergeBuffer != null)
+            {
+                m_ShadowCapture.Camera.RemoveCommandBuffer(CameraEvent.AfterForwardOpaque, m_MergeBuffer);
+                m_MergeBuffer.Release();
+                Destroy(m_MergeMaterial);
+            }
+
             CommandBuffer buffer = new CommandBuffer();
             buffer.name = "MergeShadows";
             Material mergeMaterial = new Material(Shader.Find("Hidden/MergeShadows"));
@@ -135,6 +151,8 @@ public class ShadowManager : MonoBehaviour
             buffer.Blit(BuiltinRenderTextureType.CameraTarget, m_MergedShadowMap, mergeMaterial);
 
             m_ShadowCapture.Camera.AddCommandBuffer(CameraEvent.AfterForwardOpaque, buffer);
+            m_MergeBuffer = buffer;
+            m_MergeMaterial = mergeMaterial;
         }
 
        
@@ -215,7 +233,7 @@ public class ShadowManager : MonoBehaviour
 
     public void SetShadowBounds(Bounds bounds)
     {
-        m_ShadowOOB = new Bounds();
+        m_ShadowOOB = new Bounds(bounds.center, Vector3.zero);
         m_ShadowOOB.Encapsulate(bounds);
     }
 }
