@@ -48,7 +48,7 @@ public class FadeAnimation : AUIBehaviour
         {
             WorldData worldData = levelMgr.LevelSelectData.GetWorld(levelMgr.CurrentLevel.Data);
 
-            if (worldData.WorldPalette != null)
+            if (worldData != null && worldData.WorldPalette != null)
             {
                 if (worldData.LastLevel == levelMgr.CurrentLevel.Data) // Is story world
                 {

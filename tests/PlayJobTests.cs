@@ -158,6 +158,22 @@ public class PlayJobTests
     }
 
     [Fact]
+    public void WinALevelOfNoWorld_WithReducedMotion_FadesOut()
+    {
+        StartApp();
+        App.Settings.IsReduceMotionOn = true;
+        App.Game.Flow.SafeLoadLevel(UnityEngine.Object.Instantiate(Resources.Load<LevelData>("Levels/LVL_W1_L1")));
+        Run("frames 120");
+        Assert.Null(App.Game.LevelMgr.LevelSelectData.GetWorld(Current.Data));
+        Run("click LevelSolutionUI/m_LoadButton", "frames 2");
+        Execute("press GAME_B_EXECUTE");
+        Assert.True(m_Finished);
+        Run("frames 150");
+        Assert.True(Host.Find("m_FadeAnimation/m_Sprite").activeSelf);
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    [Fact]
     public void LeaveForTheMenu_KeepsWhatThePlayerBuilt()
     {
         StartApp();
