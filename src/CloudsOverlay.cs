@@ -60,6 +60,8 @@ public class CloudsOverlay : MonoBehaviour
 		VerticalOffset = m_CentreValue + cameraOrthoSize;
 		HorizontalOffset = m_CentreValue + m_AspectRatio * cameraOrthoSize;
 		CalculateTexturesPosition();
+		if (m_CopyMaterial != null)
+			Destroy(m_CopyMaterial);
 		m_CopyMaterial = new Material(m_Material);
 
 		m_CopyMaterial.SetColor("_Color", color);

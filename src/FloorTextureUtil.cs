@@ -56,6 +56,7 @@ public class FloorTextureUtil : MonoBehaviour
     public Material renderTextureMaterial;
 
     private RenderTexture m_RT;
+    private Material m_FloorMaterial;
 
     static Vector2Int QUALITY_SIZE_LOW = new Vector2Int(2048, 2048);
     static Vector2Int QUALITY_SIZE_MEDIUM = new Vector2Int(4096, 2048);
@@ -86,6 +87,10 @@ public class FloorTextureUtil : MonoBehaviour
             m_RT.Release();
         }
         m_RT = null;
+        if (m_FloorMaterial != null)
+        {
+            Destroy(m_FloorMaterial);
+        }
     }
 
     [ContextMenu("UpdateFloor")]
@@ -148,10 +153,11 @@ public class FloorTextureUtil : MonoBehaviour
 
         var mat = SetMaterialParameters();
 
-        if (Application.isPlaying && mat)
+        if (Application.isPlaying && mat && m_RT != null)
         {
             mat.SetFloat("_UseShadows", 0);
             Graphics.Blit(null, m_RT, mat);
+            Destroy(mat);
 
             var newMat = new Material(renderTextureMaterial);
             newMat.SetColor("_OuterWaterColor", palette.OceanColor);
@@ -159,6 +165,11 @@ public class FloorTextureUtil : MonoBehaviour
             newMat.SetFloat("_Water", WaterLevel ? 1f : 0f);
             newMat.mainTexture = m_RT;
 
+            if (m_FloorMaterial != null)
+            {
+                Destroy(m_FloorMaterial);
+            }
+            m_FloorMaterial = newMat;
             FloorRenderer.sharedMaterial = newMat;
         }
         else if(mat)
@@ -204,7 +215,7 @@ public class FloorTextureUtil : MonoBehaviour
         this.WhiteNoiseOffset = floorTextureUtil.WhiteNoiseOffset;
         this.BlackNoiseOffset = floorTextureUtil.BlackNoiseOffset;
         this.GlobalOffsets = floorTextureUtil.GlobalOffsets;
-        this.Offsets = floorTextureUtil.Offsets;
+        this.Offsets = new List<float>(floorTextureUtil.Offsets);
     }
 
     private void CopyData(FloorTextureData floorTextureData)

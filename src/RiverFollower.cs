@@ -46,7 +46,7 @@ public class RiverFollower : CachedMonoBehaviour
 
 		m_StartPoint = riverLineRenderer.GetPosition(riverLineRenderer.positionCount - 1) + perpendicular;
 		m_DestinationPoint = riverLineRenderer.GetPosition(riverLineRenderer.positionCount - 2) + perpendicular;
-		m_CurrentDirection = m_DestinationPoint - m_StartPoint;
+		m_CurrentDirection = (m_DestinationPoint - m_StartPoint).normalized;
 
 		// The target index is always positionCount minus m_reverseIndex, so 2 means the
 		// second-to-last point.
