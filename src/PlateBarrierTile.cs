@@ -19,7 +19,7 @@ public class PlateBarrierTile : ABarrierTile, IButtonAttachable
     protected override void HandleUpdatePairings(Palette_ColorChannels c)
     {
         base.HandleUpdatePairings(c);
-        Material mat = new Material(m_BarrierRenderer.sharedMaterial);
+        Material mat = m_BarrierRenderer.material;
         c.SetMaterialData(mat);
         m_BarrierRenderer.material = mat;
         m_BarrierBaseRenderer.material = mat;

@@ -85,7 +85,7 @@ public class PressurePlateTile : ARailTile
     protected override void HandleUpdatePairings(Palette_ColorChannels c)
     {
         base.HandleUpdatePairings(c);
-        Material mat = new Material(m_PlateRenderer.sharedMaterial);
+        Material mat = m_PlateRenderer.material;
         c.SetMaterialData(mat);
         m_PlateRenderer.material = mat;
         m_PlateBaseRenderer.material = mat;

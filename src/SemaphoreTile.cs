@@ -72,7 +72,7 @@ public class SemaphoreTile : ABarrierTile {
 
       if(closedNeighbourFound == false) {
         for (int i = 0; i < m_Connections.Count; i++) {
-          if (m_Connections[i].CurrentCar 
+          if (m_Connections[i] != null && m_Connections[i].CurrentCar 
             && m_Connections[i].CurrentCar.GetNextTile() == this) {
             SemaphoreLamp.TurnLight(m_Connections[i].CurrentCar.Transform.position - Transform.position, false);
           }
@@ -95,7 +95,7 @@ public class SemaphoreTile : ABarrierTile {
     List<Car> cars = new List<Car>();
     if (!IsOpen) {
       for (int i = 0; i < m_Connections.Count; i++) {
-        if (m_Connections[i].CurrentCar) {
+        if (m_Connections[i] != null && m_Connections[i].CurrentCar) {
           cars.Add(m_Connections[i].CurrentCar);
         }
       }
