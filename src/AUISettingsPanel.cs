@@ -60,9 +60,6 @@ public abstract class AUISettingsPanel : AUIBehaviour
         if (shuffle.IsLeftButtonActive == false && value > downBorder)
         {
             shuffle.ActivateLeftButton();
-            // Returning here means that when both arrows were off and the value lies between the
-            // borders, only the left arrow comes back on in this call.
-            return;
         }
 
         if (shuffle.IsRightButtonActive == false && value < upBorder)

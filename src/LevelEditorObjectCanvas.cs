@@ -17,8 +17,11 @@ public class LevelEditorObjectCanvas : MonoBehaviour
     
     void Start()
     {
-        m_Canvas = GetComponent<Canvas>();
-        m_Canvas.sortingOrder = 0;
+        if (!m_Canvas)
+        {
+            m_Canvas = GetComponent<Canvas>();
+            m_Canvas.sortingOrder = 0;
+        }
     }
  
     public void IncrementCanvasOrder()

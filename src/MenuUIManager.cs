@@ -65,5 +65,6 @@ public class MenuUIManager : AUIManager
         m_TopLeftPanel.Uninitialize();
         m_TopPanel.Uninitialize();
         m_BottomLeftPanel.Uninitialize();
+        m_BottomRightPanel.Uninitialize();
     }
 }

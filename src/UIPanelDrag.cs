@@ -23,10 +23,10 @@ public class UIPanelDrag : LanreTec.AUIPanel, IBeginDragHandler, IDragHandler, I
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        if (Input.touchCount > 1) return;
-
         // Stored in canvas units so OnDrag can subtract it from the next position directly.
         m_LastMousePos = eventData.position / m_Canvas.scaleFactor;
+
+        if (Input.touchCount > 1) return;
 
         m_SelectPanel.SetDragActive(true);
     }
@@ -50,8 +50,6 @@ public class UIPanelDrag : LanreTec.AUIPanel, IBeginDragHandler, IDragHandler, I
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (Input.touchCount > 1) return;
-
         m_SelectPanel.SetDragActive(false);
     }
 }

@@ -80,12 +80,14 @@ public class UIPlaceModeToggle : UIButton
     private void Enlarge()
     {
         this.m_IsEnlarging = true;
+        this.m_IsShrinking = false;
         this.m_IsReseting = false;
     }
 
     private void Shrink()
     {
         this.m_IsShrinking = true;
+        this.m_IsEnlarging = false;
         this.m_IsReseting = false;
     }
 

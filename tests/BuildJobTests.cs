@@ -139,6 +139,16 @@ public class BuildJobTests
     }
 
     [Fact]
+    public void RailCounter_LaidThenErasedAtOnce_ReturnsToItsSize()
+    {
+        StartApp();
+        Run("mousetile 1 1", "mousedown 0", "frames 1", "mouseup 0", "frames 1", "mousedown 1", "frames 3", "mouseup 1", "frames 60");
+        Assert.Equal("3", RailLabel);
+        Assert.Equal(1f, Host.Find("m_BuildModeToggle/m_CountLabelTransform").transform.localScale.x);
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    [Fact]
     public void Semaphores_PlaceByDragFromTheButton_MoveRemove_AndByKeyboard()
     {
         StartApp(completed: 2); // level 1-3: a switch (triple) at (3, 1), one semaphore

@@ -111,6 +111,38 @@ public class MenuJobTests
     }
 
     [Fact]
+    public void MapDrag_WithASecondFinger_NeitherJumpsNorKeepsDragMode()
+    {
+        Boot(SaveWithCompleted(1));
+        GameObject drag = Host.Find("PanelDrag");
+        Vector2 p = new Vector2(960f, 540f);
+        StubEvents.Drag(drag, p, p + new Vector2(-100f, 0f), 5);
+        Run("frames 60");
+
+        // Begun with two fingers, one lifts: the drag moves the map from where it began.
+        float x = Map.Panel.anchoredPosition.x;
+        Host.Input.SetTouch(0, p);
+        Host.Input.SetTouch(1, p);
+        Run("frames 1");
+        Host.Input.ReleaseTouch(1);
+        StubEvents.Drag(drag, p, p + new Vector2(50f, 0f), 5);
+        Assert.InRange(Map.Panel.anchoredPosition.x, x + 1f, x + 50f);
+
+        // Ended with a second finger down: drag mode ends, so the map slides to the next world.
+        Host.Input.ReleaseTouch(0);
+        Run("frames 60");
+        Host.Input.SetTouch(0, p);
+        Run("frames 1");
+        Host.Input.SetTouch(1, p);
+        StubEvents.Drag(drag, p, p + new Vector2(-50f, 0f), 5);
+        Host.Input.ReleaseTouch(0);
+        Host.Input.ReleaseTouch(1);
+        Click("TopPanel/m_RightShuffleButton", 60);
+        Assert.Same(World(1), Map.CurrentWorld);
+        Assert.Equal(0, Host.ExceptionCount);
+    }
+
+    [Fact]
     public void StartALevelFromTheMap_OpensItAndSavesItAsLastPlayed()
     {
         Boot(SaveWithCompleted(1));
