@@ -361,9 +361,10 @@ public abstract class AUITutorialPanel : AUIBehaviour
 
     private bool ValidateRails()
     {
-        // Counts how many listed cells hold any rail tile; the check type then decides the result
-        // from that count.
+        // Counts how many listed cells hold any rail tile and notes whether any holds a semaphore;
+        // the check type then decides the result from those.
         int aliveRailsCount = 0;
+        bool isSemaphoreFound = false;
 
         ARailTile rail = m_LevelMgr.CurrentLevel.GetTile(m_RailCheckPositions[0]) as ARailTile;
 
@@ -375,6 +376,7 @@ public abstract class AUITutorialPanel : AUIBehaviour
             if (rail != null)
             {
                 aliveRailsCount++;
+                isSemaphoreFound |= rail as SemaphoreTile != null;
             }
         }
 
@@ -387,7 +389,7 @@ public abstract class AUITutorialPanel : AUIBehaviour
             case ERailCheckType.AllRails:
                 return aliveRailsCount == m_RailCheckPositions.Count;
             case ERailCheckType.SemaphoreRail:
-                return rail as SemaphoreTile != null;
+                return isSemaphoreFound;
         }
 
         return true;

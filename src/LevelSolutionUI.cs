@@ -78,9 +78,9 @@ public class LevelSolutionUI : AUIBehaviour
     
     public void SaveLevelSolution()
     {
-        AppManager.Instance.Audio.PlayUISFX(EUISFX.RegularButton);
         if (AppManager.Instance)
         {
+            AppManager.Instance.Audio.PlayUISFX(EUISFX.RegularButton);
             if (AppManager.Instance.Game)
             {
                 if (AppManager.Instance.Game.LevelMgr)
@@ -99,9 +99,9 @@ public class LevelSolutionUI : AUIBehaviour
 
     public void LoadLevelSolution()
     {
-        AppManager.Instance.Audio.PlayUISFX(EUISFX.RegularButton);
         if (AppManager.Instance)
         {
+            AppManager.Instance.Audio.PlayUISFX(EUISFX.RegularButton);
             if (AppManager.Instance.Game)
             {
                 if (AppManager.Instance.Game.LevelMgr)

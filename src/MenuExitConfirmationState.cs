@@ -30,7 +30,7 @@ public class MenuExitConfirmationState : AGameState
 
     protected override void HandleUpdate()
     {
-        base.HandleFixedUpdate();
+        base.HandleUpdate();
         if (m_InputMgr.Player.GetButtonDown(20))
         {
             m_EACPanel.ConfirmButton.VirtualClick();

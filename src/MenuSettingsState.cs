@@ -81,6 +81,7 @@ public class MenuSettingsState : AGameState
         {
             m_SettingsForm.gameObject.SetActive(false);
         }
+        m_StateBinder.Unbind();
     }
 
     //Callbacks

@@ -302,5 +302,6 @@ public class StoryCardState : AGameState
 	protected override void HandleLeave(AState nextState)
 	{
 		m_Binder.Unbind();
+		m_PrevNextBinder.Unbind();
 	}
 }

@@ -115,6 +115,10 @@ public class UICreditsPanel : AUIPanel
 
     public void ShowPanel()
     {
+        // HidePanel drops every binding, the device one made at initialization too: bound again
+        // here, once.
+        m_Binder.Unbind(AppManager.Instance.Input.OnDeviceChanged, HandleDeviceChanged);
+        m_Binder.Bind(AppManager.Instance.Input.OnDeviceChanged, HandleDeviceChanged);
         PrepareCredits();
         ResetScrollPosition();
         gameObject.SetActive(true);
@@ -302,6 +306,7 @@ public class UICreditsPanel : AUIPanel
                 GameObject.Destroy(obj);
             }
         }
+        m_CreditsObjects.Clear();
     }
 
     public void HandleScrollValueChanged(Vector2 position)

@@ -439,6 +439,8 @@ public class UILevelSelectPanel : AUIPanel
 
             //init story button
 
+            // a world without one links to the next world from its last level
+            story = prevButton;
             if (world.StoryData != null && world.StoryData.PostcardSprite != null)
             {
                 if (world.StoryButtonOffset == Vector2Int.zero)
@@ -1157,13 +1159,14 @@ public class UILevelSelectPanel : AUIPanel
         List<AUILevelSelectButton> selectedButtons = new List<AUILevelSelectButton>();
         WorldData world = null;
 
-        if (m_ButtonNavigation.Button != null)
+        if (m_ButtonNavigation != null && m_ButtonNavigation.Button != null)
         {
             world = m_LevelSelectData.GetWorld(m_ButtonNavigation.Button.Level);
-            m_WorldButtonsDictionary.TryGetValue(world, out selectedButtons);
+            if (world != null)
+                m_WorldButtonsDictionary.TryGetValue(world, out selectedButtons);
         }
       
-        if (selectedButtons.Count > 0)
+        if (selectedButtons != null && selectedButtons.Count > 0)
         {
             foreach (UIWorldPivotDrag pivot in m_WorldPivotsList)
             {
