@@ -8,7 +8,7 @@ public class CameraData
     public Vector3 CameraOffset { get { return m_CameraOffset; } }
     public float CameraZoomInBound { get { return m_CameraZoomInBound; } }
     public float CameraZoomOutBound { get { return m_CameraZoomOutBound; } }
-    public float CameraDeffaultZoom { get { return m_CameraZoomOffset; } }
+    public float CameraDefaultZoom { get { return m_CameraZoomOffset; } }
 
     [SerializeField]
     private Vector3 m_CameraOffset = Vector2.zero;

@@ -346,9 +346,9 @@ public class CameraManager : AModule
 
     private void SetDefaultZoom(CinemachineVirtualCamera camera, Level level)
     {
-        if (level != null && level.Data.CameraData.CameraDeffaultZoom != 0f)
+        if (level != null && level.Data.CameraData.CameraDefaultZoom != 0f)
         {
-            camera.m_Lens.OrthographicSize = level.Data.CameraData.CameraDeffaultZoom;
+            camera.m_Lens.OrthographicSize = level.Data.CameraData.CameraDefaultZoom;
         }
         else
         {
