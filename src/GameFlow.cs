@@ -127,7 +127,7 @@ public class GameFlow : AFSMModule
 
         if (level != null)
         {
-            SetBaseAchievemnt();
+            SetBaseAchievement();
             LoadLevel(level);
         }
         else
@@ -257,7 +257,7 @@ public class GameFlow : AFSMModule
 
     private void LoadStory()
     {
-        SetBaseAchievemnt();
+        SetBaseAchievement();
         
         m_StateBinder.Unbind();
         FSM.Reset();
@@ -265,7 +265,7 @@ public class GameFlow : AFSMModule
         SceneManager.LoadSceneAsync("story");
     }
 
-    private void SetBaseAchievemnt()
+    private void SetBaseAchievement()
     {
         WorldData world = m_LevelSelectData.GetWorld(m_CurrentLevel);
         if (m_LevelSelectData.GetWorldIndex(world) == m_LevelSelectData.Worlds.Count)
