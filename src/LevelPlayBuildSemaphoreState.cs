@@ -96,7 +96,7 @@ public class LevelPlayBuildSemaphoreState : AGameState
             }
         }        
         
-        if (m_InputMgr.Player.GetButton(48))
+        if (m_InputMgr.Player.GetButton(RewiredConsts.Action.GAME_B_SEMAPHORE_OFF))
         {
             OnFinished.Invoke();
         }

@@ -145,12 +145,12 @@ public class LevelPlayState : AGameState
 
     private void UpdateInput()
     {
-        if (m_DetectExecutionSpeedInput && m_InputMgr.Player.GetButtonDown(8))
+        if (m_DetectExecutionSpeedInput && m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_FASTFORWARD))
         {
             HandleIncreaseSpeedRequested();
         }
 
-        if (m_DetectExecutionSpeedInput && m_InputMgr.Player.GetButtonDown(42))
+        if (m_DetectExecutionSpeedInput && m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.GAME_B_SLOWMOTION))
         {
             HandleDecreaseSpeedRequested();
         }
