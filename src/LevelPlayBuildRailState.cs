@@ -246,7 +246,7 @@ public class LevelPlayBuildRailState : AGameState
                 m_LevelMgr.HintSystem.UpdateHintTile(m_CurrTile);
             }
         }
-        m_UI.TouchRailCountMarker.SetPosition((Vector3)(m_InputMgr.Pointer.CurrentPos));
+        m_UI.TouchRailCountMarker.SetPosition(m_InputMgr.Pointer.CurrentPos);
     }
 
     private void ResetInteraction(bool waitForEnter = false)
@@ -408,14 +408,14 @@ public class LevelPlayBuildRailState : AGameState
     {
         if (tilePath.Count > 0)
         {
-            bool deleteSucess = false;
+            bool deleteSuccess = false;
             for (int i = 0; i < tilePath.Count; i++)
             {
                 if (TryDestroyRail(tilePath[i] as ARailTile) == true)
-                    deleteSucess = true;
+                    deleteSuccess = true;
             }
 
-            if (deleteSucess)
+            if (deleteSuccess)
             {
                 ValidateSemaphores();
                 m_LevelMgr.MarkPlayerInteractionFinished();
