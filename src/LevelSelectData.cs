@@ -271,11 +271,11 @@ public class LevelSelectData : ScriptableObject
 
         int lastIndex = prevWorld.Levels.Count;
 
-        int bonusCount1 = prevWorld.CountBonusLevels(lastIndex - 1);
+        int lastLevelBonusCount = prevWorld.CountBonusLevels(lastIndex - 1);
 
-        if (bonusCount1 > 0)
+        if (lastLevelBonusCount > 0)
         {
-            return prevWorld.GetBonus(lastIndex - 1, bonusCount1 - 1);
+            return prevWorld.GetBonus(lastIndex - 1, lastLevelBonusCount - 1);
         }
 
         return prevWorld.GetLevelAt(lastIndex - 1);
