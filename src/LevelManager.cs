@@ -248,7 +248,7 @@ public class LevelManager : AModule
     {
         railCount = CurrentLevel.Data.RailCount;
         semaphoreCount = CurrentLevel.Data.SemaphoreCount;
-        List<TileData> rt = new List<TileData>();
+        List<TileData> tilesToSwap = new List<TileData>();
         failCode = EFailCode.Unknown;
         TileData[,] structure = LevelBuilder.DeserializeTileData(solution);
         if (structure.GetLength(1) != CurrentLevel.YSize || structure.GetLength(0) != CurrentLevel.XSize)
@@ -293,7 +293,7 @@ public class LevelManager : AModule
                             return false;
                         }
                     }
-                    rt.Add(structure[x, y]);
+                    tilesToSwap.Add(structure[x, y]);
                     if (structure[x, y].Type == ETileType.Rail && levelTile.Type == ETileType.Empty)
                     {
                         railCount--;
@@ -331,9 +331,9 @@ public class LevelManager : AModule
             failCode = EFailCode.TileCountError;
             return false;
         }
-        for(int i = 0; i < rt.Count; i++)
+        for(int i = 0; i < tilesToSwap.Count; i++)
         {
-            m_LevelBuilder.TrySwapTile(rt[i], CurrentLevel, TileList, m_CurrentWorldPalette, false);
+            m_LevelBuilder.TrySwapTile(tilesToSwap[i], CurrentLevel, TileList, m_CurrentWorldPalette, false);
         }
         CurrentLevel.SetRailCount(railCount);
         CurrentLevel.SetSemaphoreCount(semaphoreCount);
