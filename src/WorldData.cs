@@ -446,7 +446,7 @@ public class WorldData : ScriptableObject
     /// Inspector context-menu actions. Each one does nothing unless m_StoryPanel is assigned.
     /// </summary>
     [ContextMenu("Assign Story Pet Positions")]
-    void AssignPetPossitions()
+    void AssignPetPositions()
     {
         if (m_StoryPanel != null)
         {
