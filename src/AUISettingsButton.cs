@@ -96,7 +96,7 @@ public abstract class AUISettingsButton : AUIBehaviour
     public virtual void Initialize(string text, bool key = false)
     {}
 
-    public virtual void SetIsOn(bool variable)
+    public virtual void SetIsOn(bool isOn)
     {}
 
     public virtual void SetValueText(string text)

@@ -22,9 +22,9 @@ public class UISettingsToggle : AUISettingsSingleButton
         }
     }
     
-    public override void SetIsOn(bool variable)
+    public override void SetIsOn(bool isOn)
     {
-        m_IsOn = variable;
+        m_IsOn = isOn;
         string t_text = m_IsOn ? m_EnableTextKey : m_DisableTextKey;
         SetCheckMark();
         SetButtonText(t_text);
