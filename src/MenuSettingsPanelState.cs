@@ -181,7 +181,7 @@ public class MenuSettingsPanelState : AGameState
             }
         }
 
-        private void UpdateHighlighetSetting()
+        private void UpdateHighlightedSetting()
         {
             if(m_InputMgr.CurrentMode == EInputMode.Selection)
             {
