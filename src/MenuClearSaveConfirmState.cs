@@ -29,12 +29,12 @@ public class MenuClearSaveConfirmState : AGameState
     protected override void HandleUpdate()
     {
         base.HandleUpdate();
-        if (m_InputMgr.Player.GetButtonDown(20))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_CONFIRM))
         {
             m_CSCPanel.ConfirmButton.VirtualClick();
         }
 
-        if (m_InputMgr.Player.GetButtonDown(21))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_CANCEL))
         {
             m_CSCPanel.CancelButton.VirtualClick();
         }

@@ -31,12 +31,12 @@ public class MenuExitConfirmationState : AGameState
     protected override void HandleUpdate()
     {
         base.HandleUpdate();
-        if (m_InputMgr.Player.GetButtonDown(20))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_CONFIRM))
         {
             m_EACPanel.ConfirmButton.VirtualClick();
         }
 
-        if (m_InputMgr.Player.GetButtonDown(21))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_CANCEL))
         {
             m_EACPanel.CancelButton.VirtualClick();
         }

@@ -133,32 +133,32 @@ public class MenuLevelSelectState : AGameState
 
     void UpdateInput()
     {
-        if (m_InputMgr.Player.GetButtonDown(17))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_SELECT))
         {
             VirtualButtonClick(m_UI.LevelSelectPanel.ButtonSelectionMarker.CurrentButton);
         }
 
-        if (m_InputMgr.Player.GetButtonDown(18))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_EXIT))
         {
             HandleExitClicked();
         }
 
-        if (m_InputMgr.Player.GetButtonDown(19))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_OPTIONS))
         {
             HandleSettingsClicked();
         }
 
-        if (m_InputMgr.Player.GetButtonDown(27))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_CREDITS_OPEN))
         {
             HandleCreditsClicked();
         }
 
-        if (m_InputMgr.Player.GetButtonDown(22))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_WORLD_MOVE_RIGHT))
         {
             m_LevelSelectPanel.GoToNextWorld(1);
         } 
 
-        if (m_InputMgr.Player.GetButtonDown(23))
+        if (m_InputMgr.Player.GetButtonDown(RewiredConsts.Action.MENU_B_WORLD_MOVE_LEFT))
         {
             m_LevelSelectPanel.GoToNextWorld(-1);
         } 
