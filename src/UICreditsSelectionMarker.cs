@@ -26,7 +26,7 @@ public class UICreditsSelectionMarker : AUIBehaviour
 	protected override void Update()
 	{
 		base.Update();
-		if ((Object)m_CurrentSelection != (Object)null)
+		if (m_CurrentSelection != null)
 		{
 			m_TempSize = m_AnimationCurve.Evaluate(m_TimeStamp);
 			m_SpriteTransform.localScale = new Vector3(m_TempSize, m_TempSize);
@@ -75,7 +75,7 @@ public class UICreditsSelectionMarker : AUIBehaviour
 	internal void RefreshSelection()
 	{
 		// Falls back to the level button so SetTransform always has a target.
-		if ((Object)m_CurrentSelection == (Object)null)
+		if (m_CurrentSelection == null)
 		{
 			m_CurrentSelection = m_LevelButton;
 		}
