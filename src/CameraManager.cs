@@ -465,7 +465,7 @@ public class CameraManager : AModule
 
         if (Input.GetMouseButtonUp(2))
         {
-            RubberBundCamera();
+            RubberBandCamera();
         }
 
         if (platform != null && platform.IsEditorOrNotMobile)
@@ -483,7 +483,7 @@ public class CameraManager : AModule
                 {
                     m_ZoomTarget = m_MaxCameraSizeValue + 0.5f;
                 }
-                RubberBundCamera();
+                RubberBandCamera();
             }
 
             if (m_CanCameraDrag)
@@ -495,7 +495,7 @@ public class CameraManager : AModule
             m_ZoomTarget = m_GameVCamera.m_Lens.OrthographicSize;
         }
 
-        RubberBundZoom();
+        RubberBandZoom();
 
         if (m_SetCameraAnimation)
         {
@@ -728,12 +728,12 @@ public class CameraManager : AModule
 
     void HandleRightStickRelease()
     {
-        RubberBundCamera();
+        RubberBandCamera();
     }
 
-    #region RubberBund
+    #region RubberBand
 
-    private void RubberBundCamera()
+    private void RubberBandCamera()
     {
         if (m_Pivot != null)
         {
@@ -760,7 +760,7 @@ public class CameraManager : AModule
     }
     #endregion
 
-    private void RubberBundZoom()
+    private void RubberBandZoom()
     {
         if (m_GameVCamera.m_Lens.OrthographicSize < m_MinCameraSizeValue)
         {
@@ -784,7 +784,7 @@ public class CameraManager : AModule
     {
         if (pause)
         {
-            RubberBundCamera();
+            RubberBandCamera();
         }
     }
 
