@@ -443,13 +443,13 @@ public class CameraManager : AModule
             {
                 float soft = m_Bounds.SqrDistance(newPivotPos);
 
-                float germanLocoDontUseThisVariableName = Mathf.Clamp(Mathf.Exp(-soft) / EDITOR_BOUNDARIES, Mathf.Exp(-7f), m_MaxDesktopCameraSensitivity);
+                float outOfBoundsSensitivity = Mathf.Clamp(Mathf.Exp(-soft) / EDITOR_BOUNDARIES, Mathf.Exp(-7f), m_MaxDesktopCameraSensitivity);
 
-                if (germanLocoDontUseThisVariableName < 0.0015f)
-                    germanLocoDontUseThisVariableName = 0f;
+                if (outOfBoundsSensitivity < 0.0015f)
+                    outOfBoundsSensitivity = 0f;
 
                 m_PreviousCameraDragSensitivity = (m_CameraDragSensitivity != 0f) ? m_CameraDragSensitivity : m_PreviousCameraDragSensitivity;
-                m_CameraDragSensitivity = germanLocoDontUseThisVariableName;
+                m_CameraDragSensitivity = outOfBoundsSensitivity;
 
                 if (m_CameraDragSensitivity > m_PreviousCameraDragSensitivity)
                     SetDefaultCameraDragSensitivity();
@@ -499,13 +499,13 @@ public class CameraManager : AModule
 
         if (m_SetCameraAnimation)
         {
-            float a = Mathf.Lerp(m_CurrSize, m_FinalSize, m_ZoomAnimationCurve.Evaluate(m_ZoomAnimTime));
+            float size = Mathf.Lerp(m_CurrSize, m_FinalSize, m_ZoomAnimationCurve.Evaluate(m_ZoomAnimTime));
             float x = Mathf.Lerp(m_CurrPos.x, m_FinalPos.x, m_ZoomAnimationCurve.Evaluate(m_ZoomAnimTime));
             float z = Mathf.Lerp(m_CurrPos.z, m_FinalPos.z, m_ZoomAnimationCurve.Evaluate(m_ZoomAnimTime));
 
             m_Pivot.position = new Vector3(x, 0f, z);
 
-            m_GameVCamera.m_Lens.OrthographicSize = a;
+            m_GameVCamera.m_Lens.OrthographicSize = size;
             if (m_ZoomAnimTime >= m_ZoomAnimTimeStamp)
             {
                 m_GameVCamera.m_Lens.OrthographicSize = m_FinalSize;
