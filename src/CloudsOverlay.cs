@@ -35,10 +35,10 @@ public class CloudsOverlay : MonoBehaviour
 	private void CalculateTexturesPosition()
 	{
 		float offsetY = VerticalOffset + AdditionalOffset;
-		float offSetX = HorizontalOffset + m_AspectRatio * AdditionalOffset;
+		float offsetX = HorizontalOffset + m_AspectRatio * AdditionalOffset;
 
-		CloudLeft.localPosition = new Vector3(-offSetX, CloudLeft.localPosition.y, CloudLeft.localPosition.z);
-		CloudRight.localPosition = new Vector3(offSetX, CloudRight.localPosition.y, CloudRight.localPosition.z);
+		CloudLeft.localPosition = new Vector3(-offsetX, CloudLeft.localPosition.y, CloudLeft.localPosition.z);
+		CloudRight.localPosition = new Vector3(offsetX, CloudRight.localPosition.y, CloudRight.localPosition.z);
 		CloudTop.localPosition = new Vector3(CloudTop.localPosition.x, offsetY, CloudTop.localPosition.z);
 		CloudBottom.localPosition = new Vector3(CloudBottom.localPosition.x, -offsetY, CloudBottom.localPosition.z);
 	}
