@@ -122,8 +122,8 @@ public class CloudAnimation : AUIBehaviour
 
     private Vector2 GetMidPoint()
     {
-        Vector2 halfDifference = m_OutPoint.anchoredPosition - m_InPoint.anchoredPosition;
-        return m_OutPoint.anchoredPosition - halfDifference / 2;
+        Vector2 difference = m_OutPoint.anchoredPosition - m_InPoint.anchoredPosition;
+        return m_OutPoint.anchoredPosition - difference / 2;
     }
 
     public void SetPalette(WorldPalette palette)
