@@ -281,9 +281,9 @@ public class FloorTextureUtil : MonoBehaviour
         mat.SetVector("_BlackNoiseOffset", new Vector4(BlackNoiseOffset.x, BlackNoiseOffset.y, 0, 0));
 
 
-        float degreeMultiplier = Mathf.Deg2Rad * Rotation;
-        float cos = Mathf.Cos(degreeMultiplier);
-        float sin = Mathf.Sin(degreeMultiplier);
+        float rotationRadians = Mathf.Deg2Rad * Rotation;
+        float cos = Mathf.Cos(rotationRadians);
+        float sin = Mathf.Sin(rotationRadians);
         Vector4 rotationData = new Vector4(cos, -sin,sin, cos);
 
         mat.SetVector("_RotationData", rotationData);
