@@ -71,7 +71,7 @@ public class RiverFollower : CachedMonoBehaviour
 		{
 			m_reverseIndex++;
 
-			int destPointIndex = riverLineRenderer.positionCount;
+			int pointCount = riverLineRenderer.positionCount;
 
 			m_StartPoint = m_DestinationPoint;
 			Transform.position = m_StartPoint;
@@ -79,12 +79,12 @@ public class RiverFollower : CachedMonoBehaviour
 
 			// For example, with 5 points the targets are 3, 2, 1 and 0; after point 0 the index
 			// would be -1, so the object is destroyed.
-			if (destPointIndex - m_reverseIndex >= 0)
+			if (pointCount - m_reverseIndex >= 0)
 			{
-				Vector3 direction = (riverLineRenderer.GetPosition(destPointIndex - m_reverseIndex) - riverLineRenderer.GetPosition(destPointIndex - m_reverseIndex + 1)).normalized;
+				Vector3 direction = (riverLineRenderer.GetPosition(pointCount - m_reverseIndex) - riverLineRenderer.GetPosition(pointCount - m_reverseIndex + 1)).normalized;
 				Vector3 perpendicular = Vector3.Cross(Vector3.up, direction).normalized * offset;
 
-				m_DestinationPoint = riverLineRenderer.GetPosition(destPointIndex - m_reverseIndex) + perpendicular;
+				m_DestinationPoint = riverLineRenderer.GetPosition(pointCount - m_reverseIndex) + perpendicular;
 				m_CurrentDirection = (m_DestinationPoint - m_StartPoint).normalized;
 			}
 			else
