@@ -443,13 +443,13 @@ public class CameraManager : AModule
             {
                 float soft = m_Bounds.SqrDistance(newPivotPos);
 
-                float germanLocoDontUseThisVariableName = Mathf.Clamp(Mathf.Exp(-soft) / EDITOR_BOUNDARIES, Mathf.Exp(-7f), m_MaxDesktopCameraSensitivity);
+                float outOfBoundsSensitivity = Mathf.Clamp(Mathf.Exp(-soft) / EDITOR_BOUNDARIES, Mathf.Exp(-7f), m_MaxDesktopCameraSensitivity);
 
-                if (germanLocoDontUseThisVariableName < 0.0015f)
-                    germanLocoDontUseThisVariableName = 0f;
+                if (outOfBoundsSensitivity < 0.0015f)
+                    outOfBoundsSensitivity = 0f;
 
                 m_PreviousCameraDragSensitivity = (m_CameraDragSensitivity != 0f) ? m_CameraDragSensitivity : m_PreviousCameraDragSensitivity;
-                m_CameraDragSensitivity = germanLocoDontUseThisVariableName;
+                m_CameraDragSensitivity = outOfBoundsSensitivity;
 
                 if (m_CameraDragSensitivity > m_PreviousCameraDragSensitivity)
                     SetDefaultCameraDragSensitivity();
@@ -465,7 +465,7 @@ public class CameraManager : AModule
 
         if (Input.GetMouseButtonUp(2))
         {
-            RubberBundCamera();
+            RubberBandCamera();
         }
 
         if (platform != null && platform.IsEditorOrNotMobile)
@@ -483,7 +483,7 @@ public class CameraManager : AModule
                 {
                     m_ZoomTarget = m_MaxCameraSizeValue + 0.5f;
                 }
-                RubberBundCamera();
+                RubberBandCamera();
             }
 
             if (m_CanCameraDrag)
@@ -495,17 +495,17 @@ public class CameraManager : AModule
             m_ZoomTarget = m_GameVCamera.m_Lens.OrthographicSize;
         }
 
-        RubberBundZoom();
+        RubberBandZoom();
 
         if (m_SetCameraAnimation)
         {
-            float a = Mathf.Lerp(m_CurrSize, m_FinalSize, m_ZoomAnimationCurve.Evaluate(m_ZoomAnimTime));
+            float size = Mathf.Lerp(m_CurrSize, m_FinalSize, m_ZoomAnimationCurve.Evaluate(m_ZoomAnimTime));
             float x = Mathf.Lerp(m_CurrPos.x, m_FinalPos.x, m_ZoomAnimationCurve.Evaluate(m_ZoomAnimTime));
             float z = Mathf.Lerp(m_CurrPos.z, m_FinalPos.z, m_ZoomAnimationCurve.Evaluate(m_ZoomAnimTime));
 
             m_Pivot.position = new Vector3(x, 0f, z);
 
-            m_GameVCamera.m_Lens.OrthographicSize = a;
+            m_GameVCamera.m_Lens.OrthographicSize = size;
             if (m_ZoomAnimTime >= m_ZoomAnimTimeStamp)
             {
                 m_GameVCamera.m_Lens.OrthographicSize = m_FinalSize;
@@ -728,12 +728,12 @@ public class CameraManager : AModule
 
     void HandleRightStickRelease()
     {
-        RubberBundCamera();
+        RubberBandCamera();
     }
 
-    #region RubberBund
+    #region RubberBand
 
-    private void RubberBundCamera()
+    private void RubberBandCamera()
     {
         if (m_Pivot != null)
         {
@@ -760,7 +760,7 @@ public class CameraManager : AModule
     }
     #endregion
 
-    private void RubberBundZoom()
+    private void RubberBandZoom()
     {
         if (m_GameVCamera.m_Lens.OrthographicSize < m_MinCameraSizeValue)
         {
@@ -784,7 +784,7 @@ public class CameraManager : AModule
     {
         if (pause)
         {
-            RubberBundCamera();
+            RubberBandCamera();
         }
     }
 
