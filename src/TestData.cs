@@ -26,29 +26,28 @@ public class TestData
         }
         else if (TestType == ETestType.Crash)
         {
-            bool flag = false;
-            bool[] array = new bool[ExpectedCarPositions.Count];
+            bool allPositionsMatched = false;
+            bool[] positionMatched = new bool[ExpectedCarPositions.Count];
             if (ExpectedCarPositions.Count == level.Cars.Count)
             {
                 for (int i = 0; i < level.Cars.Count; i++)
                 {
                     for (int j = 0; j < ExpectedCarPositions.Count; j++)
                     {
-                        if (!array[j] && level.Cars[i].LastActionPosition == ExpectedCarPositions[j])
+                        if (!positionMatched[j] && level.Cars[i].LastActionPosition == ExpectedCarPositions[j])
                         {
-                            array[j] = true;
+                            positionMatched[j] = true;
                             break;
                         }
                     }
                 }
-                bool flag2 = true;
+                allPositionsMatched = true;
                 for (int k = 0; k < ExpectedCarPositions.Count; k++)
                 {
-                    flag2 &= array[k];
+                    allPositionsMatched &= positionMatched[k];
                 }
-                flag = flag2;
             }
-            if (levelOutput == ExpectedLevelOutput && ((!levelOutput && failCode == EFailCode.NormalFail) || levelOutput) && flag)
+            if (levelOutput == ExpectedLevelOutput && ((!levelOutput && failCode == EFailCode.NormalFail) || levelOutput) && allPositionsMatched)
             {
                 Status = ETestStatus.Success;
             }
