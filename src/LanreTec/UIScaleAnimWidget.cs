@@ -30,9 +30,9 @@ namespace LanreTec
 			var ev = m_AnimCurve.Evaluate(ratio);
 			// Example: from scale (1, 1, 1) at ratio 0.5 the default ease gives 0.5, so the scale
 			// becomes (1.35, 1.2, 1).
-			var tarPos = Vector3.Lerp(m_InitialScale, m_InitialScale + m_ScaleOffset, ev);
+			var targetScale = Vector3.Lerp(m_InitialScale, m_InitialScale + m_ScaleOffset, ev);
 
-			m_AnimTransform.localScale = tarPos;
+			m_AnimTransform.localScale = targetScale;
 		}
 	}
 }
