@@ -138,7 +138,7 @@ public class GameCursor : CachedMonoBehaviour
 
         if (m_InMenu == true)
         {
-            aspectRatio = (float)Screen.width / (float)Screen.height;
+            aspectRatio = (float)Screen.width / Screen.height;
             Vector2 position = new Vector2(UnityEngine.Input.mousePosition.x / Screen.width * m_ReferenceResolution.y * aspectRatio, UnityEngine.Input.mousePosition.y / Screen.height * m_ReferenceResolution.y);
             m_RectTransform.anchoredPosition = position;
         }
