@@ -92,7 +92,7 @@ public class AudioManager : LanreTec.AModule
     private float m_SlowedDownCarPitch = 0.7f;
     private float m_NormalCarPitch = 1f;
     private float m_SpedUpCarPitch = 1.85f;
-    private AudioObject m_CarRidingAuidoObject;
+    private AudioObject m_CarRidingAudioObject;
 
     protected override void HandleInitialization()
     {
@@ -217,42 +217,42 @@ public class AudioManager : LanreTec.AModule
 
     public void PlayCarRidingSFX(int ID = 0)
     {
-        m_CarRidingAuidoObject = AudioController.Play(ID != -1 ? SFX_CAR_RIDING : SFX_TROLLEY_RIDE);
+        m_CarRidingAudioObject = AudioController.Play(ID != -1 ? SFX_CAR_RIDING : SFX_TROLLEY_RIDE);
     }
 
     public void StopCarRidingSFX()
     {
         if (AudioController.Stop(SFX_CAR_RIDING, 0f))
         {
-            m_CarRidingAuidoObject = null;
+            m_CarRidingAudioObject = null;
         }
         if (AudioController.Stop(SFX_TROLLEY_RIDE, 0f))
         {
-            m_CarRidingAuidoObject = null;
+            m_CarRidingAudioObject = null;
         }
     }
 
     public void FastForwardCarSound()
     {
-        if (m_CarRidingAuidoObject != null)
+        if (m_CarRidingAudioObject != null)
         {
-            m_CarRidingAuidoObject.pitch = m_SpedUpCarPitch;
+            m_CarRidingAudioObject.pitch = m_SpedUpCarPitch;
         }
     }
 
     public void NormalCarSound()
     {
-        if (m_CarRidingAuidoObject != null)
+        if (m_CarRidingAudioObject != null)
         {
-            m_CarRidingAuidoObject.pitch = m_NormalCarPitch;
+            m_CarRidingAudioObject.pitch = m_NormalCarPitch;
         }
     }
 
     public void SlowMotionCarSound()
     {
-        if (m_CarRidingAuidoObject != null)
+        if (m_CarRidingAudioObject != null)
         {
-            m_CarRidingAuidoObject.pitch = m_SlowedDownCarPitch;
+            m_CarRidingAudioObject.pitch = m_SlowedDownCarPitch;
         }
     }
 
