@@ -191,12 +191,12 @@ public class SaveManager
         return Load(m_SaveFile.settings, key, defaultValue);
     }
 
-    private T Load<T>(ES3Settings fileSettings, string key, T deffaultValue)
+    private T Load<T>(ES3Settings fileSettings, string key, T defaultValue)
     {
         ES3File es3File = new ES3File(fileSettings);
         if (!ES3.KeyExists(key, fileSettings))
         {
-            return deffaultValue;
+            return defaultValue;
         }
         return es3File.Load<T>(key);
     }
