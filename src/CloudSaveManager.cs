@@ -5,8 +5,8 @@ using System.Text;
 public abstract class ACloudSaveManager
 {
     public bool LoadFinished;
-    public bool LoadSuccesfull;
-    public bool CloudInitilized;
+    public bool LoadSuccessful;
+    public bool CloudInitialized;
 
     public abstract void Initialize();
     public abstract void RequestSave();
@@ -72,8 +72,8 @@ public abstract class ACloudSaveManager
                 }
             }
             Debug.Log("Load finish");
-            LoadSuccesfull = true;
-            Debug.Log("LoadSuccesfull: " + LoadSuccesfull);
+            LoadSuccessful = true;
+            Debug.Log("LoadSuccesfull: " + LoadSuccessful);
 
         }
         else
@@ -90,13 +90,13 @@ public abstract class ACloudSaveManager
         {
             Debug.Log("Requesting save... " + i +" time");
             RequestSave();
-            Debug.Log("load success: " + LoadSuccesfull);
+            Debug.Log("load success: " + LoadSuccessful);
             yield return new WaitUntil(() => LoadFinished);
-            if (LoadSuccesfull)
+            if (LoadSuccessful)
             {
                 Debug.Log("Load success!");
                 LoadFinished = true;
-                CloudInitilized = true;
+                CloudInitialized = true;
                 yield break;
             }
             else
@@ -105,7 +105,7 @@ public abstract class ACloudSaveManager
             }
         }
 
-        CloudInitilized = false;
+        CloudInitialized = false;
         Debug.Log("Cloud init went wrong, disabling cloud...");
     }
 }
