@@ -47,9 +47,9 @@ public class UIPostcardHandler : AUIBehaviour, IBeginDragHandler, IDragHandler, 
 	{
         if (StoryMgr.IsStoryInteractable)
         {
-            float num = (eventData.position.x - Screen.width / 2) / (Screen.width / 2);
-            float num2 = m_StartPos.x + m_DragSensitivity.Evaluate(num);
-            base.RectTransform.anchoredPosition = new Vector2(num2, m_StartPos.y);
+            float dragRatio = (eventData.position.x - Screen.width / 2) / (Screen.width / 2);
+            float posX = m_StartPos.x + m_DragSensitivity.Evaluate(dragRatio);
+            base.RectTransform.anchoredPosition = new Vector2(posX, m_StartPos.y);
         }
 	}
 
