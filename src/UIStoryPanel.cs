@@ -334,8 +334,8 @@ public class UIStoryPanel : AUIBehaviour
         m_CatPostworkerFaceTarget = catPostworkerDefaultFaceSprite;
         m_TargetStory = story;
         m_StartPosX = m_PostcardContainer.anchoredPosition.x;
-        float num = Screen.width / 2 + m_PostcardContainer.sizeDelta.x;
-        m_HideTargetPosX = ((dir == 1) ? (0f - num) : num);
+        float hideDistance = Screen.width / 2 + m_PostcardContainer.sizeDelta.x;
+        m_HideTargetPosX = ((dir == 1) ? (0f - hideDistance) : hideDistance);
         m_ShowTargetPosX = 0f - m_HideTargetPosX;
         m_SpriteChangeTimeStamp = m_SpriteHideAnimationCurve.keys[m_SpriteHideAnimationCurve.length - 1].time;
     }
