@@ -262,7 +262,7 @@ public class UIStoryPanel : AUIBehaviour
 
     public void SetValues(StoryData story, int dir = 0)
     {
-        bool force = ((dir != 0) ? false : true);
+        bool force = dir == 0;
         m_CurrentStory = story;
         WorldData world = AppManager.Instance.Story.LevelSelectData.GetWorld(story);
         Color color = Color.white;
