@@ -251,7 +251,7 @@ public class UIStoryPanel : AUIBehaviour
         m_Binder.Bind(smallDogActive.OnUp, HandleCancelPet);
         m_Binder.Bind<UIButton>(smallDogActive.OnExit, HandlePetAreaExit);
         m_Binder.Bind<UIButton>(smallDogActive.OnEnter, HandlePetAreaEnter);
-        m_Binder.Bind(catActive.OnDown, HandlePetCatPostworkerDog);
+        m_Binder.Bind(catActive.OnDown, HandlePetCatPostworker);
         m_Binder.Bind(catActive.OnUp, HandleCancelPet);
         m_Binder.Bind<UIButton>(catActive.OnExit, HandlePetAreaExit);
         m_Binder.Bind<UIButton>(catActive.OnEnter, HandlePetAreaEnter);
@@ -391,7 +391,7 @@ public class UIStoryPanel : AUIBehaviour
         OnPettingAnimationStart.Invoke(virtualPet);
     }
 
-    private void HandlePetCatPostworkerDog()
+    private void HandlePetCatPostworker()
     {
         PetCatPostworker();
     }
