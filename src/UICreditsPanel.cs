@@ -280,7 +280,7 @@ public class UICreditsPanel : AUIPanel
             localPos.y += Time.deltaTime * m_ScrollSpeed;
             if(AllowNavigationRefresh)
             {
-                float axis = m_Player.GetAxis(39);
+                float axis = m_Player.GetAxis(RewiredConsts.Action.CREDITS_SCROLLVERTICAL);
                 localPos.y -= Time.deltaTime * axis * INPUT_SCROLL_SPEED;
             }
 
