@@ -164,7 +164,7 @@ public class UICreditsPanel : AUIPanel
                 InstantiateBlock("\n\n\n");
                 InstantiateSectionName(m_CreditsData.AndYou.Name, true);
                 InstantiateBlock("\n\n\n");
-                InstatiateSpecialButtons();
+                InstantiateSpecialButtons();
                 InstantiateBlock("\n\n\n\n\n\n");
 
                 m_PrevLanguage = LocalizationManager.Language;
@@ -209,18 +209,18 @@ public class UICreditsPanel : AUIPanel
         }
     }
 
-    private void InstatiateSpecialButtons()
+    private void InstantiateSpecialButtons()
     {
         if(m_BonusDir != null)
         {
             m_BonusDir.SetSiblingIndex(m_BonusDir.transform.parent.childCount);
 
-            InstatiateSpecialLevelButton();
-            InstatiateSpecialStoryButton();
+            InstantiateSpecialLevelButton();
+            InstantiateSpecialStoryButton();
         }
     }
 
-    private void InstatiateSpecialLevelButton()
+    private void InstantiateSpecialLevelButton()
     {
         LevelSelectData data = GetLevelSelectData();
 
@@ -231,7 +231,7 @@ public class UICreditsPanel : AUIPanel
         }
     }
 
-    private void InstatiateSpecialStoryButton()
+    private void InstantiateSpecialStoryButton()
     {
         LevelSelectData data = GetLevelSelectData();
 
