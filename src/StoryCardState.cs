@@ -61,10 +61,10 @@ public class StoryCardLoadState : AGameState
 }
 public class StoryCardState : AGameState
 {
-	const int ACTION_UI_CANCEL = 35;
-	const int ACTION_UI_SLIDE_LEFT = 36;
-	const int ACTION_UI_SLIDE_RIGHT = 37;
-	const int ACTION_VIRTUAL_PET = 45;
+	const int ACTION_UI_CANCEL = RewiredConsts.Action.STORY_EXIT_TO_MENU;
+	const int ACTION_UI_SLIDE_LEFT = RewiredConsts.Action.STORY_CARD_CHANGE_LEFT;
+	const int ACTION_UI_SLIDE_RIGHT = RewiredConsts.Action.STORY_CARD_CHANGE_RIGHT;
+	const int ACTION_VIRTUAL_PET = RewiredConsts.Action.STORY_ACTION;
 
 	private StoryManager m_StoryMgr;
 	private StoryUIManager m_UIMgr;
