@@ -364,13 +364,13 @@ public class UILevelButton : AUILevelSelectButton {
 	public override void RefreshTransform()
 	{
 		Vector2 offsetForPalette = m_LevelSelectPanel.Offset;
-		Vector2 offsetirkovy     = ( Vector2 )m_SelectData.GetWorld( Level ).GetLevelOffset( Level ) * offsetForPalette;
+		Vector2 anchoredPos      = ( Vector2 )m_SelectData.GetWorld( Level ).GetLevelOffset( Level ) * offsetForPalette;
 		if ( m_IsFirstInWorld ) {
-			offsetirkovy += m_SelectData.GetWorld( Level ).WorldMapStartPos;
+			anchoredPos += m_SelectData.GetWorld( Level ).WorldMapStartPos;
 		} else {
-			offsetirkovy += m_PrevNeighbourButton.RectTransform.anchoredPosition;
+			anchoredPos += m_PrevNeighbourButton.RectTransform.anchoredPosition;
 		}
-		RectTransform.anchoredPosition = offsetirkovy;
+		RectTransform.anchoredPosition = anchoredPos;
 	}
 	
 	private void SetTransform( Vector2 anchor, Vector2 pos )
