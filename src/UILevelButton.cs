@@ -283,7 +283,7 @@ public class UILevelButton : AUILevelSelectButton {
 		}
 	}
 
-	private void SetCredditsButtonState()
+	private void SetCreditsButtonState()
 	{
 		if ( !m_Settings.DEBUG_UnlockAll ) {
 			SaveManager saveManager = AppManager.Instance.Save;
@@ -402,7 +402,7 @@ public class UILevelButton : AUILevelSelectButton {
 		m_IsBonus    = true;
 		AssignLevel( selectData.CreditsBonusWorld.Levels[0].Level );
 		m_TileName.text = "<3";
-		SetCredditsButtonState();
+		SetCreditsButtonState();
 	}
 	
 	public override void SetIsLastInWorld()
