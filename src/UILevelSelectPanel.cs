@@ -208,7 +208,7 @@ public class UILevelSelectPanel : AUIPanel
 
         CheckCurrentWorldOnDrag();
         AnimatePanelTranslation();
-        RubberBundCamera();
+        RubberBandCamera();
     }
 
     #endregion
@@ -767,7 +767,7 @@ public class UILevelSelectPanel : AUIPanel
     /// Checks if camera is close to the end of the worlds.
     /// If it's out of bounds, gently translates it back
     /// </summary>
-    public void RubberBundCamera()
+    public void RubberBandCamera()
     {
         float val = 0;
 
