@@ -238,7 +238,7 @@ public class UILevelSelectPanel : AUIPanel
 
     private Vector2 GetPanelPosition(WorldData world)
     {
-        return new Vector2(-GetWorldMiddlePoint(world) + GOLDEN_RATIO * ((float)Screen.width / (float)Screen.height), 0);
+        return new Vector2(-GetWorldMiddlePoint(world) + GOLDEN_RATIO * ((float)Screen.width / Screen.height), 0);
     }
 
     #endregion
