@@ -55,7 +55,7 @@ public class GameUIManager : AUIManager
         m_BottomRightPanel.Initialize(true);
         m_TouchRailCountMarker.Initialize(false);
         m_GameCursor.Initialize();
-        SetDestroyModeOverlayVisbility(false);
+        SetDestroyModeOverlayVisibility(false);
 
         var resolution = ASISingleton<AppManager>.Instance.Settings.GetGameUIReferenceResolution();
         m_CanvasScaler.referenceResolution = resolution;
@@ -118,7 +118,7 @@ public class GameUIManager : AUIManager
         m_Canvas.renderMode = RenderMode.ScreenSpaceOverlay;
     }
 
-    public void SetDestroyModeOverlayVisbility(bool set)
+    public void SetDestroyModeOverlayVisibility(bool set)
     {
         if (m_DestroyModeOverlay != null)
         {

@@ -587,7 +587,7 @@ public class LevelPlayBuildRailState : AGameState
             m_UI.BottomLeftPanel.PlaceModeToggle.SetIsPlaceMode(isPlace, false);
         }
 
-        m_UI.SetDestroyModeOverlayVisbility(!isPlace);
+        m_UI.SetDestroyModeOverlayVisibility(!isPlace);
     }
 
     private void UpdateRailCountMarkerVisibility(bool force = false)

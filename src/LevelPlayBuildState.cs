@@ -234,7 +234,7 @@ public class LevelPlayBuildState : AGameState
             m_UI.BottomLeftPanel.PlaceModeToggle.SetIsPlaceMode(true, false);
         }
         
-        m_UI.SetDestroyModeOverlayVisbility(false);
+        m_UI.SetDestroyModeOverlayVisibility(false);
         
         m_StateBinder.Unbind();
         
