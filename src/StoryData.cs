@@ -173,7 +173,7 @@ public class StoryData
         }
     }
 
-    public void ResetCatPostworkerPostion()
+    public void ResetCatPostworkerPosition()
     {
         m_CatPostworkerFacePosition = Vector3.zero;
         m_CatPostworkerFaceDelta = Vector2.zero;

@@ -469,7 +469,7 @@ public class WorldData : ScriptableObject
         // Checks the panel even though only StoryData is used here.
         if (m_StoryPanel != null)
         {
-            StoryData.ResetCatPostworkerPostion();
+            StoryData.ResetCatPostworkerPosition();
         }
     }
 }
