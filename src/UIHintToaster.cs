@@ -73,16 +73,16 @@ public class UIHintToaster : UIButton
     private void SetStartData()
     {
         this.m_XCord = this.m_AnimContainer.anchoredPosition.x;
-        int lenght = this.m_AnimationCurve.keys.Length;
-        if (lenght > 0)
+        int length = this.m_AnimationCurve.keys.Length;
+        if (length > 0)
         {
-            this.m_TimeStamp = this.m_AnimationCurve.keys[lenght - 1].time;
+            this.m_TimeStamp = this.m_AnimationCurve.keys[length - 1].time;
         }
 
-        lenght = this.m_AnimationCurve.keys.Length;
-        if (lenght > 0)
+        length = this.m_AnimationCurve.keys.Length;
+        if (length > 0)
         {
-            this.m_TimeStamp = this.m_AnimationCurve.keys[lenght - 1].time;
+            this.m_TimeStamp = this.m_AnimationCurve.keys[length - 1].time;
         }
 
         this.m_HideCord = this.m_AnimContainer.sizeDelta.y + 100;
