@@ -18,7 +18,7 @@ public class UIPlaceModeToggle : UIButton
 
     private bool m_IsEnlarging = false;
     private bool m_IsShrinking = false;
-    private bool m_IsReseting = false;
+    private bool m_IsResetting = false;
 
     private const float ENLARGED_SCALE = 1.5f;
     private const float SHRINKED_SCALE = 0.5f;
@@ -81,14 +81,14 @@ public class UIPlaceModeToggle : UIButton
     {
         this.m_IsEnlarging = true;
         this.m_IsShrinking = false;
-        this.m_IsReseting = false;
+        this.m_IsResetting = false;
     }
 
     private void Shrink()
     {
         this.m_IsShrinking = true;
         this.m_IsEnlarging = false;
-        this.m_IsReseting = false;
+        this.m_IsResetting = false;
     }
 
     private void FixedUpdate()
@@ -101,7 +101,7 @@ public class UIPlaceModeToggle : UIButton
             {
                 this.m_CountLabelTransform.localScale = new Vector3(ENLARGED_SCALE, ENLARGED_SCALE, ENLARGED_SCALE);
                 this.m_IsEnlarging = false;
-                this.m_IsReseting = true;
+                this.m_IsResetting = true;
             }
         }
 
@@ -113,18 +113,18 @@ public class UIPlaceModeToggle : UIButton
             {
                 this.m_CountLabelTransform.localScale = new Vector3(SHRINKED_SCALE, SHRINKED_SCALE, SHRINKED_SCALE);
                 this.m_IsShrinking = false;
-                this.m_IsReseting = true;
+                this.m_IsResetting = true;
             }
         }
 
-        if (this.m_IsReseting)
+        if (this.m_IsResetting)
         {
             var resetSize = Mathf.Lerp(m_CountLabelTransform.localScale.x, 1f, SCALE_SPEED);
             this.m_CountLabelTransform.localScale = new Vector3(resetSize, resetSize, resetSize);
             if (this.m_CountLabelTransform.localScale.x < 1f + 0.05f && this.m_CountLabelTransform.localScale.x > 1f - 0.05f)
             {
                 this.m_CountLabelTransform.localScale = new Vector3(1f, 1f, 1f);
-                this.m_IsReseting = false;
+                this.m_IsResetting = false;
             }
         }
     }
