@@ -346,7 +346,7 @@ public class UILevelSelectPanel : AUIPanel
 
     private void HandleLevelRequested(LevelData data, bool isUnlocked)
     {
-        AppSettings settings = AppManager.Instance.Settings;
+        SettingsManager settings = AppManager.Instance.Settings;
         
         if (IsButtonNavigationOn)
         {
