@@ -283,7 +283,7 @@ public class UILevelButton : AUILevelSelectButton {
 		}
 	}
 
-	private void SetCredditsButtonState()
+	private void SetCreditsButtonState()
 	{
 		if ( !m_Settings.DEBUG_UnlockAll ) {
 			SaveManager saveManager = AppManager.Instance.Save;
@@ -364,13 +364,13 @@ public class UILevelButton : AUILevelSelectButton {
 	public override void RefreshTransform()
 	{
 		Vector2 offsetForPalette = m_LevelSelectPanel.Offset;
-		Vector2 offsetirkovy     = ( Vector2 )m_SelectData.GetWorld( Level ).GetLevelOffset( Level ) * offsetForPalette;
+		Vector2 anchoredPos      = ( Vector2 )m_SelectData.GetWorld( Level ).GetLevelOffset( Level ) * offsetForPalette;
 		if ( m_IsFirstInWorld ) {
-			offsetirkovy += m_SelectData.GetWorld( Level ).WorldMapStartPos;
+			anchoredPos += m_SelectData.GetWorld( Level ).WorldMapStartPos;
 		} else {
-			offsetirkovy += m_PrevNeighbourButton.RectTransform.anchoredPosition;
+			anchoredPos += m_PrevNeighbourButton.RectTransform.anchoredPosition;
 		}
-		RectTransform.anchoredPosition = offsetirkovy;
+		RectTransform.anchoredPosition = anchoredPos;
 	}
 	
 	private void SetTransform( Vector2 anchor, Vector2 pos )
@@ -402,7 +402,7 @@ public class UILevelButton : AUILevelSelectButton {
 		m_IsBonus    = true;
 		AssignLevel( selectData.CreditsBonusWorld.Levels[0].Level );
 		m_TileName.text = "<3";
-		SetCredditsButtonState();
+		SetCreditsButtonState();
 	}
 	
 	public override void SetIsLastInWorld()

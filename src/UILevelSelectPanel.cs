@@ -208,7 +208,7 @@ public class UILevelSelectPanel : AUIPanel
 
         CheckCurrentWorldOnDrag();
         AnimatePanelTranslation();
-        RubberBundCamera();
+        RubberBandCamera();
     }
 
     #endregion
@@ -238,7 +238,7 @@ public class UILevelSelectPanel : AUIPanel
 
     private Vector2 GetPanelPosition(WorldData world)
     {
-        return new Vector2(-GetWorldMiddlePoint(world) + GOLDEN_RATIO * ((float)Screen.width / (float)Screen.height), 0);
+        return new Vector2(-GetWorldMiddlePoint(world) + GOLDEN_RATIO * ((float)Screen.width / Screen.height), 0);
     }
 
     #endregion
@@ -346,7 +346,7 @@ public class UILevelSelectPanel : AUIPanel
 
     private void HandleLevelRequested(LevelData data, bool isUnlocked)
     {
-        AppSettings settings = AppManager.Instance.Settings;
+        SettingsManager settings = AppManager.Instance.Settings;
         
         if (IsButtonNavigationOn)
         {
@@ -767,7 +767,7 @@ public class UILevelSelectPanel : AUIPanel
     /// Checks if camera is close to the end of the worlds.
     /// If it's out of bounds, gently translates it back
     /// </summary>
-    public void RubberBundCamera()
+    public void RubberBandCamera()
     {
         float val = 0;
 

@@ -251,7 +251,7 @@ public class UIStoryPanel : AUIBehaviour
         m_Binder.Bind(smallDogActive.OnUp, HandleCancelPet);
         m_Binder.Bind<UIButton>(smallDogActive.OnExit, HandlePetAreaExit);
         m_Binder.Bind<UIButton>(smallDogActive.OnEnter, HandlePetAreaEnter);
-        m_Binder.Bind(catActive.OnDown, HandlePetCatPostworkerDog);
+        m_Binder.Bind(catActive.OnDown, HandlePetCatPostworker);
         m_Binder.Bind(catActive.OnUp, HandleCancelPet);
         m_Binder.Bind<UIButton>(catActive.OnExit, HandlePetAreaExit);
         m_Binder.Bind<UIButton>(catActive.OnEnter, HandlePetAreaEnter);
@@ -262,7 +262,7 @@ public class UIStoryPanel : AUIBehaviour
 
     public void SetValues(StoryData story, int dir = 0)
     {
-        bool force = ((dir != 0) ? false : true);
+        bool force = dir == 0;
         m_CurrentStory = story;
         WorldData world = AppManager.Instance.Story.LevelSelectData.GetWorld(story);
         Color color = Color.white;
@@ -334,8 +334,8 @@ public class UIStoryPanel : AUIBehaviour
         m_CatPostworkerFaceTarget = catPostworkerDefaultFaceSprite;
         m_TargetStory = story;
         m_StartPosX = m_PostcardContainer.anchoredPosition.x;
-        float num = Screen.width / 2 + m_PostcardContainer.sizeDelta.x;
-        m_HideTargetPosX = ((dir == 1) ? (0f - num) : num);
+        float hideDistance = Screen.width / 2 + m_PostcardContainer.sizeDelta.x;
+        m_HideTargetPosX = ((dir == 1) ? (0f - hideDistance) : hideDistance);
         m_ShowTargetPosX = 0f - m_HideTargetPosX;
         m_SpriteChangeTimeStamp = m_SpriteHideAnimationCurve.keys[m_SpriteHideAnimationCurve.length - 1].time;
     }
@@ -391,7 +391,7 @@ public class UIStoryPanel : AUIBehaviour
         OnPettingAnimationStart.Invoke(virtualPet);
     }
 
-    private void HandlePetCatPostworkerDog()
+    private void HandlePetCatPostworker()
     {
         PetCatPostworker();
     }
