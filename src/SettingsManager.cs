@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using LanreTec;
 using UnityEngine;
 
-public class SettingsManager : AppSettings
+public class SettingsManager
 {
     // ----------------------------------
     // KEYS

@@ -1,6 +1,0 @@
-/*
- * Another name the code uses for the settings: SettingsManager derives from it.
- */
-public abstract class AppSettings
-{
-}
