@@ -4,15 +4,15 @@ using UnityEngine;
 public class MenuSettingsPanelState : AGameState
     {
         //Input actions
-        private const int ACTION_MENU_UI_SUBMIT = 17;
-        private const int ACTION_MENU_UI_CANCEL = 19;
-        private const int ACTION_MENU_UI_START_SELECT = 21;
-        private const int ACTION_MENU_UI_TAB_PREV = 28;
-        private const int ACTION_MENU_UI_TAB_NEXT = 29;
-        private const int ACTION_MENU_UI_UP = 30;
-        private const int ACTION_MENU_UI_DOWN = 31;
-        private const int ACTION_MENU_UI_LEFT = 32;
-        private const int ACTION_MENU_UI_RIGHT = 33;
+        private const int ACTION_MENU_UI_SUBMIT = RewiredConsts.Action.MENU_B_SELECT;
+        private const int ACTION_MENU_UI_CANCEL = RewiredConsts.Action.MENU_B_CANCEL;
+        private const int ACTION_MENU_UI_START_SELECT = RewiredConsts.Action.MENU_B_OPTIONS;
+        private const int ACTION_MENU_UI_TAB_PREV = RewiredConsts.Action.MENU_B_OPTIONS_TAB_PREV;
+        private const int ACTION_MENU_UI_TAB_NEXT = RewiredConsts.Action.MENU_B_OPTIONS_TAB_NEXT;
+        private const int ACTION_MENU_UI_UP = RewiredConsts.Action.MENU_B_OPTIONS_MOVE_UP;
+        private const int ACTION_MENU_UI_DOWN = RewiredConsts.Action.MENU_B_OPTIONS_MOVE_DOWN;
+        private const int ACTION_MENU_UI_LEFT = RewiredConsts.Action.MENU_B_OPTIONS_MOVE_LEFT;
+        private const int ACTION_MENU_UI_RIGHT = RewiredConsts.Action.MENU_B_OPTIONS_MOVE_RIGHT;
 
         //Events
         public readonly AEvent OnClearSavePanelRequested = new AEvent(); 
