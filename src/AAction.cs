@@ -173,7 +173,7 @@ public abstract class AAction
         
         TickCount++;
         // Overwrites the frame-based progress with tick progress: 1 of 2 ticks gives 0.5.
-        m_Progress = Mathf.Clamp01((float)TickCount / (float)TicksNumber);
+        m_Progress = Mathf.Clamp01((float)TickCount / TicksNumber);
     }
 
     public void SetTickDelay(int tickDelay)

@@ -99,7 +99,7 @@ public abstract class ATile : LanreTec.CachedMonoBehaviour
 
     protected void Rotate(int rotationIndex)
     {
-        Transform.rotation = Quaternion.Euler(Vector3.up * -90f * (float)rotationIndex);
+        Transform.rotation = Quaternion.Euler(Vector3.up * -90f * rotationIndex);
     }
 
     public Vector2Int GetLogicDirection(){ return DirHelper.GetLogicDirectionFromRotation(Rotation); }

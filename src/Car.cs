@@ -736,7 +736,7 @@ public class Car : CachedMonoBehaviour
 
         if (set && dir != Vector2Int.zero)
         {
-            Transform.rotation = Quaternion.Euler(Vector3.up * -90f * (float)DirHelper.GetRotationFromLogicDirection(dir));
+            Transform.rotation = Quaternion.Euler(Vector3.up * -90f * DirHelper.GetRotationFromLogicDirection(dir));
         }
     }
 

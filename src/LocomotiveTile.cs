@@ -182,7 +182,7 @@ public class LocomotiveTile : ARailTile
 
     public void MoveAnimationParent(int carCount)
     {
-        m_AnimationParent.localPosition = Vector3.right * 1.2f + Vector3.right*(float)Mathf.Max(0,carCount);
+        m_AnimationParent.localPosition = Vector3.right * 1.2f + Vector3.right*Mathf.Max(0,carCount);
     }
     public override AAction HandleCarAction(Car car, bool exiting)
     {
