@@ -419,21 +419,20 @@ public class ActionManager : AModule
                                         dotProd = 1f;
                                     }
 
-                                    Vector2 a1PositionV2 = car1.LastActionPosition;
-                                    Vector2 a2PositionV2 = car2.LastActionPosition;
+                                    Vector2 car1Position = car1.LastActionPosition;
+                                    Vector2 car2Position = car2.LastActionPosition;
                                     // Manhattan distance between the positions recorded at the
                                     // start of this pass; cars at (0,0) and (1,0) are 1 apart.
-                                    distance = Mathf.Abs(a1PositionV2.x - a2PositionV2.x)
-                                               + Mathf.Abs(a1PositionV2.y - a2PositionV2.y);
+                                    distance = Mathf.Abs(car1Position.x - car2Position.x)
+                                               + Mathf.Abs(car1Position.y - car2Position.y);
                                 }
 
-                                float clampedDistance = distance;
                                 // Closer than 1 always crashes both cars; exactly 1 apart crashes
                                 // them only when head-on, neither docked and not both stationed.
                                 // Example: cars at (0,0) and (1,0) facing each other, neither
                                 // docked, crash.
-                                if (clampedDistance < 1f ||
-                                    (clampedDistance <= 1f && dotProd == -1f && !car1.IsDocked && !car2.IsDocked 
+                                if (distance < 1f ||
+                                    (distance <= 1f && dotProd == -1f && !car1.IsDocked && !car2.IsDocked 
                                     && (!car1.IsStationed || !car2.IsStationed)))
                                 {
                                     //make crash action
@@ -444,7 +443,7 @@ public class ActionManager : AModule
                                 // Same-direction cars within 1 crash only when one already
                                 // crashed, one waits off a station, or exactly one is docked, and
                                 // not when a waiting car sits next to a stationed one.
-                                if (clampedDistance <= 1f && dotProd == 1f)
+                                if (distance <= 1f && dotProd == 1f)
                                 {
                                     if (car1.IsCrashed || car2.IsCrashed
                                                        || (car1.IsWaiting && !car1.IsStationed)
