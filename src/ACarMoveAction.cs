@@ -140,7 +140,7 @@ public class CarMoveEnterAction : ACarMoveAction
         Vector3 vec = DirHelper.GetWorldDirectionFromDir(m_Rail.GetCornerMovementDir(incomingDir));
         // Corner point a quarter unit from the rail's center, in the direction the rail gives for
         // a car arriving from the incoming side.
-        return origin + vec * 0.25f;
+        return origin + vec * ARailTile.CORNER_OFFSET;
     }
 
     //---------------------------------------------------------------------------------
