@@ -25,11 +25,11 @@ public abstract class ABarrierTile : ARailTile
         bool closingWhileOtherRiding = false;
         if (CurrentCar && IsOpen)
         {
-            closingWhileOtherRiding |= !CurrentCar.WillWillRide() || !CurrentCar.WillRide() || CurrentCar.IsWaiting;
+            closingWhileOtherRiding |= !CurrentCar.WillRideAfterNext() || !CurrentCar.WillRide() || CurrentCar.IsWaiting;
         }
         if(TargetCar && IsOpen)
         {
-            closingWhileOtherRiding |= (!TargetCar.WillWillRide() || !TargetCar.WillRide()) && !TargetCar.IsWaiting;
+            closingWhileOtherRiding |= (!TargetCar.WillRideAfterNext() || !TargetCar.WillRide()) && !TargetCar.IsWaiting;
         }
 
         int delay = 0;

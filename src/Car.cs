@@ -526,7 +526,7 @@ public class Car : CachedMonoBehaviour
     /// <summary>
     /// True when the ride after the next one is open too.
     /// </summary>
-    public bool WillWillRide()
+    public bool WillRideAfterNext()
     {
         if (!WillRide())
         {
