@@ -132,7 +132,7 @@ public class PressurePlateTile : ARailTile
         {
             if (bt.CanBeAttached(Data.GroupID))
             {
-                AddIButtonAttable(bt);
+                AddButtonAttachable(bt);
             }
         }
     }
@@ -142,7 +142,7 @@ public class PressurePlateTile : ARailTile
     /// Add obj to the list
     /// </summary>
     /// <param name="bt"></param>
-    public void AddIButtonAttable(IButtonAttachable bt)
+    public void AddButtonAttachable(IButtonAttachable bt)
     {
         if (!m_AttachedObjects.Contains(bt))
         {
