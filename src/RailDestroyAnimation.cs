@@ -40,10 +40,10 @@ public class RailDestroyAnimation : CachedMonoBehaviour
             yield return new WaitForFixedUpdate();
         }
 
-        Unitialize();
+        Uninitialize();
     }
 
-    public void Unitialize()
+    public void Uninitialize()
     {
         while (transform.childCount > 1)
         {
