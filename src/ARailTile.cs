@@ -41,7 +41,7 @@ public abstract class ARailTile : ATile
         base.HandleInitialization(palette, tileList, false);
 
         m_Base.Initialize(tileList);
-        m_Base.SetIndestructible(IsRemovable);
+        m_Base.SetRemovable(IsRemovable);
         m_Base.SetMaterials(palette);
 
         SetTripleLeftTurn(InitialTripleLeftTurn, false);
@@ -638,7 +638,7 @@ public abstract class ARailTile : ATile
 
     public void UpdateRailBase()
     {
-        m_Base.SetIndestructible(IsRemovable);
+        m_Base.SetRemovable(IsRemovable);
         m_Base.UpdateMesh(RailVariant, TripleLeftTurn);
     }
 

@@ -146,7 +146,7 @@ public class RailBase: CachedMonoBehaviour
     }
 
 
-    public void SetIndestructible(bool set)
+    public void SetRemovable(bool set)
     {
         m_IsIndestructible = !set;
         UpdateIndestructible();
