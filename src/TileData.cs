@@ -39,7 +39,7 @@ public class TileData {
   }
 
   public TileData(int x, int y, ETileType type, bool isRotationLocked, bool isRemovable, bool tripleLeftTurn, int rotation, 
-    int groupID, int[] values = null, ERailVariant rotType = ERailVariant.Straight, bool isForcedMesh = false) {
+    int groupID, int[] values = null, ERailVariant railVariant = ERailVariant.Straight, bool isForcedMesh = false) {
     Position = new Vector2Int(x, y);
     Type = type;
     IsRemovable = isRemovable && !isRotationLocked;
@@ -47,7 +47,7 @@ public class TileData {
     GroupID = groupID;
     Values = values != null ? values : new int[0];
     TripleLeftTurn = tripleLeftTurn;
-    RailVariant = rotType;
+    RailVariant = railVariant;
 
     if (type == ETileType.Tunnel || type == ETileType.Locomotive || type == ETileType.Barrier || type == ETileType.SwitchRail) {
       IsRemovable = false;
