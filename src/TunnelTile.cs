@@ -46,9 +46,9 @@ public class TunnelTile : ARailTile
     
         // Copies the shared material so the palette channels change only this tile's crash
         // particles, not every renderer using the same asset.
-        var carCrashParticleChannels_new = new Material(m_TunnelCrashParticlesRenderer.sharedMaterial);
-        palette.CarCrashVFXChannels.SetMaterialData(carCrashParticleChannels_new);
-        m_TunnelCrashParticlesRenderer.material = carCrashParticleChannels_new;
+        var crashParticleMaterial = new Material(m_TunnelCrashParticlesRenderer.sharedMaterial);
+        palette.CarCrashVFXChannels.SetMaterialData(crashParticleMaterial);
+        m_TunnelCrashParticlesRenderer.material = crashParticleMaterial;
     }
 
     // Logic for interacting with this tile type. 
@@ -119,9 +119,9 @@ public class TunnelTile : ARailTile
         base.HandleUpdatePairings(c);
         
         // Per-tile material copy, for the same reason as the crash particle material.
-        var carRenderer_new = m_TunnelRenderer.material;
-        c.SetMaterialData(carRenderer_new);
-        m_TunnelRenderer.material = carRenderer_new;
+        var tunnelMaterial = m_TunnelRenderer.material;
+        c.SetMaterialData(tunnelMaterial);
+        m_TunnelRenderer.material = tunnelMaterial;
     }
 
     protected override ETileDir GetStraightDir() { return DirHelper.GetDirFromRotation(Data.Rotation); }
