@@ -56,16 +56,16 @@ public class CarSwapTile : ARailTile
     private void UpdateConnection()
     {
         GroupList.Clear();
-        List<CarSwapTile> info = Level.GetTilesOfType<CarSwapTile>();
-        for (int i = 0; i < info.Count; i++)
+        List<CarSwapTile> swapTiles = Level.GetTilesOfType<CarSwapTile>();
+        for (int i = 0; i < swapTiles.Count; i++)
         {
-            CarSwapTile t2 = info[i];
-            if(t2 != null && t2!=this)
+            CarSwapTile other = swapTiles[i];
+            if(other != null && other!=this)
             {
-                if(Data.GroupID == t2.Data.GroupID)
+                if(Data.GroupID == other.Data.GroupID)
                 {
-                    AddToGroupList(t2);
-                    t2.AddToGroupList(this);
+                    AddToGroupList(other);
+                    other.AddToGroupList(this);
                 }
             }
         }
