@@ -214,10 +214,9 @@ public class RailBase: CachedMonoBehaviour
 
     public void DestroyAnimation()
     {
-        GameObject toInstantiate = m_RailBaseDestroyAnimObject;
-        GameObject gameObject = Instantiate(toInstantiate, Transform.position, Transform.rotation);
+        GameObject destroyAnimObject = Instantiate(m_RailBaseDestroyAnimObject, Transform.position, Transform.rotation);
 
-        gameObject.GetComponent<RailDestroyAnimation>().Initialize(this,m_RailAnimationData);
+        destroyAnimObject.GetComponent<RailDestroyAnimation>().Initialize(this,m_RailAnimationData);
     }
 
     private IEnumerator AnimationCoroutine(Transform transform,AnimationCurve scaleAnimCurve,AnimationCurve translateAnimCurve, float animLength, Vector3 scaleAxes)
