@@ -54,9 +54,9 @@ public abstract class ABarrierTile : ARailTile
     {
         IsOpen = isOpen;
 
-        float yRot = IsOpen ? 0f : -90f;
+        float xRot = IsOpen ? 0f : -90f;
 
-        m_VerticalPartParent.localRotation = Quaternion.Euler(Vector3.right * yRot);
+        m_VerticalPartParent.localRotation = Quaternion.Euler(Vector3.right * xRot);
     }
 
     public override void SetInitialState()
