@@ -472,7 +472,7 @@ public abstract class ARailTile : ATile
 
     /// <summary>
     /// Sets the rotation for a Triple rail. 
-    /// The m_Connections list will bave at least three 
+    /// The m_Connections list will have at least three 
     /// items when this function gets called.
     /// A Triple rail has 4 different connections in general.
     /// Max three connections can act like a triple rail.
@@ -568,7 +568,7 @@ public abstract class ARailTile : ATile
 
         if (AppManager.Instance.Settings.IsColorAccessibilityOn)
         {
-            // Only triple rail have mulitple connecitons 
+            // Only triple rail have multiple connections 
             if ((Type == ETileType.Rail && RailVariant == ERailVariant.Triple && Data.GroupID >= 0) ||
                 (Type == ETileType.Barrier || Type == ETileType.PressurePlateRail || Type == ETileType.Tunnel || Type == ETileType.CarSwap || Type == ETileType.Locomotive))
             {

@@ -38,7 +38,7 @@ public class HintTile : CachedMonoBehaviour
 		{
 			m_HintRenderers[i].material = tileList.MatHintTileCopy;
 			if( !tileData.IsRemovable )
-				m_HintRenderers[i].material.SetColor( "_HintColor", secondaryHintColor ); // Semaphore is a brige, slightly more transparent hint
+				m_HintRenderers[i].material.SetColor( "_HintColor", secondaryHintColor ); // Semaphore is a bridge, slightly more transparent hint
 		}
 	}
 

@@ -2,7 +2,7 @@ using LanreTec;
 using UnityEngine;
 
 /// <summary>
-/// Tile that can be controlled by other tiles if it shares the same Groupd ID.
+/// Tile that can be controlled by other tiles if it shares the same Group ID.
 /// As of now this tile can only be controlled by the pressure plate tile.
 /// </summary>
 public class PlateBarrierTile : ABarrierTile, IButtonAttachable

@@ -159,7 +159,7 @@ public class TunnelTile : ARailTile
         }
     }
 
-    #region Tunnel Crush State
+    #region Tunnel Crash State
 
     public void HandleTunnelCrash(bool isComplete)
     {
