@@ -38,16 +38,16 @@ public class SemaphoreTile : ABarrierTile {
 
     if (level != null) {
       List<Car> carList = level.Cars;
-      bool turnLampGray = false;
+      bool lampLit = false;
 
       for (int i = 0; i < carList.Count; i++) {
         if (Vector3.Distance(carList[i].Transform.position + carList[i].WorldDirection, Transform.position) < .2f) {
           SemaphoreLamp.TurnLight(carList[i].Transform.position - Transform.position, false);
-          turnLampGray = true;
+          lampLit = true;
         }
       }
 
-      if (!turnLampGray) {
+      if (!lampLit) {
         SemaphoreLamp.TurnLightsGray();
       }
     }
