@@ -216,8 +216,8 @@ public class LocomotiveTile : ARailTile
             m_AnimationTimer += Time.deltaTime * CarAnimationData.StartRideCurve.Evaluate(m_CurveTimer*5);
             m_CurveTimer += Time.deltaTime;
             float x = 1 + Mathf.Sin( m_AnimationTimer * 15) * 0.015f;
-            float z = 1+Mathf.Sin(Mathf.PI+ m_AnimationTimer * 15)*0.02f;
-            m_AnimationParent.localScale = new Vector3(x, z, x);
+            float y = 1+Mathf.Sin(Mathf.PI+ m_AnimationTimer * 15)*0.02f;
+            m_AnimationParent.localScale = new Vector3(x, y, x);
         }
     }
 
