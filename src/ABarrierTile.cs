@@ -25,11 +25,11 @@ public abstract class ABarrierTile : ARailTile
         bool closingWhileOtherRiding = false;
         if (CurrentCar && IsOpen)
         {
-            closingWhileOtherRiding |= !CurrentCar.WillWillRide() || !CurrentCar.WillRide() || CurrentCar.IsWaiting;
+            closingWhileOtherRiding |= !CurrentCar.WillRideAfterNext() || !CurrentCar.WillRide() || CurrentCar.IsWaiting;
         }
         if(TargetCar && IsOpen)
         {
-            closingWhileOtherRiding |= (!TargetCar.WillWillRide() || !TargetCar.WillRide()) && !TargetCar.IsWaiting;
+            closingWhileOtherRiding |= (!TargetCar.WillRideAfterNext() || !TargetCar.WillRide()) && !TargetCar.IsWaiting;
         }
 
         int delay = 0;
@@ -54,9 +54,9 @@ public abstract class ABarrierTile : ARailTile
     {
         IsOpen = isOpen;
 
-        float yRot = IsOpen ? 0f : -90f;
+        float xRot = IsOpen ? 0f : -90f;
 
-        m_VerticalPartParent.localRotation = Quaternion.Euler(Vector3.right * yRot);
+        m_VerticalPartParent.localRotation = Quaternion.Euler(Vector3.right * xRot);
     }
 
     public override void SetInitialState()

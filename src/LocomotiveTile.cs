@@ -182,7 +182,7 @@ public class LocomotiveTile : ARailTile
 
     public void MoveAnimationParent(int carCount)
     {
-        m_AnimationParent.localPosition = Vector3.right * 1.2f + Vector3.right*(float)Mathf.Max(0,carCount);
+        m_AnimationParent.localPosition = Vector3.right * 1.2f + Vector3.right*Mathf.Max(0,carCount);
     }
     public override AAction HandleCarAction(Car car, bool exiting)
     {
@@ -216,8 +216,8 @@ public class LocomotiveTile : ARailTile
             m_AnimationTimer += Time.deltaTime * CarAnimationData.StartRideCurve.Evaluate(m_CurveTimer*5);
             m_CurveTimer += Time.deltaTime;
             float x = 1 + Mathf.Sin( m_AnimationTimer * 15) * 0.015f;
-            float z = 1+Mathf.Sin(Mathf.PI+ m_AnimationTimer * 15)*0.02f;
-            m_AnimationParent.localScale = new Vector3(x, z, x);
+            float y = 1+Mathf.Sin(Mathf.PI+ m_AnimationTimer * 15)*0.02f;
+            m_AnimationParent.localScale = new Vector3(x, y, x);
         }
     }
 
