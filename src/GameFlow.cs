@@ -274,13 +274,13 @@ public class GameFlow : AFSMModule
             return;
         }
 
-        if (AreAllLevelInWorldUnlocked(world))
+        if (AreAllLevelsInWorldCompleted(world))
         {
             ASISingleton<AppManager>.Instance.Platform.AchievementManager.SetWorldBaseAchievement(world);
         }
     }
 
-    private bool AreAllLevelInWorldUnlocked(WorldData world)
+    private bool AreAllLevelsInWorldCompleted(WorldData world)
     {
         if(world == null)
         {

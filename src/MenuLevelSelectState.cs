@@ -201,7 +201,7 @@ public class MenuLevelSelectState : AGameState
 
                 Vector2Int moveVector = m_InputMgr.GetMoveVectorThrottledMenu();
                 
-                AUILevelSelectButton next = m_LevelSelectPanel.GetButtonwithPos(current, moveVector);
+                AUILevelSelectButton next = m_LevelSelectPanel.GetButtonWithPos(current, moveVector);
 
                 if (!m_Marker.IsActive || next == null)
                 {

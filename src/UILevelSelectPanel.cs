@@ -934,7 +934,7 @@ public class UILevelSelectPanel : AUIPanel
         m_LastMarkedButton = button;
     }
 
-    public AUILevelSelectButton GetButtonwithPos(AUILevelSelectButton button, Vector2Int moveVectorInt)
+    public AUILevelSelectButton GetButtonWithPos(AUILevelSelectButton button, Vector2Int moveVectorInt)
     {
         if (moveVectorInt == Vector2Int.right)
         {
