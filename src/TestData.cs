@@ -21,7 +21,7 @@ public class TestData
 	{
 		if (TestType == ETestType.NoCrash)
         {
-            Status = ((!levelOutput) ? ETestStatus.Failed : ETestStatus.Success);
+            Status = levelOutput ? ETestStatus.Success : ETestStatus.Failed;
             FailCode = failCode;
         }
         else if (TestType == ETestType.Crash)

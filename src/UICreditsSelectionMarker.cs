@@ -33,7 +33,7 @@ public class UICreditsSelectionMarker : AUIBehaviour
 			// The time value grows by frame time until it reaches at least 1, then resets to 0, so
 			// each pulse lasts about one second; for example 0.98 plus 0.03 gives 1.01, which is
 			// sampled once before resetting.
-			m_TimeStamp = ((!(m_TimeStamp >= 1f)) ? (m_TimeStamp + Time.deltaTime) : 0f);
+			m_TimeStamp = m_TimeStamp < 1f ? m_TimeStamp + Time.deltaTime : 0f;
 		}
 	}
 

@@ -335,8 +335,8 @@ public class UIStoryPanel : AUIBehaviour
         m_TargetStory = story;
         m_StartPosX = m_PostcardContainer.anchoredPosition.x;
         float hideDistance = Screen.width / 2 + m_PostcardContainer.sizeDelta.x;
-        m_HideTargetPosX = ((dir == 1) ? (0f - hideDistance) : hideDistance);
-        m_ShowTargetPosX = 0f - m_HideTargetPosX;
+        m_HideTargetPosX = dir == 1 ? -hideDistance : hideDistance;
+        m_ShowTargetPosX = -m_HideTargetPosX;
         m_SpriteChangeTimeStamp = m_SpriteHideAnimationCurve.keys[m_SpriteHideAnimationCurve.length - 1].time;
     }
 
