@@ -79,12 +79,6 @@ public class UIHintToaster : UIButton
             this.m_TimeStamp = this.m_AnimationCurve.keys[length - 1].time;
         }
 
-        length = this.m_AnimationCurve.keys.Length;
-        if (length > 0)
-        {
-            this.m_TimeStamp = this.m_AnimationCurve.keys[length - 1].time;
-        }
-
         this.m_HideCord = this.m_AnimContainer.sizeDelta.y + 100;
         this.m_CalculatedPosition = new Vector2(this.m_XCord, this.m_HideCord);
     }
